@@ -1,0 +1,8 @@
+using QualaRix.Model;
+
+namespace QualaRix.BackgroundService
+{
+    class BackLocalDbHelper
+    {
+    }
+}

@@ -1,0 +1,23 @@
+namespace QualaRix.BackgroundService
+{
+    /// <summary>
+    /// My Log Helper
+    /// </summary>
+    public static class LogHelper
+    {
+        /// <summary>
+        /// A single lock object shared by every caller of this static class.
+        /// </summary>
+        private static readonly object objLock = new object();
+
+
+        /// <summary>
+        /// Write Log
+        /// </summary>
+        /// <param name="message">Message for log</param>
+        public static void WriteLog(string message)
+        {
+
+        }
+    }
+}

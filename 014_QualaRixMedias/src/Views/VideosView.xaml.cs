@@ -1,0 +1,14 @@
+using QualaRix.Medias.ViewModels;
+using System.Windows.Controls;
+
+namespace QualaRix.Medias.Views {
+    public partial class VideosView : UserControl {
+        /// <summary>
+        /// The view model is supplied on creation and becomes the binding source.
+        /// </summary>
+        public VideosView(VideosViewModel viewModel) {
+            this.InitializeComponent();
+            this.DataContext = viewModel;
+        }
+    }
+}

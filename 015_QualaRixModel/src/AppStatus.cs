@@ -1,0 +1,29 @@
+using System.ComponentModel;
+namespace QualaRix.Model
+{
+    /// <summary>
+    /// Descriptions hold the display text. Members run from download through install, with Delete
+    /// last.
+    /// </summary>
+    public enum AppStatus
+    {
+        [Description("等待下载")]
+        WaitDownload,//等待下载
+        [Description("下载中")]
+        Downloading,//下载中
+        [Description("暂停下载")]
+        PauseDownload,//暂停下载
+        [Description("下载失败")]
+        DownloadFailed,//下载失败
+        [Description("等待安装")]
+        WaitInstall,//等待安装
+        [Description("正在安装")]
+        Installing,//正在安装
+        [Description("安装失败")]
+        InstallFailed,//安装失败
+        [Description("安装成功")]
+        Complete,//安装成功
+        [Description("任务删除")]
+        Delete,//任务删除
+    }
+}

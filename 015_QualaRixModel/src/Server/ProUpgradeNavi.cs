@@ -1,0 +1,23 @@
+namespace QualaRix.Model.Server
+{
+    /// <summary>
+    /// 固件升级的导航类，用于PC端发命令控制手机
+    /// </summary>
+    public enum ProUpgradeNavi
+    {
+        /// <summary>
+        /// None is zero, so an unset field means no upgrade command.
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// 固件强制升级
+        /// </summary>
+        ForceNavi,
+
+        /// <summary>
+        /// 固件可选升级
+        /// </summary>
+        SelectNavi 
+    }
+}

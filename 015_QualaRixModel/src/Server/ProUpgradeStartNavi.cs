@@ -1,0 +1,21 @@
+namespace QualaRix.Model.Server
+{
+    /// <summary>
+    /// 用于控制固件升级启动操作导航的枚举
+    /// </summary>
+    public enum ProUpgradeStartNavi
+    {
+        /// <summary>
+        /// None is zero, the value an unassigned field holds.
+        /// </summary>
+        None,//无动作
+
+        DownloadSuccess,//固件已经下载完成，此时显示按“重试”按钮
+
+        ProFinish,//完成固件升级
+
+        CloseDialog,//关闭连接对话框界面；
+
+         ShowConnectView,//显示连接对话框界面
+    }
+}

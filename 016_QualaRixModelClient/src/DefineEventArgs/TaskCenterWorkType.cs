@@ -1,0 +1,13 @@
+namespace QualaRix.Model.Client.DefineEventArgs
+{
+   /// <summary>
+   /// DEL and REMOVE are separate values; the code that handles them decides how they differ.
+   /// </summary>
+   public enum TaskCenterWorkType
+    {
+        UPDATE = 0,
+        ADD = 1,
+        DEL = 2,
+        REMOVE = 3
+    }
+}

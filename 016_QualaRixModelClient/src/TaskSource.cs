@@ -1,0 +1,33 @@
+namespace QualaRix.Model.Client
+{
+    /// <summary>
+    /// ADD is 0, so a task whose source was never set reads as ADD.
+    /// </summary>
+    public enum TaskSource
+    {
+       /// <summary>
+       /// 添加
+       /// </summary>
+        ADD = 0,
+
+        /// <summary>
+        /// 更新
+        /// </summary>
+        UPDATE,
+
+        /// <summary>
+        /// 导入
+        /// </summary>
+        IMPORT,
+
+        /// <summary>
+        /// 双击应用商店图标
+        /// </summary>
+        DOUBLECLICK,
+
+        /// <summary>
+        /// 指尖阅读
+        /// </summary>
+        WEB
+    }
+}

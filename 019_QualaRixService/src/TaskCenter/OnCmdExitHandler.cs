@@ -1,0 +1,3 @@
+namespace QualaRix.Service.TaskCenter {
+    public delegate void OnCmdExitHandler(string info, string error);
+}
