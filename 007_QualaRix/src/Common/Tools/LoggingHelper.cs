@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace QualaRix.Common.Tools
 {
@@ -8,6 +9,10 @@ namespace QualaRix.Common.Tools
     /// </summary>
     public class LoggingHelper
     {
+        private static readonly object logLock = new object();
+
+        private static string logFile;
+
         static LoggingHelper()
         {
             InitLocalLog();
@@ -22,7 +27,7 @@ namespace QualaRix.Common.Tools
         /// <param name="isWriteDebug">只在调试模式下才写入</param>
         public static void Fatal(string message, Exception ex = null, bool isWriteDebug = true)
         {
-
+            AppendText("FATAL " + message + (ex == null ? "" : " " + ex));
         }
 
         /// <summary>
@@ -34,7 +39,7 @@ namespace QualaRix.Common.Tools
         /// <param name="isWriteDebug">只在调试模式下才写入</param>
         public static void Error(string message, Exception ex = null, bool isWriteDebug = true)
         {
-
+            AppendText("ERROR " + message + (ex == null ? "" : " " + ex));
         }
 
         /// <summary>
@@ -45,7 +50,7 @@ namespace QualaRix.Common.Tools
         /// <param name="isWriteDebug">只在调试模式下才写入</param>
         public static void Warn(string message, Exception ex = null, bool isWriteDebug = true)
         {
-
+            AppendText("WARN " + message + (ex == null ? "" : " " + ex));
         }
 
         /// <summary>
@@ -56,7 +61,7 @@ namespace QualaRix.Common.Tools
         /// <param name="isWriteDebug">只在调试模式下才写入</param>
         public static void Info(string message, Exception ex = null, bool isWriteDebug = true)
         {
-
+            AppendText("INFO " + message + (ex == null ? "" : " " + ex));
         }
 
         /// <summary>
@@ -65,7 +70,7 @@ namespace QualaRix.Common.Tools
         /// <param name="message">使用string.Format(XX {0} {1})的形式制定日志格式</param>
         public static void Debug(string message)
         {
-
+            AppendText("DEBUG " + message);
         }
 
         /// <summary>
@@ -73,7 +78,7 @@ namespace QualaRix.Common.Tools
         /// </summary>
         public static void WriteDedug(string message)
         {
-
+            AppendText("DEBUG " + message);
         }
 
         /// <summary>
@@ -81,7 +86,14 @@ namespace QualaRix.Common.Tools
         /// </summary>
         private static void InitLocalLog()
         {
-
+            logFile = AppConfig.BaseProgramDataDirectory + "QualaRix\\Log\\QualaRix.log";
+            try
+            {
+                Directory.CreateDirectory(AppConfig.BaseProgramDataDirectory + "QualaRix\\Log\\");
+            }
+            catch
+            {
+            }
         }
 
         /// <summary>
@@ -89,7 +101,16 @@ namespace QualaRix.Common.Tools
         /// </summary>
         private static void AppendText(string text)
         {
-
+            lock (logLock)
+            {
+                try
+                {
+                    File.AppendAllText(logFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ") + text + Environment.NewLine);
+                }
+                catch
+                {
+                }
+            }
         }
     }
 }

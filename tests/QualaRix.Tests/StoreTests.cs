@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.IO;
+using QualaRix.Common.DeviceInfo;
+using QualaRix.Common.Tools;
+using QualaRix.Model;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace QualaRix.Tests
+{
+    /// <summary>
+    /// The XML object store, the static caches and the encrypted device file, as the services use
+    /// them. The run's working folder is a fresh folder, so the store starts empty.
+    /// </summary>
+    public class StoreTests
+    {
+        [Fact]
+        public void LocalDbHelperSavesListsAndDeletesWithSequenceNumbers()
+        {
+            LocalDbHelper.DeleteAll<PNPInfo>();
+            long first = LocalDbHelper.Save(new PNPInfo { VID = "18D1", PID = "4EE2" });
+            long second = LocalDbHelper.Save(new PNPInfo { VID = "12D1", PID = "1050" });
+            Assert.True(first > 10000);
+            Assert.Equal(first + 1, second);
+
+            // Saving a stored record again replaces it instead of adding one.
+            var again = new PNPInfo { SequenceNumber = first, VID = "18D1", PID = "0001" };
+            Assert.Equal(first, LocalDbHelper.Save(again));
+            List<PNPInfo> list = LocalDbHelper.GetList<PNPInfo>();
+            Assert.Equal(2, list.Count);
+            Assert.Equal("0001", LocalDbHelper.Get<PNPInfo>(first).PID);
+
+            Assert.Equal(0, LocalDbHelper.Delete<PNPInfo>(first));
+            Assert.Equal(-1, LocalDbHelper.Delete<PNPInfo>(first));
+            Assert.Single(LocalDbHelper.GetList<PNPInfo>());
+        }
+
+        [Fact]
+        public void LocalDbHelperKeepsPerImeiListsApart()
+        {
+            LocalDbHelper.Save(new PNPInfo { VID = "1", PID = "1" }, "imei-a");
+            Assert.Single(LocalDbHelper.GetList<PNPInfo>("imei-a"));
+            Assert.Empty(LocalDbHelper.GetList<PNPInfo>("imei-b"));
+        }
+
+        [Fact]
+        public void DataCachesStoreReplaceAndRemove()
+        {
+            DataCache<string>.AddCache(DataCacheKey.CurrentFormName, "a");
+            DataCache<string>.AddCache(DataCacheKey.CurrentFormName, "b");
+            Assert.Equal("b", DataCache<string>.GetCache(DataCacheKey.CurrentFormName));
+            DataCache<string>.RemoveCache(DataCacheKey.CurrentFormName);
+            Assert.Null(DataCache<string>.GetCache(DataCacheKey.CurrentFormName));
+
+            DataCollectionCache<int>.AddCollectionCache(DataCacheKey.AppProcess, 5, "com.a");
+            DataCollectionCache<int>.AddCollectionCache(DataCacheKey.AppProcess, 7, "com.a");
+            Assert.Equal(7, DataCollectionCache<int>.GetCollectionCache(DataCacheKey.AppProcess, "com.a"));
+            DataCollectionCache<int>.RemoveCollectionCache(DataCacheKey.AppProcess, "com.a");
+            Assert.Equal(0, DataCollectionCache<int>.GetCollectionCache(DataCacheKey.AppProcess, "com.a"));
+        }
+
+        [Fact]
+        public void DeviceInfoWritesAnEncryptedFileAndFindsAddedDevices()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            var info = new DeviceInfo(folder);
+            Assert.True(info.AddDeviceCode(new List<Model.Client.DeviceCode>
+            {
+                new Model.Client.DeviceCode("2717", "FF48", "Xiaomi", "MI 3")
+            }));
+
+            string file = folder + "\\Config\\Device.ini";
+            Assert.DoesNotContain("<DeviceInfo", File.ReadAllText(file));
+
+            var reread = new DeviceInfo(folder);
+            var code = new Model.Client.DeviceCode("2717", "FF48");
+            Assert.True(reread.CheckDeviceId(ref code));
+            Assert.Equal("MI 3", code.MODEL);
+            var builtIn = new Model.Client.DeviceCode("12D1", "2505");
+            Assert.True(reread.CheckDeviceId(ref builtIn));
+            var unknown = new Model.Client.DeviceCode("FFFF", "FFFF");
+            Assert.False(reread.CheckDeviceId(ref unknown));
+        }
+    }
+}
