@@ -8,21 +8,29 @@ root=$(pwd)
 
 build() {
     dotnet build QualaRix.sln -nologo -v q -clp:ErrorsOnly
+    # The code runs adb as <exe folder> + "ScreenShot\snadb.exe"; Mono's Process.Start reads
+    # the backslash as a folder separator.
+    mkdir -p bin/ScreenShot
+    cp bin/snadb.exe bin/ScreenShot/snadb.exe
 }
 
 run_tests() {
-    local runner
-    runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+    # The runner sits beside the tests and runs them in its own domain, so the code under test
+    # sees bin/ as its exe folder, as the programs do.
+    cp ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/* bin/
+    local runner="$root/bin/xunit.console.exe"
     local work
     work=$(mktemp -d)
-    # The code's Windows paths (C:\..., ScreenShot\snadb.exe) are plain file names here, so they
-    # land in the working folder; ADBCommand starts adb in "C:\", which must exist.
-    mkdir -p "$work/C:\\"
+    # xunit runs the tests in the folder of the test assembly, bin/. The code's Windows paths
+    # (C:\Users\Public\...) are plain file names here, so they land there: each run starts
+    # without them. ADBCommand starts adb in "C:\", which must exist.
+    rm -rf bin/C:*
+    mkdir -p "bin/C:\\"
     local xml="$work/results.xml"
     local wrap=()
     if [ -z "${DISPLAY:-}" ]; then wrap=(xvfb-run -a); fi
     set +e
-    (cd "$work" && "${wrap[@]}" mono "$runner" "$root/bin/QualaRix.Tests.dll" -noappdomain -parallel none -xml "$xml")
+    (cd "$work" && "${wrap[@]}" mono "$runner" "$root/bin/QualaRix.Tests.dll" -parallel none -noappdomain -xml "$xml")
     local rc=$?
     set -e
     python3 - "$xml" <<'PY'

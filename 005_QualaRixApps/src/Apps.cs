@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using QualaRix.Apps.Views;
 using QualaRix.Infrastructure;
 using QualaRix.IService.App;

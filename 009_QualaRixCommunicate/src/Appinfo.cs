@@ -96,5 +96,40 @@ namespace QualaRix.Communicate
             ServerResult<string> res = proxy.SocketSend(cmd, args, CodeTpye.TYPE_SIMPLE_TEXT, filePath);
             return res;
         }
+
+        /// <summary>
+        /// The app list for the WinForms generation, kept in its cache (SystemAppList or
+        /// OtherAppList) with its 015 models.
+        /// </summary>
+        public static void SocketGetAppList(bool isSystemApp)
+        {
+            var proxy = new SocketProxy<IList<QualaRix.Model.Service.ServerAppDetail>>();
+            var res = proxy.SocketSend("appinfo/get", isSystemApp ? "true" : "false", CodeTpye.TYPE_SIMPLE_TEXT);
+            QualaRix.Model.DataCache<QualaRix.Model.Service.ServerResult<IList<QualaRix.Model.Service.ServerAppDetail>>>.AddCache(
+                isSystemApp ? QualaRix.Model.DataCacheKey.SystemAppList : QualaRix.Model.DataCacheKey.OtherAppList,
+                SocketProxy<IList<QualaRix.Model.Service.ServerAppDetail>>.ToCacheResult(res));
+        }
+
+        /// <summary>
+        /// Saves the app's icon where QualaRix.Model.AppDetail.IconImageLocation looks for it.
+        /// </summary>
+        public static void SocketAppIcon(string packageName)
+        {
+            var res = new SocketProxy<byte[]>().SocketSend("app/fetch/icon", packageName, CodeTpye.TYPE_SIMPLE_TEXT);
+            if (res.data != null && res.data.Length > 0)
+            {
+                string folder = QualaRix.Model.AppConfig.BaseProgramDataDirectory + @"\QualaRix\AppIcons\";
+                Directory.CreateDirectory(folder);
+                File.WriteAllBytes(folder + packageName + ".png", res.data);
+            }
+        }
+
+        /// <summary>
+        /// Fetches the app's APK from the phone into filePath.
+        /// </summary>
+        public static void SocketGetApkByPageName(string packageName, string filePath)
+        {
+            GetApkByPageName(packageName, filePath);
+        }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Net.Sockets;
 using System.Text;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using QualaRix.Common;
 using QualaRix.Model.Client.DefineEventArgs;
 

@@ -7,7 +7,7 @@ using QualaRix.Common.Tools;
 using System.Threading;
 using System.IO;
 using QualaRix.Model.Client.DefineEventArgs;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Practices.Prism.Events;
 using QualaRix.IService.DefineEvents;
 
@@ -203,6 +203,33 @@ namespace QualaRix.Communicate
         /// <param name="args">此处的参数是以json格式传送</param>
         /// <param name="codeType"></param>
         /// <returns></returns>
+        /// <summary>
+        /// Sends a frame built by the caller (Type#Code#Length#Args), reads the reply and keeps it
+        /// in the WinForms generation's cache under key, as QualaRix.Model.Service.ServerResult.
+        /// </summary>
+        public void SendData(string senddata, QualaRix.Model.DataCacheKey key)
+        {
+            lock (Lock)
+            {
+                SnSocket snSocket = SocketPool.GetInstance().GetSocket();
+                if (snSocket == null)
+                {
+                    return;
+                }
+                snSocket.Name = senddata.Split('#')[0];
+                snSocket.SendMessage(senddata);
+                QualaRix.Model.DataCache<QualaRix.Model.Service.ServerResult<T>>.AddCache(key, ToCacheResult(SocketReceive(snSocket)));
+            }
+        }
+
+        /// <summary>
+        /// The same reply as the WinForms generation's result type.
+        /// </summary>
+        public static QualaRix.Model.Service.ServerResult<T> ToCacheResult(ServerResult<T> result)
+        {
+            return new QualaRix.Model.Service.ServerResult<T> { result = result.result, msg = result.msg, data = result.data };
+        }
+
         private SnSocket GetSocket(string type, string args, CodeTpye codeType)
         {
             //数据内容的字节数

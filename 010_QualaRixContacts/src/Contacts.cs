@@ -1,7 +1,7 @@
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using QualaRix.Contacts.Views;
 using QualaRix.Infrastructure;
 

@@ -36,6 +36,11 @@ namespace QualaRix.Model
         AppProcess,
         ThreadPools,
         RefeashShot,
-        MainForm
+        MainForm,
+        SystemAppList,
+        OtherAppList,
+        // Other names of the keys above, as the parts name them.
+        ServerPhoneMemory = BaseInfo,
+        ServerSuiteApkInfo = SuiteApkInfo
     }
 }

@@ -5,7 +5,7 @@ using Microsoft.Practices.Prism.Regions;
 using QualaRix.IService.DefineEvents;
 using QualaRix.IService.Search;
 using QualaRix.Infrastructure;
-using Microsoft.Practices.Unity;
+using Unity;
 using QualaRix.Searchs.Views;
 using QualaRix.Service.Search;
 

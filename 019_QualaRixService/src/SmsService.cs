@@ -1,5 +1,5 @@
 #region
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using QualaRix.Common;
 using QualaRix.Common.Tools;
 using QualaRix.IDataService;

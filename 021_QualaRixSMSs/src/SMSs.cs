@@ -1,6 +1,6 @@
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using QualaRix.Common;
 using QualaRix.Infrastructure;
 using QualaRix.IService;

@@ -39,9 +39,10 @@ namespace QualaRix.Tests
         [Fact]
         public void LocalDbHelperKeepsPerImeiListsApart()
         {
-            LocalDbHelper.Save(new PNPInfo { VID = "1", PID = "1" }, "imei-a");
-            Assert.Single(LocalDbHelper.GetList<PNPInfo>("imei-a"));
-            Assert.Empty(LocalDbHelper.GetList<PNPInfo>("imei-b"));
+            string imei = System.Guid.NewGuid().ToString("N");
+            LocalDbHelper.Save(new PNPInfo { VID = "1", PID = "1" }, imei);
+            Assert.Single(LocalDbHelper.GetList<PNPInfo>(imei));
+            Assert.Empty(LocalDbHelper.GetList<PNPInfo>(imei + "b"));
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using QualaRix.Communicate;
 using QualaRix.Model.Server;
 using QualaRix.IDataService.App;

@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using QualaRix.Common;
 using QualaRix.Common.Tools;
 using QualaRix.IDataService.TaskCenter;

@@ -28,7 +28,7 @@ using QualaRix.IService;
 using QualaRix.IService.Medias;
 using QualaRix.IService.DefineEvents;
 using QualaRix.Infrastructure;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Windows.Forms;
 using QualaRix.Service.Base;
 

@@ -7,6 +7,10 @@ namespace QualaRix.Model.Client.DefineEventArgs
     {
         Failure=0,
         Connecting=1,
-        Success=2
+        Success=2,
+        Disconnected = Failure,
+        IsDisConnect = Failure,
+        Connected = Success,
+        Successed = Success
     }
 }

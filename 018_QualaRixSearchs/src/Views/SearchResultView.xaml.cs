@@ -1,5 +1,5 @@
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using QualaRix.IService.DefineEvents;
 using QualaRix.Model.Client;
 using QualaRix.Model.Client.DefineEventArgs;

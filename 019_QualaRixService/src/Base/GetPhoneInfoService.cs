@@ -1,7 +1,7 @@
 using System;
 using QualaRix.IService.Base;
 using QualaRix.Model.Client;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using QualaRix.IDataService.Base;
 using QualaRix.DataService.Base;
 using QualaRix.Common;

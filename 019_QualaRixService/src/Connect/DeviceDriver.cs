@@ -4,7 +4,7 @@ using QualaRix.Common.Tools;
 using System.IO;
 using Ionic.Zip;
 using QualaRix.IService;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Practices.Prism.Events;
 using QualaRix.Model.Client.DefineEventArgs;
 using QualaRix.Common;

@@ -7,7 +7,7 @@ using System.Net;
 using System.Windows;
 using QualaRix.Common;
 using QualaRix.Common.Tools;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using QualaRix.DataService.TaskCenter;
 using QualaRix.Model.Client;
 using QualaRix.DataService.Services;

@@ -21,7 +21,7 @@ using QualaRix.Model.Client;
 using QualaRix.Model.Client.DefineEventArgs;
 using QualaRix.Model.Server;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace QualaRix.Service.Medias
 {

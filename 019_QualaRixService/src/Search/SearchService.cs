@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using System;
 using QualaRix.DataService.Search;
 using QualaRix.Service.Contacts;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace QualaRix.Service.Search
 {

@@ -1,7 +1,7 @@
 using Ionic.Zip;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
 using QualaRix.Common;
 using QualaRix.Common.ADB;
 using QualaRix.IService;

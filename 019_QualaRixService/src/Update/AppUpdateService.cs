@@ -7,7 +7,7 @@ using System.Windows.Threading;
 using System.Diagnostics;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using QualaRix.Infrastructure;
 using QualaRix.IService.Update;
 using QualaRix.IService;

@@ -50,6 +50,24 @@ namespace QualaRix.Common.ADB
 
 
         /// <summary>
+        /// 安装App
+        /// </summary>
+        public static string InstallApp(string appPath)
+        {
+            return UpdateApp(appPath);
+        }
+
+        /// <summary>
+        /// 升级App: -r replaces the installed copy, which an update needs. The callers ask for
+        /// replace on some models; -r is given for every model, so it adds nothing.
+        /// </summary>
+        public static string UpdateApp(string appPath, bool replace = false)
+        {
+            string fullString = " install -r " + "\"" + appPath + "\"";
+            return ADBCommand.Execute(fullString, 0, 0, 0);
+        }
+
+        /// <summary>
         /// 获取状态
         /// </summary>
         /// <returns></returns>
@@ -62,9 +80,10 @@ namespace QualaRix.Common.ADB
         /// <summary>
         /// 分析安装错误
         /// </summary>
-        public static bool AnalyseInstallResult(string installResult, ref string message)
+        public static bool AnalyseInstallResult(string installResult, out string message)
         {
             bool result = false;
+            message = string.Empty;
             if (installResult.IndexOf("Success") > -1)
             {
                 result = true;

@@ -2,7 +2,7 @@ using QualaRix.Infrastructure;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using QualaRix.IService.TaskCenter;
 using QualaRix.Service.TaskCenter;
 
