@@ -1,4 +1,3 @@
-using QualaRix.Model.Client.Sms;
 using QualaRix.Model.Client.DefineEventArgs;
 using QualaRix.Model.Server;
 

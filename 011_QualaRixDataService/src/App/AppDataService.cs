@@ -12,7 +12,6 @@ using QualaRix.Model.Client;
 using QualaRix.Common;
 using Microsoft.Win32;
 using System.Windows;
-using QualaRix.Common.Log;
 
 namespace QualaRix.DataService.App
 {
@@ -128,7 +127,7 @@ namespace QualaRix.DataService.App
 
         /// <summary>
         /// Uninstalls packages one at a time. A package counts as removed only when the ADB output
-        /// contains "success". data lists the removed packages. result is 0 when nothing failed
+        /// contains "Success". data lists the removed packages. result is 0 when nothing failed
         /// (including an empty list) and 1 otherwise.
         /// </summary>
         public ServerResult<IList<string>> BatchDeleteAppAsync(IList<string> packageNames)
@@ -139,7 +138,7 @@ namespace QualaRix.DataService.App
             foreach (var packageName in packageNames)
             {
                 var strResult = ADBManager.UninstallApp(packageName);
-                if (strResult.Contains("success"))
+                if (strResult.Contains("Success"))
                 {
                     result.data.Add(packageName);
                 }

@@ -589,10 +589,10 @@ namespace QualaRix.DataService.Medias
         public Task<ServerResult<string>> RefreshAddPicture(string path, string displayName, string size, string bucketDisplayName)
         {
             var result = new ServerResult<string>();
-            var state = "0";
-            var bucketId = "1";
+            var fileFormat = "1";
+            var state = "1";
             // As in RefreshAudioVideo, the returned result is not filled in by the refresh call.
-            Communicate.Media.RefreshAddPicture(displayName, size, path, bucketDisplayName, state, bucketId);
+            Communicate.Media.RefreshAddPicture(displayName, size, path, bucketDisplayName, fileFormat, state);
             return Task.Factory.StartNew(() => result);
         }
     }

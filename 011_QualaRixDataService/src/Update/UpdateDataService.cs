@@ -20,8 +20,7 @@ namespace QualaRix.DataService.Update
             // The server compares this current version code against its latest release.
             string versionCode = VersionConfigHelper.GetVersionCode();
             string url = AppConfig.CheckUpdatePCSuite;
-            string postData = "currentVersion=" + versionCode;
-            HttpUtility.UrlEncode(postData);
+            string postData = "currentVersion=" + HttpUtility.UrlEncode(versionCode);
             HttpWebClient webClient = new HttpWebClient();
             // The request runs synchronously here, before any Task is created, so this method
             // blocks the caller until the server responds.

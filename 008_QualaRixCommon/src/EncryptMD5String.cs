@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 using System.Text;
 
-namespace QualaRix.Common.Tools
+namespace QualaRix.Common
 {
     /// <summary>
     /// MD5 of a text's UTF-8 bytes as 32 lower-case hex digits.
