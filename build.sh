@@ -12,6 +12,8 @@ build() {
     # the backslash as a folder separator.
     mkdir -p bin/ScreenShot
     cp bin/snadb.exe bin/ScreenShot/snadb.exe
+    # The phone agent app the program installs on a phone that lacks it (the stand-in's).
+    cp stubs/phone/sample/apks/com.zalronia.market.apk bin/ScreenShot/SNSuite.apk
 }
 
 run_tests() {

@@ -14,6 +14,16 @@ namespace QualaRix.Common
 
         public static string StatisticalAnalysisUrl => "http://appstore.example/statistics.php";
 
+        /// <summary>
+        /// 应用商店首页
+        /// </summary>
+        public static string AppStoreUrl => "http://mobile-store.example/snsuite/index.php";
+
+        /// <summary>
+        /// 应用商店中按关键字搜索，{0} 为关键字
+        /// </summary>
+        public static string SearchAppStoreUrl => "http://mobile-store.example/snsuite/index.php?keywords={0}&route=common%2Fhome%2Fsearch";
+
         public static string PopDeviceInfoListUrl => "http://appstore.example/popDeviceInfoList.php";
 
         public static string BaseDirectory = System.AppDomain.CurrentDomain.BaseDirectory ?? "";
@@ -49,5 +59,36 @@ namespace QualaRix.Common
         public static string VideoUploadPath = "/sdcard/qualaRix/Movies/";
 
         public static string EboookUPloadPath = "/sdcard/subook/suite/";
+
+        /// <summary>
+        /// 从手机取来播放的视频、音乐的临时位置
+        /// </summary>
+        public static string TempVideoPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "qualaRix", "Video");
+
+        public static string TempMusicPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "qualaRix", "Music");
+
+        /// <summary>
+        /// 随程序发布的手机助手安装包及其版本号；手机上的助手低于此版本时更新
+        /// </summary>
+        public static string SuiteApkPath = System.IO.Path.Combine(BaseDirectory, "ScreenShot", "SNSuite.apk");
+
+        public static int SuiteVersionCode = 3;
+
+        /// <summary>
+        /// 同时下载的任务数
+        /// </summary>
+        public static int LimitDownloadTasks = 3;
+
+        /// <summary>
+        /// 应用图标、下载应用所在目录（接在 BaseProgramDataDirectory 之后）
+        /// </summary>
+        public static string APPS_ICON_DIR = "AppIcons";
+
+        public static string DOAWLOAD_APPS_DIR = "\\DownloadApps";
+
+        /// <summary>
+        /// 没有图标的应用所用的图标
+        /// </summary>
+        public static string NO_ICON_LOCATION = BaseDirectory + "QualaRix.png";
     }
 }

@@ -1,5 +1,6 @@
 using QualaRix.Model.Client.DefineEventArgs;
 using QualaRix.Model.Server;
+using System.Collections.Generic;
 
 namespace QualaRix.IDataService
 {
@@ -9,5 +10,15 @@ namespace QualaRix.IDataService
         /// Returns nothing, so callers get no result or completion signal from this call.
         /// </summary>
         void NotifySmsAsync();
+
+        ServerResult<IList<ServerSMS>> GetSmsListAsync();
+
+        ServerResult<ServerSMS> SendSmsAsync(ServerSMS sms);
+
+        ServerResult<string> DeleteSmsAsync(string id);
+
+        ServerResult<string> ImportSmsAsync(IList<ServerSMS> serverList);
+
+        ServerResult<string> ReadFinishAsync(string id);
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using QualaRix.Model.Client;
+
 namespace QualaRix.IService
 {
     /// <summary>
@@ -10,5 +13,9 @@ namespace QualaRix.IService
         void StartLoading();
 
         void StopLoading();
+
+        void ShowDialog(string text, string title = "提示", Action<DialogResult> callBackAction = null, DialogType dialogType = DialogType.Sure);
+
+        DialogResult Dialog(string text, string title = "提示", DialogType dialogType = DialogType.Sure);
     }
 }

@@ -16,6 +16,10 @@ namespace QualaRix.Model
         UninstallProcess, //卸载过程
 
         IngnoreProcess, //忽略过程
-
+        // The app management's names for the processes above.
+        WaitingDownload = None,
+        Waiting = UpgradeProcess,
+        Moving = MoveProcess,
+        Uninstalling = UninstallProcess
     }
 }

@@ -25,5 +25,15 @@ namespace QualaRix.Model
         Complete,//安装成功
         [Description("任务删除")]
         Delete,//任务删除
+        // The download centre's names for the states above.
+        等待下载 = WaitDownload,
+        下载中 = Downloading,
+        下载暂停 = PauseDownload,
+        下载失败 = DownloadFailed,
+        下载完成 = WaitInstall,
+        正在安装 = Installing,
+        安装失败 = InstallFailed,
+        已完成 = Complete,
+        已删除 = Delete
     }
 }

@@ -39,8 +39,19 @@ namespace QualaRix.Model
         MainForm,
         SystemAppList,
         OtherAppList,
+        IsDowning,
+        ExitApplication,
         // Other names of the keys above, as the parts name them.
         ServerPhoneMemory = BaseInfo,
-        ServerSuiteApkInfo = SuiteApkInfo
+        ServerSuiteApkInfo = SuiteApkInfo,
+        PhoneInformation = ServerAboutPhone,
+        DeviceIsConnected = isConnected,
+        UpdateAppList = CanUpgradeApps,
+        TaskCenter = TaskCenterInfo,
+        TaskConsole = ThreadPools,
+        UpgradeWebInfo = UpgradeInfo,
+        UpgradeProProcess = ProUpgradeProcessInfo,
+        UpgradeProOperate = ProUpgradeOperate,
+        SetingInfo = SettingInfo
     }
 }

@@ -8,6 +8,12 @@ namespace QualaRix.Model.Client
         Sure = 0,
         Cancel,
         Yes,
-        No
+        No,
+        // The dialogs' other names for the results above.
+        OK = Sure,
+        SURE = Sure,
+        CANCEL = Cancel,
+        YSE = Yes,
+        NO = No
     }
 }

@@ -16,6 +16,8 @@ namespace QualaRix.Model.Client
         /// <summary>
         ///  确定
         /// </summary>
-        Sure
+        Sure,
+        OKCancel = SureOrCancel,
+        YesNo = YesOrNo
     }
 }

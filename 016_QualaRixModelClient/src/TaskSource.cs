@@ -28,6 +28,13 @@ namespace QualaRix.Model.Client
         /// <summary>
         /// 指尖阅读
         /// </summary>
-        WEB
+        WEB,
+        // The download service's and the modules' names for the sources above.
+        NewApp = ADD,
+        OldApp = UPDATE,
+        Upgrade = UPDATE,
+        LocalManual = IMPORT,
+        LocalApp = IMPORT,
+        Web = WEB
     }
 }

@@ -6,15 +6,11 @@ using System.IO;
 using System.Net;
 using QualaRix.Model;
 using QualaRix.Common;
-using QualaRix.Communicate.HttpServer;
 using QualaRix.Common.Tools;
 using Ionic.Zip;
 using QualaRix.Model.Service;
-using QualaRix.Communicate.WebSocket;
 using System.Threading;
 using QualaRix.Model.Extension;
-using QualaRix.Model.Service.Extension;
-using QualaRix.Communicate.HttpServer.Extension;
 using QualaRix.Common.ADB;
 using System.IO.Ports;
 
@@ -29,7 +25,7 @@ namespace QualaRix.Service
         private static readonly object _lockIsPause = new object();
         private static readonly object _lockIsDowning = new object();
         private static readonly object _lockLocalFile = new object();
-        private string BaseDirectoryPath = AppConfig.BaseProgramDataDirectory;
+        private string BaseDirectoryPath = Model.AppConfig.BaseProgramDataDirectory;
         private static IList<AppDetail> appDetailList;
 
         private string rootDirPath = string.Empty;
@@ -539,7 +535,7 @@ namespace QualaRix.Service
 
         private void SaveLocalData()
         {
-            ChangedEventHandler changeBallPath = iRegisterService.ChangedEventContainer(RegisterType.AppStore);
+            ChangedEventHandler changeBallPath = iRegisterService.ChangedEventContainer(RegisterType.TopRedPointRaise);
             EventArgsInfo arg = new EventArgsInfo();
             arg.EventArgsBool = true;
             changeBallPath(arg);
@@ -551,7 +547,7 @@ namespace QualaRix.Service
 
         private void SaveLocalData(AppDetail appdetail)
         {
-            ChangedEventHandler changeBallPath = iRegisterService.ChangedEventContainer(RegisterType.AppStore);
+            ChangedEventHandler changeBallPath = iRegisterService.ChangedEventContainer(RegisterType.TopRedPointRaise);
             EventArgsInfo arg = new EventArgsInfo();
 
             if (appdetail.AppStatus == Model.AppStatus.已完成)
@@ -606,7 +602,7 @@ namespace QualaRix.Service
                 LocalDbHelper.Delete<AppDetail>(appdetail);
             }
             IList<AppDetail> list = Factory.iAppDownloadService.GetTaskCenterComplete(false);
-            ChangedEventHandler changeBallPath = iRegisterService.ChangedEventContainer(RegisterType.AppStore);
+            ChangedEventHandler changeBallPath = iRegisterService.ChangedEventContainer(RegisterType.TopRedPointRaise);
             EventArgsInfo arg = new EventArgsInfo();
             if (list != null && list.Count > 0)
             {

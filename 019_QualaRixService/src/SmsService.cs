@@ -208,9 +208,9 @@ namespace QualaRix.Service
         /// </summary>
         /// <param name="contactWords"></param>
         /// <returns></returns>
-        public ObservableCollection<Contacts> SelectContactsAsync(string contactWords)
+        public ObservableCollection<Model.Client.Contacts> SelectContactsAsync(string contactWords)
         {
-            List<Contacts> contactsList = null;
+            List<Model.Client.Contacts> contactsList = null;
             AppContext appContext = ServiceLocator.Current.GetInstance<AppContext>();
             if (appContext.ContastsList != null)
             {
@@ -220,9 +220,9 @@ namespace QualaRix.Service
             }
             if (contactsList == null)
             {
-                contactsList = new List<Contacts>();
+                contactsList = new List<Model.Client.Contacts>();
             }
-            ObservableCollection<Contacts> result = new ObservableCollection<Contacts>(contactsList);
+            ObservableCollection<Model.Client.Contacts> result = new ObservableCollection<Model.Client.Contacts>(contactsList);
             return result;
         }
 

@@ -1,4 +1,3 @@
-using QualaRix.Common.Extension;
 using QualaRix.IService;
 using QualaRix.Model;
 using QualaRix.Model.Extension;
@@ -34,9 +33,9 @@ namespace QualaRix.Service
                     DataCollectionCache<AppDetail>.AddCollectionCache(DataCacheKey.TaskCenter, appdetail, ((ServerAppDetail)appdetail).AppName);
                 }
             }
-            // The TryInstall event is raised outside the lock and fires even when the add above
+            // The TaskCenter event is raised outside the lock and fires even when the add above
             // was skipped.
-            var handler = iRegisterService.ChangedEventContainer(RegisterType.TryInstall);
+            var handler = iRegisterService.ChangedEventContainer(RegisterType.TaskCenter);
             if (handler != null)
             {
                 // One static EventArgsInfo is shared by all calls and instances, so each raise

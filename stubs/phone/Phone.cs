@@ -46,7 +46,18 @@ namespace Snadb
         {
             lock (gate)
             {
-                File.WriteAllText(Path.Combine(Folder, name), value.ToString(Formatting.Indented));
+                // Written beside and then swapped in, so the other process (adb or the agent)
+                // never reads a half-written file.
+                string file = Path.Combine(Folder, name);
+                File.WriteAllText(file + ".new", value.ToString(Formatting.Indented));
+                if (File.Exists(file))
+                {
+                    File.Replace(file + ".new", file, null);
+                }
+                else
+                {
+                    File.Move(file + ".new", file);
+                }
             }
         }
 

@@ -20,9 +20,17 @@ namespace QualaRix.Tests
                 container = new UnityContainer();
                 container.RegisterInstance<IEventAggregator>(new EventAggregator());
                 container.RegisterInstance(new QualaRix.Common.AppContext());
-                ServiceLocator.SetLocatorProvider(() => new UnityServiceLocatorAdapter(container));
             }
+            ServiceLocator.SetLocatorProvider(() => new UnityServiceLocatorAdapter(container));
             return container;
+        }
+
+        /// <summary>
+        /// As in the WinForms program, which sets up no container.
+        /// </summary>
+        public static void None()
+        {
+            ServiceLocator.SetLocatorProvider(null);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Management;
 using System.Threading;
 using System.Windows.Forms;
 using System.Linq;
-using Expemerent.Widgets;
 using Expemerent.UI;
 using QualaRix.Model;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Management;
 using System.Threading;
 using System.Windows.Forms;
-using Expemerent.Widgets;
 using Expemerent.UI;
 using QualaRix.Model;
 using System.ComponentModel;

@@ -8,5 +8,10 @@ namespace QualaRix.Common.ADB
         /// </summary>
         INSTALL_FAILED_INSUFFICIENT_STORAGE,  //存储空间不足
         Fail,
+        // The callers' names for the outcomes above.
+        InstallSuccess = Success,
+        InternalMemoryIsFull = INSTALL_FAILED_INSUFFICIENT_STORAGE,
+        NoMemory = INSTALL_FAILED_INSUFFICIENT_STORAGE,
+        InstallFailure = Fail
     }
 }

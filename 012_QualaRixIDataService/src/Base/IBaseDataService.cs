@@ -1,3 +1,5 @@
+using QualaRix.Model.Client;
+
 namespace QualaRix.IDataService.Base
 {
     public interface IBaseDataService
@@ -6,5 +8,11 @@ namespace QualaRix.IDataService.Base
         /// Returns nothing, so the retrieved phone information has to reach callers some other way.
         /// </summary>
         void GetAllPhoneInfo();
+
+        AboutPhone GetAboutPhoneInfo();
+
+        PhoneMemory GetPhoneMemoryInfo();
+
+        SuiteApkInfo GetSNSuiteVersion();
     }
 }

@@ -1,4 +1,6 @@
 using System.Windows.Media.Imaging;
+using System.Threading.Tasks;
+using QualaRix.Model.Client;
 
 namespace QualaRix.IService.App
 {
@@ -12,5 +14,11 @@ namespace QualaRix.IService.App
         BitmapImage GetAppIconAsync(string str);
 
         void GetAppList(bool boolValue);
+
+        void UpdateApp(AppDetail appDetail);
+
+        Task<ClientResult<bool>> UninstallApp(string str);
+
+        string MoveApp(AppDetail appDetail);
     }
 }

@@ -1,4 +1,10 @@
 using System.Windows.Media.Imaging;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using QualaRix.Common;
+using QualaRix.Model.Client;
 
 namespace QualaRix.IService.Medias
 {
@@ -41,5 +47,41 @@ namespace QualaRix.IService.Medias
         /// <param name="localPath">封面图片地址</param>
         /// <returns></returns>
         string CatchFirstFrame(string localPath);
+
+        Task<ClientResult<ObservableCollection<PictureFolder>>> GetPictureListAsync();
+
+        Task<ClientResult<ObservableCollection<Video>>> GetVideoListAsync();
+
+        Task<ClientResult<List<Ebook>>> GetBookListAsync();
+
+        Task<ClientResult<ObservableCollection<Music>>> GetMusicListAsync();
+
+        Task<ClientResult<bool>> AddResourceAsync(ResourceType resourceType, List<string> localFilePath, List<string> allPathInMobile, string fileAddToPath = null);
+
+        Task<ClientResult<bool>> DeleteResourceAsync(ResourceType resourceType, List<string> filePath);
+
+        Task<ClientResult<bool>> ExportResourceAsync(ResourceType resourceType, string localPath, List<string> filePath);
+
+        Task<ClientResult<bool>> PlayVideo(string mobilePath);
+
+        Task<ClientResult<int>> PlayMusic(string path, IntPtr Handle);
+
+        BitmapImage GetImage(Picture picture);
+
+        Task<ClientResult<bool>> AddVideoAsync(List<string> localFilePath, List<string> allPathInMobile);
+
+        Task<ClientResult<bool>> AddMusicAsync(List<string> localFilePath, List<string> allPathInMobile, Music music);
+
+        Task<ClientResult<bool>> AddEbookAsync(List<string> localFilePath, List<string> allPathInMobile);
+
+        Task<ClientResult<bool>> DeleteVideoAsync(List<string> filePath);
+
+        Task<ClientResult<bool>> DeleteMusicAsync(List<string> filePath);
+
+        Task<ClientResult<bool>> DeleteEbookAsync(List<string> filePath);
+
+        Task<ClientResult<bool>> ExportDatuimAsync(ResourceType resourceType, string localPath, List<string> filePath);
+
+        ClientResult<string> GetFileByte(string path, string savePath);
     }
 }

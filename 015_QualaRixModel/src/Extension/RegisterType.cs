@@ -17,6 +17,9 @@ namespace QualaRix.Model.Extension
         LeftMenu_Selector,
 
         [Description("更新任务界面")]
-        TaskCenter_UpdateAppStatus
+        TaskCenter_UpdateAppStatus,
+        // The screens' names for the registrations above.
+        TopRedPointRaise = TaskCenter_Pointer,
+        TaskCenter = TaskCenter_UpdateAppStatus
     }
 }

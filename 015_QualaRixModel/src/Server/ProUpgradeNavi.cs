@@ -18,6 +18,10 @@ namespace QualaRix.Model.Server
         /// <summary>
         /// 固件可选升级
         /// </summary>
-        SelectNavi 
+        SelectNavi,
+        // The upgrade service's names for the commands above.
+        NoNeedUpgrade = None,
+        Upgrade = ForceNavi,
+        CanUpgrade = SelectNavi
     }
 }

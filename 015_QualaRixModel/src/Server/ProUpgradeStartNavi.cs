@@ -17,5 +17,11 @@ namespace QualaRix.Model.Server
         CloseDialog,//关闭连接对话框界面；
 
          ShowConnectView,//显示连接对话框界面
+        DownloadFilesError,//没有可下载的升级信息
+        UpdateingForceLowVerson,//强制升级的升级包下载失败
+        UpdateingStart,//升级包下载失败，程序正在退出
+        // The upgrade service's names for the steps above.
+        UpdateingLowVerson = DownloadSuccess,
+        NotUpdate = ShowConnectView
     }
 }

@@ -11,6 +11,7 @@ namespace QualaRix.Model.Client.DefineEventArgs
         Disconnected = Failure,
         IsDisConnect = Failure,
         Connected = Success,
-        Successed = Success
+        Successed = Success,
+        登录成功 = Success
     }
 }

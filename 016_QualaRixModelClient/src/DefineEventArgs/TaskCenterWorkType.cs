@@ -8,6 +8,10 @@ namespace QualaRix.Model.Client.DefineEventArgs
         UPDATE = 0,
         ADD = 1,
         DEL = 2,
-        REMOVE = 3
+        REMOVE = 3,
+        Update = UPDATE,
+        Add = ADD,
+        Delete = DEL,
+        Remove = REMOVE
     }
 }

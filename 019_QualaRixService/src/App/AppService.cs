@@ -136,7 +136,7 @@ namespace QualaRix.Service.App
 
             Task.Factory.StartNew(() =>
             {
-                ServiceLocator.Current.GetInstance<IAppDownloadService>().AddDownloadTask(appDetail, false);
+                ServiceLocator.Current.GetInstance<IService.TaskCenter.IAppDownloadService>().AddDownloadTask(appDetail, false);
             });
         }
 

@@ -408,7 +408,7 @@ namespace QualaRix.Service.AppManage
         /// <returns></returns>
         public IList<WebAppDetail> GetUpgradeAppAsync(WebUploadAppDetail _webUploadAppDetail)
         {
-            var url = AppConfig.CheckUpdateApp;
+            var url = Model.AppConfig.CheckUpdateApp;
             var uploadData = JsonHelper.Serialize(_webUploadAppDetail);
             var compressString = GZipCompressString(uploadData);
             // Payload chain is JSON, then GZip, then Base64, then URL encoding. The last step is
@@ -449,7 +449,7 @@ namespace QualaRix.Service.AppManage
         /// <returns></returns>
         public IList<WebAppDetail> GetEssenceAppAsync()
         {
-            var url = AppConfig.EssenceApp;
+            var url = Model.AppConfig.EssenceApp;
             var client = new HttpWebClient();
             String dataString;
             try
@@ -481,7 +481,7 @@ namespace QualaRix.Service.AppManage
         /// <returns></returns>
         public IList<WebRecommendApp> GetRecommendAppAsync(String pageNum, String pageSize)
         {
-            String url = AppConfig.RecommondApp;
+            String url = Model.AppConfig.RecommondApp;
             var client = new HttpWebClient();
             // Both values are concatenated without encoding, so they must already be URL-safe text
             // such as "1" and "20".
@@ -553,7 +553,7 @@ namespace QualaRix.Service.AppManage
 
         public string GetApkByPackageName(AppDetail appDetail)
         {
-            var getPath = AppConfig.UpdateAppDownFilesTempDirectoryPath;
+            var getPath = Model.AppConfig.UpdateAppDownFilesTempDirectoryPath;
             // The path is plain concatenation. For example, package "com.example.app" becomes the
             // configured directory followed by "com.example.app.apk", so that setting must end
             // with a path separator.

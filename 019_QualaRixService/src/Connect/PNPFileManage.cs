@@ -13,7 +13,7 @@ namespace QualaRix.Service.Connect
         /// </summary>
         public static void RecordCurrentPNPList()
         {
-            var list = WMIUsbQuery.GetPNPInfoList();
+            var list = USBQuery.GetPNPInfoList();
             LocalDbHelper.DeleteAll<PNPInfo>();
             LocalDbHelper.SaveList<PNPInfo>(list);
         }

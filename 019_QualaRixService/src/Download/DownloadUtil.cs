@@ -10,7 +10,6 @@ using QualaRix.Common.Tools;
 using CommonServiceLocator;
 using QualaRix.DataService.TaskCenter;
 using QualaRix.Model.Client;
-using QualaRix.DataService.Services;
 using QualaRix.IService.TaskCenter;
 using QualaRix.IService.DefineEvents;
 using Microsoft.Practices.Prism.Events;
@@ -114,7 +113,7 @@ namespace QualaRix.Service.Download
     /// <summary>
     /// 文件下载工具类
     /// </summary>
-    public class DownloadUtil
+    public class DownloadUtil : IDownloadService
     {
         /// <summary>
         /// 下载线程集合

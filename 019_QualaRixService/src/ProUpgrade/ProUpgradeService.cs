@@ -62,7 +62,7 @@ namespace QualaRix.Service.ProUpgrade
         {
             //本地缓存获取版本号
             string versionCode = VersionConfigHelper.GetVersionCode();
-            string requestUrl = AppConfig.CheckUpgradePCSuite;
+            string requestUrl = Model.AppConfig.CheckUpgradePCSuite;
             string requestData = "currentVersion=" + versionCode;
 
             QualaRix.Common.HttpWebClient httpWebClient = new HttpWebClient();

@@ -12,6 +12,9 @@ using System;
 using QualaRix.DataService.Search;
 using QualaRix.Service.Contacts;
 using CommonServiceLocator;
+using System.Collections.Generic;
+using System.Web;
+using QualaRix.Model.Extension;
 
 namespace QualaRix.Service.Search
 {
@@ -87,6 +90,43 @@ namespace QualaRix.Service.Search
             }
             return Task.Factory.StartNew(() => result);
 
+        }
+
+        /// <summary>
+        /// 搜索（WinForms 程序）：应用商店中的应用，以及手机上名称含关键字的应用
+        /// </summary>
+        public Model.Service.ResultSearch Search(string keyword)
+        {
+            var result = new Model.Service.ResultSearch();
+            try
+            {
+                string data = "action=search&keyword=" + HttpUtility.UrlEncode(keyword) + "&limit=3";
+                string json = new HttpWebClient().RequestData(AppConfig.SearchKeyWordUrl, data);
+                result.AppStoreAppList = JsonHelper.Deserialize<SearchResult>(json);
+            }
+            catch (Exception ex)
+            {
+                LoggingHelper.Error("应用商店搜索失败", ex);
+            }
+            var apps = Model.DataCache<Model.Service.ServerResult<IList<Model.Service.ServerAppDetail>>>.GetCache(Model.DataCacheKey.OtherAppList);
+            if (apps != null && apps.data != null)
+            {
+                result.MobileAppList = apps.data.Where(i => i.AppName != null && i.AppName.ToUpper().Contains(keyword.ToUpper()))
+                    .Select(i => Factory.iAppManageService.GetAppByPageName(i.PackageName)).Where(i => i != null).ToList();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 应用商店页面：isKeyword 时 text 为搜索关键字，否则为应用的包名
+        /// </summary>
+        public string GetAppStoreUri(string text, bool isKeyword = false)
+        {
+            if (isKeyword)
+            {
+                return string.Format(AppConfig.SearchAppStoreUrl, HttpUtility.UrlEncode(text));
+            }
+            return AppConfig.AppStoreUrl + "?route=product%2Fproduct&package=" + HttpUtility.UrlEncode(text);
         }
     }
 }

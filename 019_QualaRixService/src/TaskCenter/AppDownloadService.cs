@@ -25,10 +25,11 @@ using System.Web;
 using System.Text;
 using QualaRix.Model.Server;
 using QualaRix.Common.Tools;
+using QualaRix.Model.Service;
 
 namespace QualaRix.Service.TaskCenter
 {
-    public class AppDownloadService : IAppDownloadService
+    public class AppDownloadService : IService.TaskCenter.IAppDownloadService
     {
         /* ADB操作完成更新消息后，下载任务自动转成成功任务，需要使用lock保证
          * 以下方法不会被同时进入
@@ -235,7 +236,7 @@ namespace QualaRix.Service.TaskCenter
                     }
                     app.currentVersionCode = int.Parse(versionCode);
                     bool isNewApp = true;
-                    IAppDownloadService downloadService = ServiceLocator.Current.GetInstance<AppDownloadService>();
+                    IService.TaskCenter.IAppDownloadService downloadService = ServiceLocator.Current.GetInstance<AppDownloadService>();
                     downloadService.AddDownloadTask(app, isNewApp);
                 }
             }
@@ -895,7 +896,7 @@ namespace QualaRix.Service.TaskCenter
             {
                 try
                 {
-                    if (QualaRix.Common.Sys.isJavaInstalled())
+                    if (Sys.isJavaInstalled())
                     {
                         ApkInfo mApkInfo = new ApkInfo();
                         mApkInfo.parseApkAsync(apkFullName, delegate(bool T) {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using QualaRix.Common;
 using QualaRix.Common.Tools;
 using QualaRix.IService.TaskCenter;
+using QualaRix.Model.Service;
 
 namespace QualaRix.Service.TaskCenter
 {

@@ -119,7 +119,7 @@ namespace QualaRix.Service.Update
                 try
                 {
                     DownloadUtil _downloadUtil = DownloadUtil.Instance;
-                    bool ret = _downloadUtil.DownloadFile(_downloadFile, file);
+                    bool ret = _downloadUtil.DownloadFile(_downloadFile, file, null, null, null, null, null);
                     if (!ret)
                     {
                         return false;

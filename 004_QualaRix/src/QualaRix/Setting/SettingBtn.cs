@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using QualaRix.IService;
 using QualaRix.Service;
 using QualaRix.Default;
-using QualaRix.Upgrade;
 using QualaRix.Model;
 using QualaRix.Model.Server;
 using System.Data;
@@ -17,8 +16,6 @@ using QualaRix.Model.Extension;
 using QualaRix.Model.MasterControl;
 using QualaRix.Common.Tools;
 using System.Threading;
-using QualaRix.Model.MasterControl.Settings;
-using QualaRix.Upgrade.Dialog;
 
 namespace QualaRix.Setting
 {

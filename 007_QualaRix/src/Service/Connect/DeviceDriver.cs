@@ -196,7 +196,7 @@ namespace QualaRix.Service.Connect
         /// 加密设备数据看起
         /// </summary>
         /// <returns>加密数据</returns>
-        private static string EncryptDeviceData()
+        internal static string EncryptDeviceData()
         {
             string loginMD5Key = string.Empty;
             string switchvid = string.Empty;
@@ -268,12 +268,12 @@ namespace QualaRix.Service.Connect
 
             if (string.Equals(systemArch, "64"))
             {
-                DownloadCommonDriver(AppConfig.CommonDriverURL64);
+                DownloadCommonDriver(Model.AppConfig.CommonDriverURL64);
                 currentDriverPath = commonDriverPath64;
             }
             else
             {
-                DownloadCommonDriver(AppConfig.CommonDriverURL32);
+                DownloadCommonDriver(Model.AppConfig.CommonDriverURL32);
                 currentDriverPath = commonDriverPath32;
             }
 
@@ -377,7 +377,7 @@ namespace QualaRix.Service.Connect
                 proCommand.WaitForExit();
                 if (proCommand.ExitCode == 256)
                 {
-                    LocalDbHelper.Save<DeviceCode>(AppContext.CurrentDevice);
+                    LocalDbHelper.Save<DeviceCode>(deviceCode);
                     return "SUCCESS";
                 }
                 else

@@ -280,7 +280,10 @@ namespace QualaRix.Common
         {
             None,
             Running,
-            Completed
+            Completed,
+            LOADING = Running,
+            LOADED = Completed,
+            Success = Completed
         }
     }
 }

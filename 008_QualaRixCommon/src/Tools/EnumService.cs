@@ -1,0 +1,30 @@
+using System;
+using System.ComponentModel;
+
+namespace QualaRix.Common.Tools
+{
+    /// <summary>
+    /// The [Description] text of an enum member, or its name when it has none.
+    /// </summary>
+    public static class EnumService
+    {
+        public static string GetDescription(Enum value)
+        {
+            var field = value.GetType().GetField(value.ToString());
+            if (field != null)
+            {
+                var attributes = (DescriptionAttribute[])field.GetCustomAttributes(typeof(DescriptionAttribute), false);
+                if (attributes.Length > 0)
+                {
+                    return attributes[0].Description;
+                }
+            }
+            return value.ToString();
+        }
+
+        public static string GetEnumDesc(this Enum value)
+        {
+            return GetDescription(value);
+        }
+    }
+}

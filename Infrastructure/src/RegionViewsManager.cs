@@ -1,0 +1,45 @@
+using System.Linq;
+using System.Windows;
+using CommonServiceLocator;
+using Microsoft.Practices.Prism.Regions;
+
+namespace QualaRix.Infrastructure
+{
+    /// <summary>
+    /// Closing the shell's overlay regions and giving the main window the focus back.
+    /// </summary>
+    public static class RegionViewsManager
+    {
+        public static void ShellWindowsFocus()
+        {
+            if (Application.Current != null && Application.Current.MainWindow != null)
+            {
+                Application.Current.MainWindow.Activate();
+                Application.Current.MainWindow.Focus();
+            }
+        }
+
+        public static void CloseDialogRegion()
+        {
+            Close(RegionNames.DialogRegion);
+        }
+
+        public static void CloseProgressRegion()
+        {
+            Close(RegionNames.ProgressRegion);
+        }
+
+        private static void Close(string regionName)
+        {
+            var regions = ServiceLocator.Current.GetInstance<IRegionManager>().Regions;
+            if (regions.ContainsRegionWithName(regionName))
+            {
+                foreach (var view in regions[regionName].Views.ToList())
+                {
+                    regions[regionName].Remove(view);
+                }
+            }
+            ShellWindowsFocus();
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using QualaRix.Model;
+using QualaRix.Model.Extension;
+using QualaRix.Model.Service;
+using QualaRix.Service;
+using Xunit;
+
+namespace QualaRix.Tests
+{
+    /// <summary>
+    /// The WinForms program's services as it reaches them, through Factory, on the stand-in phone.
+    /// </summary>
+    public class ServiceTests
+    {
+        public ServiceTests()
+        {
+            StandInPhone.Start();
+            Locator.None();
+        }
+
+        private static void ChangeApps(Func<JArray, JArray> change)
+        {
+            string file = Path.Combine(StandInPhone.Folder, "apps.json");
+            File.WriteAllText(file + ".new", change(JArray.Parse(File.ReadAllText(file))).ToString());
+            File.Replace(file + ".new", file, null);
+        }
+
+        private static JObject App(string package)
+        {
+            return JArray.Parse(StandInPhone.Read("apps.json")).OfType<JObject>().FirstOrDefault(a => (string)a["packageName"] == package);
+        }
+
+        [Fact]
+        public void ConnectInstallsTheMissingAgentAndRecordsTheConnection()
+        {
+            ChangeApps(apps => new JArray(apps.Where(a => (string)a["packageName"] != "com.zalronia.market")));
+            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            Assert.NotNull(App("com.zalronia.market"));
+            Assert.True(DataCache<bool>.GetCache(DataCacheKey.DeviceIsConnected));
+            Assert.Equal("Xiaomi", DataCache<ServerResult<ServerAboutPhone>>.GetCache(DataCacheKey.PhoneInformation).data.Brand);
+        }
+
+        [Fact]
+        public void ConnectUpdatesAnOldAgentAndFailsWithoutAPhone()
+        {
+            ChangeApps(apps => { apps.OfType<JObject>().First(a => (string)a["packageName"] == "com.zalronia.market")["currentVersionCode"] = 1; return apps; });
+            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            Assert.Equal(3, (int)App("com.zalronia.market")["currentVersionCode"]);
+
+            string about = Path.Combine(StandInPhone.Folder, "about.json");
+            File.Move(about, about + ".unplugged");
+            try
+            {
+                Assert.True(Factory.iConnectService.CheckPhoneOut());
+                Assert.False(Factory.iConnectService.ConnecttingPhone());
+                Assert.False(DataCache<bool>.GetCache(DataCacheKey.DeviceIsConnected));
+            }
+            finally
+            {
+                File.Move(about + ".unplugged", about);
+            }
+        }
+
+        [Fact]
+        public void AppManagementListsMovesAndUninstalls()
+        {
+            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            // The connection refreshes the app lists in the background; this waits for it.
+            Factory.iAppManageService.GetUpdgradeAppList();
+            var apps = Factory.iAppManageService.GetAppList(false);
+            Assert.Contains(apps, a => a.PackageName == "com.tencent.mm");
+            Assert.Contains(Factory.iAppManageService.GetAppList(true), a => a.PackageName == "com.android.settings");
+
+            var mm = Factory.iAppManageService.GetAppByPageName("com.tencent.mm");
+            Assert.Equal(QualaRix.Common.ADB.InstallMessage.Success, Factory.iAppManageService.MoveApp(mm));
+            Assert.False((bool)App("com.tencent.mm")["isInInternal"]);
+
+            Assert.True(Factory.iAppManageService.UninstallApp(Factory.iAppManageService.GetAppByPageName("com.example.notes")));
+            Assert.Null(App("com.example.notes"));
+        }
+
+        [Fact]
+        public void SettingsAreSavedAndReadBack()
+        {
+            var settings = Factory.iSettingsService.ReadSettings();
+            Assert.NotNull(settings);
+            settings.IsCloseApp = !settings.IsCloseApp;
+            settings.FileSavePath = "/tmp/qualarix-apps";
+            Assert.True(Factory.iSettingsService.SaveSettings(settings));
+            var again = Factory.iSettingsService.ReadSettings();
+            Assert.Equal(settings.IsCloseApp, again.IsCloseApp);
+            Assert.Equal("/tmp/qualarix-apps", again.FileSavePath);
+        }
+
+        [Fact]
+        public void RegisteredHandlersAreRaisedByType()
+        {
+            EventArgsInfo raised = null;
+            Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => raised = e);
+            Factory.iRegisterService.ChangedEventContainer(RegisterType.TaskCenter_Pointer)(new EventArgsInfo());
+            Assert.NotNull(raised);
+            Assert.Null(Factory.iRegisterService.ChangedEventContainer(RegisterType.LeftMenu_Selector));
+        }
+
+        [Fact]
+        public void AboutPhoneFillsTheBatteryCache()
+        {
+            DataCache<ServerResult<ServerPhoneMemory>>.RemoveCache(DataCacheKey.ServerPhoneMemory);
+            Factory.iAboutPhoneService.GetPhoneAboutInfo();
+            for (int i = 0; i < 100 && DataCache<ServerResult<ServerPhoneMemory>>.GetCache(DataCacheKey.ServerPhoneMemory) == null; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Equal("76", DataCache<ServerResult<ServerPhoneMemory>>.GetCache(DataCacheKey.ServerPhoneMemory).data.BatteryLevel);
+        }
+    }
+}
