@@ -8,7 +8,7 @@ namespace QualaRix.Tests
 {
     /// <summary>
     /// Test helper: a copy of the sample phone folder (stubs/phone/sample) with its agent
-    /// (snadb.exe serve) listening on 127.0.0.1:6100, as the program finds it. adb calls made by
+    /// (snadb.exe serve) listening on 127.0.0.1:6100, as the program finds it, and the web stand-in. adb calls made by
     /// the code under test reach the same folder through QUALARIX_PHONE.
     /// </summary>
     public static class StandInPhone
@@ -25,6 +25,7 @@ namespace QualaRix.Tests
 
         public static string Start()
         {
+            StandInWeb.Start();
             lock (gate)
             {
                 if (agent != null && !agent.HasExited)

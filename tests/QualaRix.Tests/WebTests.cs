@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Linq;
+using QualaRix.Common.DeviceInfo;
+using QualaRix.Common.Tools;
+using QualaRix.DataService.Analysis;
+using QualaRix.DataService.Search;
+using QualaRix.DataService.Update;
+using QualaRix.Model;
+using QualaRix.Model.Server;
+using QualaRix.Service;
+using Xunit;
+
+namespace QualaRix.Tests
+{
+    /// <summary>
+    /// The program's calls to its web server, answered by the web stand-in.
+    /// </summary>
+    public class WebTests
+    {
+        public WebTests()
+        {
+            StandInPhone.Start();
+            Locator.None();
+        }
+
+        private static void OfferUpgrade(string isUpgrade)
+        {
+            File.WriteAllText(Path.Combine(StandInWeb.Folder, "upgrade.json"),
+                "{\"innerVersion\":\"200\",\"newVersion\":\"2.0.0\",\"isUpgrade\":\"" + isUpgrade + "\",\"upgradeDesc\":\"新版本\",\"package\":\"QualaRix-2.0.0.zip\"}");
+        }
+
+        [Fact]
+        public void StoreSearchFindsKeywordsAndApps()
+        {
+            Assert.Equal(new[] { "微信" }, new SearchDataService().SearchAppStoreAsync("微").Result.data.ToArray());
+            var result = Factory.iSearchService.Search("消消");
+            Assert.Equal("com.example.game", result.AppStoreAppList.list.Single().packageName);
+            Assert.Contains("keywords=%e5%be%ae", Factory.iSearchService.GetAppStoreUri("微", true));
+        }
+
+        [Fact]
+        public void UpgradeCheckOffersNothingAChoiceOrAForcedUpgrade()
+        {
+            File.Delete(Path.Combine(StandInWeb.Folder, "upgrade.json"));
+            VersionConfigHelper.SetDateCode("");
+            Assert.Equal(QualaRix.Model.Server.ProUpgradeNavi.NoNeedUpgrade, Factory.iProUpgradeService.CheckUpgradePro(true));
+            Assert.False(new UpdateDataService().CheckUpdateProAsync().Result.CanUpdate);
+
+            OfferUpgrade("0");
+            Assert.Equal(QualaRix.Model.Server.ProUpgradeNavi.CanUpgrade, Factory.iProUpgradeService.CheckUpgradePro(true));
+            Assert.Equal("2.0.0", new UpdateDataService().CheckUpdateProAsync().Result.newVersion);
+            // "Later" stores today's day code: the start does not ask again today.
+            VersionConfigHelper.SetDateCode(DateTime.Now.DayOfYear.ToString());
+            Assert.Equal(QualaRix.Model.Server.ProUpgradeNavi.NoNeedUpgrade, Factory.iProUpgradeService.CheckUpgradePro(true));
+            Assert.Equal(QualaRix.Model.Server.ProUpgradeNavi.CanUpgrade, Factory.iProUpgradeService.CheckUpgradePro(false));
+
+            OfferUpgrade("1");
+            Assert.Equal(QualaRix.Model.Server.ProUpgradeNavi.Upgrade, Factory.iProUpgradeService.CheckUpgradePro(true));
+            File.Delete(Path.Combine(StandInWeb.Folder, "upgrade.json"));
+            VersionConfigHelper.SetDateCode("");
+        }
+
+        [Fact]
+        public void FeedbackAndStatisticsArePosted()
+        {
+            Assert.Equal(1, Factory.iSettingsService.SuggestionFeedBack("很好用", "user@example.com"));
+            Assert.Contains("feedback.php content=%e5%be%88", StandInWeb.Posted());
+            Assert.True(new StatisticalAnalysisDataService().Upload("00-11-22-33-44-55", "Linux", "1024*768", "127.0.0.1", "pc", "1399000000000"));
+            Assert.Contains("statistics.php mac=00-11-22-33-44-55", StandInWeb.Posted());
+            Assert.Contains("vcode=" + QualaRix.Common.EncryptMD5String.HashString(QualaRix.Common.EncryptMD5String.HashString("00-11-22-33-44-55") + "FEEDBACK_CODE").ToUpper(), StandInWeb.Posted());
+        }
+
+        [Fact]
+        public void DeviceDatabaseTakesTheServersNewerList()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            var info = new DeviceInfo(folder);
+            info.Update();
+            var code = new QualaRix.Model.Client.DeviceCode("2717", "FF48");
+            Assert.True(new DeviceInfo(folder).CheckDeviceId(ref code));
+            Assert.Equal("Xiaomi", code.BRAND);
+        }
+
+        [Fact]
+        public void UpdatableAppsCanBeIgnored()
+        {
+            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            Factory.iAppManageService.ReGetAppData();
+            var updates = Factory.iAppManageService.GetUpdgradeAppList();
+            var mm = updates.Single(a => a.PackageName == "com.tencent.mm");
+            Assert.True(Factory.iAppManageService.IgnoreApp(mm));
+            Assert.Contains(Factory.iAppManageService.GetIgnoreAppsAppList(), a => a.PackageName == "com.tencent.mm");
+            Assert.DoesNotContain(Factory.iAppManageService.GetUpdgradeAppList(), a => a.PackageName == "com.tencent.mm");
+        }
+    }
+}
