@@ -25,6 +25,8 @@ namespace QualaRix.Model
         Complete,//安装成功
         [Description("任务删除")]
         Delete,//任务删除
+        [Description("重新下载")]
+        Reload,//下载已中断，需重新下载
         // The download centre's names for the states above.
         等待下载 = WaitDownload,
         下载中 = Downloading,
@@ -34,6 +36,20 @@ namespace QualaRix.Model
         正在安装 = Installing,
         安装失败 = InstallFailed,
         已完成 = Complete,
-        已删除 = Delete
+        已删除 = Delete,
+        // The program's screens' names for the states above.
+        DownWait = WaitDownload,
+        Waiting = WaitDownload,
+        Down = Downloading,
+        Downing = Downloading,
+        WillExist = Downloading,
+        Pause = PauseDownload,
+        DownFail = DownloadFailed,
+        DownloadSuccess = WaitInstall,
+        Install = WaitInstall,
+        InstallSuccess = Complete,
+        Finished = Complete,
+        Failed = InstallFailed,
+        Move = Delete
     }
 }

@@ -41,6 +41,12 @@ namespace QualaRix.Model
         OtherAppList,
         IsDowning,
         ExitApplication,
+        IsLastPhoneConnect,
+        MyDown,
+        IsSideForm,
+        DialogHelpForm,
+        ShowSearchView,
+        TaskCenterKey,
         // Other names of the keys above, as the parts name them.
         ServerPhoneMemory = BaseInfo,
         ServerSuiteApkInfo = SuiteApkInfo,
@@ -52,6 +58,23 @@ namespace QualaRix.Model
         UpgradeWebInfo = UpgradeInfo,
         UpgradeProProcess = ProUpgradeProcessInfo,
         UpgradeProOperate = ProUpgradeOperate,
-        SetingInfo = SettingInfo
+        SetingInfo = SettingInfo,
+        AdbDevice = isConnected,
+        AdbDeviceConnecting = isConnecting,
+        LastPage = LastForm,
+        LastPageToString = CurrentFormName,
+        LocalRecordCache = TaskCenterInfo,
+        AppDownloadStatus = TaskCenterInfo,
+        AppDetailProcessCache = AppProcess,
+        LocalAppDetailCache = OtherAppList,
+        LocalAppDetailCacheForSystemApp = SystemAppList,
+        FeedbackInfo = Feedback,
+        UserFeedBack = Feedback,
+        GetWebUpgradeInfo = UpgradeInfo,
+        RefeashShotFlag = RefeashShot,
+        FloatDisSpace = BaseInfo,
+        SearchViewInstance = SearchControl,
+        ShowSearch = SearchControl,
+        DialogSeachForm = ShowSearchView
     }
 }

@@ -7,6 +7,7 @@ using QualaRix.Service;
 using QualaRix.Default;
 using System.Windows.Forms;
 using QualaRix.IService;
+using QualaRix.IService.AppManage;
 using QualaRix.Model.Service;
 using QualaRix.Model;
 using QualaRix.Common.Tools;

@@ -11,9 +11,4 @@ namespace ralsarex
         Chinese = 1,
         English = 2
     }
-
-    /// <summary>
-    /// 事件
-    /// </summary>
-    public delegate void NewWindowEventHandler(object sender, NewWindowEventArgs e);
 }

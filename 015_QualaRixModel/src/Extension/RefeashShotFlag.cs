@@ -6,6 +6,7 @@ namespace QualaRix.Model.Extension
         /// Zero means complete, so an unassigned flag reads as complete.
         /// </summary>
         compelate = 0,
-        uncompelate
+        uncompelate,
+        False = compelate
     }
 }

@@ -19,9 +19,19 @@ namespace QualaRix.Model.Server
         /// 固件可选升级
         /// </summary>
         SelectNavi,
+        /// <summary>
+        /// 服务器请求超时
+        /// </summary>
+        WebTimeOut,
         // The upgrade service's names for the commands above.
         NoNeedUpgrade = None,
         Upgrade = ForceNavi,
-        CanUpgrade = SelectNavi
+        CanUpgrade = SelectNavi,
+        // The program's screens' names for the commands above.
+        NoUpgrade = None,
+        ForceUpgrade = ForceNavi,
+        UpgradeChoose = SelectNavi,
+        UpgradeNo = None,
+        UpgradeYes = SelectNavi
     }
 }

@@ -22,6 +22,13 @@ namespace QualaRix.Model.Server
         UpdateingStart,//升级包下载失败，程序正在退出
         // The upgrade service's names for the steps above.
         UpdateingLowVerson = DownloadSuccess,
-        NotUpdate = ShowConnectView
+        NotUpdate = ShowConnectView,
+        // The program's screens' names for the steps above.
+        StartDown = DownloadSuccess,
+        ExistFile = DownloadSuccess,
+        Success = ProFinish,
+        Fail = ShowConnectView,
+        Cancel = UpdateingForceLowVerson,
+        ConnectServerFail = DownloadFilesError
     }
 }

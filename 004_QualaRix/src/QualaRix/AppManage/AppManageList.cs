@@ -1228,7 +1228,7 @@ namespace QualaRix.AppManage
 
             sb.Append("</div>"); //app作用域结束
 
-            sb.Append("<div disabled=\"disabled\" style=\"width:90%%;white-space:nowrap;overflow: hidden;text-overflow:ellipsis;padding-top:22px;\">");
+            sb.Append("<div disabled=\"disabled\" style=\"width:90%;white-space:nowrap;overflow: hidden;text-overflow:ellipsis;padding-top:22px;\">");
 
             sb.AppendFormat("<span class=\"appname\">{0}</div></td>", HtmlEncode(appDetail.AppName)); //名称结束
 
@@ -1867,7 +1867,7 @@ namespace QualaRix.AppManage
             tblNoData.Element.Children[0].Children[0].Children[0].Attributes["style"] = "display:none;";
             tblNoData.Element.Children[0].Children[0].Children[1].Attributes["style"] = null;
             tblNoData.Element.Children[0].Children[0].Children[1].InnerHtml = tblNoDataHtml;
-            tblNoData.Element.Attributes["style"] = "height:100%%;";
+            tblNoData.Element.Attributes["style"] = "height:100%;";
         }
 
         IList<AppDetail> GetSearchResultList(IList<AppDetail> appList, String keyword, Boolean isList)

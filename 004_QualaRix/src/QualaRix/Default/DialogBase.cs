@@ -987,7 +987,7 @@ namespace QualaRix.Default
                         {
                             // The cached dialog is removed before setting the result closes the
                             // host.
-                            DataCache<DialogBase>.RemoveCache(DataCacheKey.ShowDialog);
+                            DataCache<DialogBase>.RemoveCache(DataCacheKey.DialogBase);
                             base.ParentForm.DialogResult = DialogResult.Cancel;
                         });
                     }

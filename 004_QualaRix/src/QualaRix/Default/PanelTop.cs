@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using QualaRix.Update;
 using Expemerent.UI;
 using Expemerent.UI.Behaviors;
 using Expemerent.UI.Controls;

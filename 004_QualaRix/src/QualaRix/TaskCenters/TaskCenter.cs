@@ -573,7 +573,7 @@ namespace QualaRix.TaskCenters
                 sbHtml.Append("<input type=\"checkbox\" class=\"checkitem\"/>");
                 sbHtml.AppendFormat("<img src=\"{0}\" alt=\"\" class=\"mls\"/>", WebUtility.HtmlEncode(appdetail.IconLocation));
                 sbHtml.Append("</div>");
-                sbHtml.Append("<div disabled=\"disabled\" style=\"width:90%%;white-space:nowrap;overflow: hidden;text-overflow:ellipsis;padding-top:8px;\">");
+                sbHtml.Append("<div disabled=\"disabled\" style=\"width:90%;white-space:nowrap;overflow: hidden;text-overflow:ellipsis;padding-top:8px;\">");
                 sbHtml.AppendFormat("<span class=\"appname\">{0}</div></td>", WebUtility.HtmlEncode(appdetail.AppName));
                 sbHtml.Append("<td class=\"tac\"  style=\"width:8%\">");
                 // A Down task not yet in the cache is shown with the DownWait text.
@@ -1147,7 +1147,7 @@ namespace QualaRix.TaskCenters
 
                 tblNoData.Element.Children[0].Children[0].Children[1].InnerHtml = imgHtml;
             }
-            tblNoData.Attributes["style"] = "display:block;height:100%%;";
+            tblNoData.Attributes["style"] = "display:block;height:100%;";
             tblNoData.IsVisible = true;
         }
 

@@ -1,0 +1,30 @@
+#!/usr/bin/env bash
+# ./start.sh   builds if needed, starts the stand-in phone (a copy of stubs/phone/sample) and the
+#              web stand-in (a copy of stubs/web/data), then QualaRix.exe under Mono, on the
+#              caller's DISPLAY or in xvfb-run. The program reaches the web through http_proxy.
+# Environment: QUALARIX_RUN (working folder, default ./run), PHONE_PORT is fixed at 6100 by the
+# program, WEB_PORT (default 8090). Extra arguments go to QualaRix.exe (e.g. an .apk to install).
+set -euo pipefail
+cd "$(dirname "$0")"
+root=$(pwd)
+[ -f bin/QualaRix.exe ] || ./build.sh
+run=${QUALARIX_RUN:-$root/run}
+web_port=${WEB_PORT:-8090}
+mkdir -p "$run"
+[ -d "$run/phone" ] || cp -r stubs/phone/sample "$run/phone"
+[ -d "$run/web" ] || cp -r stubs/web/data "$run/web"
+# The code's Windows paths are file names in the working folder; adb starts in "C:\".
+mkdir -p "$run/C:\\"
+export QUALARIX_PHONE="$run/phone" QUALARIX_WEB="$run/web"
+export http_proxy="http://127.0.0.1:$web_port"
+mono bin/snadb.exe serve > "$run/phone.log" 2>&1 &
+phone_pid=$!
+mono bin/webstub.exe "$web_port" > "$run/web.log" 2>&1 &
+web_pid=$!
+trap 'kill $phone_pid $web_pid 2>/dev/null || true' EXIT
+cd "$run"
+if [ -n "${DISPLAY:-}" ]; then
+    mono "$root/bin/QualaRix.exe" "$@"
+else
+    xvfb-run -a mono "$root/bin/QualaRix.exe" "$@"
+fi
