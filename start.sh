@@ -15,6 +15,19 @@ mkdir -p "$run"
 [ -d "$run/web" ] || cp -r stubs/web/data "$run/web"
 # The code's Windows paths are file names in the working folder; adb starts in "C:\".
 mkdir -p "$run/C:\\"
+# The default download folder (D:\Zalronia\app) means nothing here: the first start gets
+# settings whose download folder is in the run folder (the settings dialog changes it).
+data="$run/C:\\Users\\Public\\Documents\\QualaRix\\QualaRix\\XmlData\\"
+if [ ! -e "${data}QualaRix.Model.Service.SettingsInfo.xml" ]; then
+    mkdir -p "$data" "$run/Downloads"
+    cat > "${data}QualaRix.Model.Service.SettingsInfo.xml" <<XML
+<?xml version="1.0"?>
+<ArrayOfSettingsInfo xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance" xmlns:xsd="http://www.w3.org/2001/XMLSchema">
+  <SettingsInfo><SequenceNumber>10001</SequenceNumber><IsRom>true</IsRom><IsCloseApp>false</IsCloseApp><IsStartSelf>true</IsStartSelf><IsRelativeApk>true</IsRelativeApk><FileSavePath>$run/Downloads</FileSavePath><IsFirstStart>false</IsFirstStart><IsSideWindows>false</IsSideWindows><StartSideWindows>false</StartSideWindows></SettingsInfo>
+</ArrayOfSettingsInfo>
+XML
+    echo 10001 > "${data}Sequence.dat"
+fi
 export QUALARIX_PHONE="$run/phone" QUALARIX_WEB="$run/web"
 export http_proxy="http://127.0.0.1:$web_port"
 mono bin/snadb.exe serve > "$run/phone.log" 2>&1 &

@@ -245,7 +245,11 @@ namespace Expemerent.UI
                 string label = Squash(node.TextContent);
                 if (label.Length == 0)
                 {
-                    label = "[" + (node.GetAttribute("title") ?? node.Id ?? node.GetAttribute("class") ?? node.LocalName) + "]";
+                    if (node.LocalName != "a" && node.LocalName != "button")
+                    {
+                        return;
+                    }
+                    label = "[" + (node.GetAttribute("title") ?? node.Id ?? node.GetAttribute("name") ?? node.GetAttribute("class") ?? node.LocalName) + "]";
                 }
                 var link = new LinkLabel { Text = label, AutoSize = true, Enabled = !node.HasAttribute("disabled") };
                 link.LinkClicked += (s, e) => Dispatch(node);
