@@ -152,6 +152,10 @@ namespace Expemerent.UI
             {
                 host.BeginInvoke(new MethodInvoker(() => { if (dirty) { Render(); } }));
             }
+            else if (!host.IsDisposed)
+            {
+                Render();
+            }
         }
 
         public void Focus(Element element)

@@ -492,28 +492,27 @@ namespace QualaRix.AppManage
                     .iAppDownloadService.AddTaskCenter(appdetail);
                 string name = appdetail.AppName;
                 // The download service is polled every millisecond through LocalRecordCache, keyed
-                // by AppName rather than package name. The loop only ends when the record reaches
-                // one of the three statuses below.
+                // by AppName rather than package name. The loop ends when the install succeeds or
+                // the download or install fails.
                 while (true)
                 {
                     Thread.Sleep(1);
                     appdetail = DataCollectionCache<AppDetail>.GetCollectionCache(DataCacheKey.LocalRecordCache, name);
                     if (appdetail != null)
                     {
-                        if (appdetail.AppStatus == AppStatus.DownloadSuccess)
+                        if (appdetail.AppStatus == AppStatus.InstallFailed)
                         {
                             isUpdateSuccess = false;
                             break;
                         }
                         else if (appdetail.AppStatus == AppStatus.DownloadFailed)
                         {
-                            isUpdateSuccess = true;
+                            isUpdateSuccess = false;
                             break;
                         }
                         else if (appdetail.AppStatus == AppStatus.InstallSuccess)
                         {
-                            isUpdateSuccess = false;
-                            outMemory = true;
+                            isUpdateSuccess = true;
                             break;
                         }
                     }
@@ -1610,26 +1609,27 @@ namespace QualaRix.AppManage
                 // one of the three statuses shows up.
                 while (true)
                 {
+                    Thread.Sleep(1);
                     appdetail = DataCollectionCache<AppDetail>.GetCollectionCache(DataCacheKey.LocalRecordCache, name);
                     if (appdetail != null)
                     {
-                        if (appdetail.AppStatus == AppStatus.DownloadSuccess)
+                        if (appdetail.AppStatus == AppStatus.InstallFailed)
                         {
                             break;
                         }
                         else if (appdetail.AppStatus == AppStatus.InstallSuccess)
                         {
+                            outMemory = true;
                             break;
                         }
                         else if (appdetail.AppStatus == AppStatus.DownloadFailed)
                         {
-                            outMemory = true;
                             break;
                         }
                     }
                 }
-                // The app cache is refreshed and the installed tab rebound only on the branch that
-                // sets outMemory.
+                // The app cache is refreshed and the installed tab rebound once the app is
+                // installed.
                 if (outMemory)
                 {
                     MethodInvoker Refreshdata = () =>
