@@ -9,12 +9,15 @@ namespace QualaRix.Backer
     using System.Runtime.InteropServices;
     using System.ServiceProcess;
     using System.Timers;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using QualaRix.Common;
     using QualaRix.Common.ADB;
     using QualaRix.Common.DeviceInfo;
+    using QualaRix.BackgroundService;
     using QualaRix.Common.Tools;
+    using QualaRix.Common.USBWatcher;
     using QualaRix.Model.Client;
+    using QualaRix.Model.Service;
     using QualaRix.Service.Connect;
 
     public partial class Service : ServiceBase
@@ -180,7 +183,7 @@ namespace QualaRix.Backer
                             if (dels.Where(ele => ele.Status != "OK").ToList().Count > 0)
                             {
                                 var selectpEntity = dels.Where(ele => ele.Status != "OK").FirstOrDefault();
-                                var firstcode = new DeviceCode(selectpEntity.VID, selectpEntity.PID);
+                                var firstcode = new QualaRix.Model.DeviceCode(selectpEntity.VID, selectpEntity.PID);
                                 DeviceDriver.deviceCode = firstcode;
                                 if (DeviceDriver.SetupCommonDriver() && this.CheckAdbConnect())
                                 {
@@ -195,7 +198,7 @@ namespace QualaRix.Backer
                             //在数据库中寻找匹配的硬件信息
                             var plist = USBQuery.GetPNPInfoList();
 
-                            DeviceInfo info = new DeviceInfo();
+                            DeviceInfo info = new DeviceInfo(this.currentPath);
                             info.Update();
                             foreach (var item in plist)
                             {
@@ -393,7 +396,7 @@ namespace QualaRix.Backer
                             if (devEntityList.Where(ele => ele.Status != "OK").ToList().Count > 0)
                             {
                                 var selectpEntity = devEntityList.Where(ele => ele.Status != "OK").FirstOrDefault();
-                                var firstcode = new DeviceCode(selectpEntity.VID, selectpEntity.PID);
+                                var firstcode = new QualaRix.Model.DeviceCode(selectpEntity.VID, selectpEntity.PID);
                                 DeviceDriver.deviceCode = firstcode;
                                 if (DeviceDriver.SetupCommonDriver() && this.CheckAdbConnect())
                                 {
@@ -407,7 +410,7 @@ namespace QualaRix.Backer
                                 //在数据库中寻找匹配的硬件信息
                                 var plist = USBQuery.GetPNPInfoList();
 
-                                DeviceInfo info = new DeviceInfo();
+                                DeviceInfo info = new DeviceInfo(this.currentPath);
                                 info.Update();
                                 foreach (var item in plist)
                                 {

@@ -35,7 +35,7 @@ namespace QualaRix.Backer
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.ServiceName = "Service1";
+            this.ServiceName = "Service";
         }
         #endregion
     }

@@ -26,7 +26,7 @@ namespace QualaRix.Common
 
         public static string PopDeviceInfoListUrl => "http://appstore.example/popDeviceInfoList.php";
 
-        public static string BaseDirectory = System.AppDomain.CurrentDomain.BaseDirectory ?? "";
+        public static string BaseDirectory = (System.AppDomain.CurrentDomain.BaseDirectory ?? "").TrimEnd('/', '\\') + System.IO.Path.DirectorySeparatorChar;
 
         public static string BaseProgramDataDirectory = @"C:\Users\Public\Documents\QualaRix\";
 

@@ -17,7 +17,19 @@ namespace QualaRix.BackgroundService
         /// <param name="message">Message for log</param>
         public static void WriteLog(string message)
         {
-
+            lock (objLock)
+            {
+                try
+                {
+                    string folder = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Log");
+                    System.IO.Directory.CreateDirectory(folder);
+                    System.IO.File.AppendAllText(System.IO.Path.Combine(folder, "Backer.log"),
+                        System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ") + message + System.Environment.NewLine);
+                }
+                catch
+                {
+                }
+            }
         }
     }
 }

@@ -53,9 +53,10 @@ namespace QualaRix.Model
         private static string ProcessName = "QualaRix";
 
         /// <summary>
-        /// main directory where all application folder are in
+        /// main directory where all application folder are in; it ends with a separator even
+        /// where the host (such as mono-service) gives the folder without one
         /// </summary>
-        public static string BaseDirectory = System.AppDomain.CurrentDomain.BaseDirectory ?? "";
+        public static string BaseDirectory = (System.AppDomain.CurrentDomain.BaseDirectory ?? "").TrimEnd('/', '\\') + System.IO.Path.DirectorySeparatorChar;
 
         public static string BaseProgramDataDirectory = @"C:\Users\Public\Documents\QualaRix\";
 

@@ -13,7 +13,23 @@ namespace QualaRix.Common.USBWatcher
         private ManagementEventWatcher insertWatcher;
         private ManagementEventWatcher removeWatcher;
 
+        /// <summary>
+        /// False when WMI cannot watch (no WMI on the machine); the failure is logged.
+        /// </summary>
         public bool AddUSBEventWatcher(EventArrivedEventHandler usbInsertHandler, EventArrivedEventHandler usbRemoveHandler, TimeSpan withinInterval)
+        {
+            try
+            {
+                return Watch(usbInsertHandler, usbRemoveHandler, withinInterval);
+            }
+            catch (Exception ex)
+            {
+                QualaRix.Common.Tools.LoggingHelper.Error("USB 监听启动失败", ex);
+                return false;
+            }
+        }
+
+        private bool Watch(EventArrivedEventHandler usbInsertHandler, EventArrivedEventHandler usbRemoveHandler, TimeSpan withinInterval)
         {
             var scope = new ManagementScope("root\\CIMV2");
             scope.Options.EnablePrivileges = true;
