@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # ./start.sh   builds if needed, starts the stand-in phone (a copy of stubs/phone/sample) and the
 #              web stand-in (a copy of stubs/web/data), then QualaRix.exe under Mono, on the
-#              caller's DISPLAY or in xvfb-run. The program reaches the web through http_proxy.
+#              caller's DISPLAY or in xvfb-run, in bin/. The program reaches the web through
+#              http_proxy.
 # Environment: QUALARIX_RUN (working folder, default ./run), PHONE_PORT is fixed at 6100 by the
 # program, WEB_PORT (default 8090). Extra arguments go to QualaRix.exe (e.g. an .apk to install).
 set -euo pipefail
@@ -17,7 +18,7 @@ mkdir -p "$run"
 mkdir -p "$run/C:\\"
 # The default download folder (D:\Zalronia\app) means nothing here: the first start gets
 # settings whose download folder is in the run folder (the settings dialog changes it).
-data="$run/C:\\Users\\Public\\Documents\\QualaRix\\QualaRix\\XmlData\\"
+data="$work/C:\\Users\\Public\\Documents\\QualaRix\\QualaRix\\XmlData\\"
 if [ ! -e "${data}QualaRix.Model.Service.SettingsInfo.xml" ]; then
     mkdir -p "$data" "$run/Downloads"
     cat > "${data}QualaRix.Model.Service.SettingsInfo.xml" <<XML
@@ -35,7 +36,7 @@ phone_pid=$!
 mono bin/webstub.exe "$web_port" > "$run/web.log" 2>&1 &
 web_pid=$!
 trap 'kill $phone_pid $web_pid 2>/dev/null || true' EXIT
-cd "$run"
+cd "$work"
 if [ -n "${DISPLAY:-}" ]; then
     mono "$root/bin/QualaRix.exe" "$@"
 else

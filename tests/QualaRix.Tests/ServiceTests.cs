@@ -97,13 +97,15 @@ namespace QualaRix.Tests
         }
 
         [Fact]
-        public void RegisteredHandlersAreRaisedByType()
+        public void TheFirstRegisteredHandlerIsRaisedByType()
         {
-            EventArgsInfo raised = null;
-            Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => raised = e);
-            Factory.iRegisterService.ChangedEventContainer(RegisterType.TaskCenter_Pointer)(new EventArgsInfo());
-            Assert.NotNull(raised);
-            Assert.Null(Factory.iRegisterService.ChangedEventContainer(RegisterType.LeftMenu_Selector));
+            EventArgsInfo first = null, second = null;
+            Factory.iRegisterService.RegisterContainer(RegisterType.LeftMenu_Selector, e => first = e);
+            Factory.iRegisterService.RegisterContainer(RegisterType.LeftMenu_Selector, e => second = e);
+            Factory.iRegisterService.ChangedEventContainer(RegisterType.LeftMenu_Selector)(new EventArgsInfo());
+            // The first handler registered for a type stays.
+            Assert.NotNull(first);
+            Assert.Null(second);
         }
 
         [Fact]

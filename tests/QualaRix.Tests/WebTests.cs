@@ -96,3 +96,63 @@ namespace QualaRix.Tests
         }
     }
 }
+
+namespace QualaRix.Tests
+{
+    /// <summary>
+    /// A program upgrade from the web stand-in: downloaded and unpacked by ProUpgradeService,
+    /// applied by update.exe to a copy of the program's folder.
+    /// </summary>
+    public class UpgradeTests
+    {
+        public UpgradeTests()
+        {
+            StandInPhone.Start();
+            Locator.None();
+        }
+
+        [Fact]
+        public void UpgradeIsDownloadedUnpackedAndAppliedByUpdateExe()
+        {
+            string package = System.IO.Path.Combine(StandInWeb.Folder, "QualaRix-2.0.0.zip");
+            using (var zip = new Ionic.Zip.ZipFile())
+            {
+                zip.AddEntry("readme-2.0.txt", "2.0");
+                zip.Save(package);
+            }
+            System.IO.File.WriteAllText(System.IO.Path.Combine(StandInWeb.Folder, "upgrade.json"),
+                "{\"innerVersion\":\"200\",\"newVersion\":\"2.0.0\",\"isUpgrade\":\"0\",\"package\":\"QualaRix-2.0.0.zip\"}");
+            try
+            {
+                QualaRix.Common.Tools.VersionConfigHelper.SetDateCode("");
+                Assert.Equal(QualaRix.Model.Server.ProUpgradeNavi.CanUpgrade, QualaRix.Service.Factory.iProUpgradeService.CheckUpgradePro(false));
+                Assert.Equal(QualaRix.Model.Server.ProUpgradeStartNavi.DownloadSuccess, QualaRix.Service.Factory.iProUpgradeService.UpgradeStart());
+                string unpacked = QualaRix.Common.Tools.VersionConfigHelper.UpdateFilesTempDirectoryPath;
+                Assert.True(System.IO.File.Exists(System.IO.Path.Combine(unpacked, "readme-2.0.txt")));
+
+                // What StartUpgradeExe does before it starts update.exe and exits.
+                QualaRix.Common.Tools.TempVersionConfigHelper.SetVersionCode("200");
+                QualaRix.Common.Tools.TempVersionConfigHelper.SetProVersionCode("2.0.0");
+                string program = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(program, "Config"));
+                System.IO.File.Copy(System.IO.Path.Combine(StandInPhone.Root, "bin", "update.exe"), System.IO.Path.Combine(program, "update.exe"));
+                System.IO.File.Copy(QualaRix.Common.Tools.VersionConfigHelper.VersionFilePath, System.IO.Path.Combine(program, "Config", "version.xml"));
+                System.IO.Directory.CreateDirectory(program + "/AppFiles\\");
+                System.IO.File.Copy(System.IO.Path.Combine(unpacked, "readme-2.0.txt"), program + "/AppFiles\\/readme-2.0.txt");
+                var update = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + System.IO.Path.Combine(program, "update.exe") + "\" start in QualaRix")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardError = true,
+                    WorkingDirectory = System.Environment.CurrentDirectory
+                });
+                update.WaitForExit(60000);
+                Assert.Equal("2.0", System.IO.File.ReadAllText(System.IO.Path.Combine(program, "readme-2.0.txt")));
+                Assert.Contains("<code>200</code>", System.IO.File.ReadAllText(System.IO.Path.Combine(program, "Config", "version.xml")));
+            }
+            finally
+            {
+                System.IO.File.Delete(System.IO.Path.Combine(StandInWeb.Folder, "upgrade.json"));
+            }
+        }
+    }
+}

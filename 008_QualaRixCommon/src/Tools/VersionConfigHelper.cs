@@ -61,7 +61,11 @@ namespace QualaRix.Common.Tools
             }
             else
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                string folder = Path.GetDirectoryName(file);
+                if (!string.IsNullOrEmpty(folder))
+                {
+                    Directory.CreateDirectory(folder);
+                }
                 doc.AppendChild(doc.CreateElement("version"));
             }
             XmlNode node = doc.SelectSingleNode("/version/" + name);
