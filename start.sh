@@ -3,7 +3,7 @@
 #              web stand-in (a copy of stubs/web/data), then QualaRix.exe under Mono, on the
 #              caller's DISPLAY or in xvfb-run, in bin/. The program reaches the web through
 #              http_proxy.
-# Environment: QUALARIX_RUN (working folder, default ./run), PHONE_PORT is fixed at 6100 by the
+# Environment: QUALARIX_RUN (folder of the phone and web copies, default ./run), PHONE_PORT is fixed at 6100 by the
 # program, WEB_PORT (default 8090). Extra arguments go to QualaRix.exe (e.g. an .apk to install).
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -14,8 +14,10 @@ web_port=${WEB_PORT:-8090}
 mkdir -p "$run"
 [ -d "$run/phone" ] || cp -r stubs/phone/sample "$run/phone"
 [ -d "$run/web" ] || cp -r stubs/web/data "$run/web"
-# The code's Windows paths are file names in the working folder; adb starts in "C:\".
-mkdir -p "$run/C:\\"
+# The program runs in bin/, as on Windows in its own folder (it starts update.exe from there);
+# its Windows paths are file names in that working folder; adb starts in "C:\".
+work="$root/bin"
+mkdir -p "$work/C:\\"
 # The default download folder (D:\Zalronia\app) means nothing here: the first start gets
 # settings whose download folder is in the run folder (the settings dialog changes it).
 data="$work/C:\\Users\\Public\\Documents\\QualaRix\\QualaRix\\XmlData\\"

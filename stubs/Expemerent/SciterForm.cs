@@ -111,7 +111,7 @@ namespace Expemerent.UI
         public Page(SciterForm host)
         {
             this.host = host;
-            panel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, WrapContents = true };
+            panel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, WrapContents = true, BackColor = SystemColors.Window };
             host.Controls.Add(panel);
         }
 
