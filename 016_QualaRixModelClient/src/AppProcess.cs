@@ -14,6 +14,9 @@ namespace QualaRix.Model.Client
 
         MoveProcess = 3,
 
-        UninstallProcess = 4
+        UninstallProcess = 4,
+        UnInstalling = UninstallProcess,
+        Updating = UpdateProcess,
+        Moving = MoveProcess
     }
 }

@@ -8,6 +8,10 @@ namespace QualaRix.Model.Client
         AppStore = 0,
         MobileApp = 1,
         Contacts = 2,
-        SMS = 3
+        SMS = 3,
+        // The search box's names for the kinds above.
+        APP = AppStore,
+        APPLICATION = MobileApp,
+        CONTACT = Contacts
     }
 }

@@ -29,6 +29,18 @@ namespace QualaRix.Model.Client
         /// 指尖阅读
         /// </summary>
         WEB,
+        /// <summary>
+        /// 通知栏安装
+        /// </summary>
+        NotificationApp,
+        /// <summary>
+        /// 手机端下载
+        /// </summary>
+        MobileDownload,
+        /// <summary>
+        /// 添加安装包
+        /// </summary>
+        AddSetupApp,
         // The download service's and the modules' names for the sources above.
         NewApp = ADD,
         OldApp = UPDATE,

@@ -1,7 +1,7 @@
 namespace QualaRix.Update
 {
     using Microsoft.Practices.Prism.Modularity;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using QualaRix.DataService.Update;
     using QualaRix.Infrastructure;
     using QualaRix.IDataService.Update;

@@ -483,7 +483,7 @@ namespace QualaRix.Apps.ViewModels
                 Task.Factory.StartNew(() =>
                 {
                     _messageBoxService.Show("正在安装本地应用！", true);
-                    IAppDownloadService service = ServiceLocator.Current.GetInstance<IAppDownloadService>();
+                    IService.TaskCenter.IAppDownloadService service = ServiceLocator.Current.GetInstance<IService.TaskCenter.IAppDownloadService>();
                     service.AddSetupTask(name, TaskSource.LocalApp);
                 });
             }

@@ -17,8 +17,6 @@ using QualaRix.IService.Contacts;
 using QualaRix.Infrastructure;
 using System.Threading;
 using System.Threading.Tasks;
-using QualaRix.Model.Client.Enum;
-using QualaRix.IService.Contacts.Enum;
 using System.Windows.Forms;
 
 namespace QualaRix.Contacts.ViewModels

@@ -13,10 +13,8 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using QualaRix.Infrastructure;
-using QualaRix.Infrastructure.Tools;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using QualaRix.Infrastructure.Events;
 using System.Windows.Threading;
 
 namespace QualaRix.Medias.ViewModels

@@ -12,6 +12,7 @@ namespace QualaRix.Model.Client.DefineEventArgs
         Update = UPDATE,
         Add = ADD,
         Delete = DEL,
-        Remove = REMOVE
+        Remove = REMOVE,
+        DeleteTask = DEL
     }
 }

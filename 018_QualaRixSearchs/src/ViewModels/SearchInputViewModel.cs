@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using Microsoft.Practices.Prism;
 using QualaRix.Model.Client;
 using QualaRix.Model.Client.DefineEventArgs;
-using QualaRix.Common.Notification;
 using ValroFen;
 using QualaRix.Common.Tools;
 

@@ -11,7 +11,6 @@ using QualaRix.IService.DefineEvents;
 using QualaRix.Infrastructure;
 using System.Windows.Threading;
 using System.Windows;
-using QualaRix.Common.ShortcutKeys;
 using System.Windows.Input;
 using QualaRix.Common.Tools;
 using System.Windows.Forms;

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using QualaRix.Common;
 using QualaRix.IService;
 using QualaRix.Infrastructure;
-using QualaRix.Common.Entities;
 using QualaRix.Common.Tools;
 using QualaRix.Model.Client;
 namespace QualaRix.Settings.ViewModels

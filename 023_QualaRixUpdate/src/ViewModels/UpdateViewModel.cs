@@ -3,7 +3,7 @@ namespace QualaRix.Update.ViewModels
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.Events;
     using Microsoft.Practices.Prism.Regions;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using QualaRix.Common;
     using QualaRix.Infrastructure;
     using QualaRix.IService.DefineEvents;

@@ -10,7 +10,6 @@ using QualaRix.IService.TaskCenter;
 using QualaRix.Infrastructure;
 using QualaRix.Model.Client;
 using QualaRix.Model.Client.DefineEventArgs;
-using QualaRix.Model.Client.GadgetJs;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
