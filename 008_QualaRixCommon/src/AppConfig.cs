@@ -24,6 +24,18 @@ namespace QualaRix.Common
         /// </summary>
         public static string SearchAppStoreUrl => "http://mobile-store.example/snsuite/index.php?keywords={0}&route=common%2Fhome%2Fsearch";
 
+        /// <summary>
+        /// 首页“反馈”打开的网页
+        /// </summary>
+        public static string HomePageFeedbackUrl => "http://appstore.example/feedback.php";
+
+        /// <summary>
+        /// 主窗口正常状态下的大小
+        /// </summary>
+        public static double WindowWidth = 990;
+
+        public static double WindowHeight = 734;
+
         public static string PopDeviceInfoListUrl => "http://appstore.example/popDeviceInfoList.php";
 
         public static string BaseDirectory = (System.AppDomain.CurrentDomain.BaseDirectory ?? "").TrimEnd('/', '\\') + System.IO.Path.DirectorySeparatorChar;

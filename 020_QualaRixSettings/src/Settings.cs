@@ -83,7 +83,7 @@ namespace QualaRix.Settings
              // they can resolve their views and place them in regions when shown.
              _container.RegisterInstance<IMessageBoxService>(new MessageBoxService(_container, _regionManager));
 
-           _container.RegisterType<IAppDownloadService, AppDownloadService>();
+           _container.RegisterType<QualaRix.IService.TaskCenter.IAppDownloadService, QualaRix.Service.TaskCenter.AppDownloadService>();
 
           _container.RegisterType<object, ProgressView>(ViewNames.ProgressView);
 

@@ -382,7 +382,7 @@ namespace QualaRix.Medias.ViewModels
                         ServiceLocator.Current.GetInstance<GetPhoneInfoService>().GetPhoneMemoryInfo();
                     });
                 }
-            });
+            }, DialogType.YesNo);
         }
 
         //全选

@@ -440,7 +440,7 @@ namespace QualaRix.Medias.ViewModels
             // The delete runs only when the user confirms in the YesNo dialog.
             _messageBoxService.ShowDialog("确定要删除吗？", "警告", dialog =>
             {
-                if (dialog == QualaRix.Model.Client.DialogResult.OK)
+                if (dialog == QualaRix.Model.Client.DialogResult.Yes)
                 {
                     ClientResult<bool> deleteResult = _mediasService.DeleteResourceAsync(ResourceType.Pictures, checkedFileList).Result;
 

@@ -304,7 +304,7 @@ namespace QualaRix.Medias.ViewModels
                                 }
                                 else
                                 {
-                                    // On failure the progress dialog is not closed by this method.
+                                    ServiceLocator.Current.GetInstance<IProgressService>().Close();
                                     _messageBoxService.Show("添加视频失败," + result.Msg, true);
                                 }
 
@@ -496,7 +496,7 @@ namespace QualaRix.Medias.ViewModels
                         ServiceLocator.Current.GetInstance<GetPhoneInfoService>().GetPhoneMemoryInfo();
                     });
                 }
-            });
+            }, DialogType.YesNo);
         }
         #endregion
 

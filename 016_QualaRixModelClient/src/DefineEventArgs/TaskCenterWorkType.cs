@@ -13,6 +13,11 @@ namespace QualaRix.Model.Client.DefineEventArgs
         Add = ADD,
         Delete = DEL,
         Remove = REMOVE,
-        DeleteTask = DEL
+        DeleteTask = DEL,
+        DownLoadApp = ADD,
+        UpdateApp = UPDATE,
+        FileToPhone = 4,
+        ScrollUp,
+        ScrollDown
     }
 }

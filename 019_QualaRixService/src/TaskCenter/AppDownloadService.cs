@@ -262,7 +262,7 @@ namespace QualaRix.Service.TaskCenter
                 {
                     if (File.Exists(downloadTask.FileLocalPath))
                     {
-                        File.Decrypt(downloadTask.FileLocalPath);
+                        File.Delete(downloadTask.FileLocalPath);
                     }
                     downloadTask.CurrentStatus = Common.TaskStatus.Waiting;
                     AddDownloadTaskToStorage(downloadTask);

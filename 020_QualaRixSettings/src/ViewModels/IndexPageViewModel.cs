@@ -20,6 +20,7 @@ using Drawing = System.Drawing;
 using QualaRix.Common.ADB;
 using System.Linq;
 using QualaRix.StatisticalAnalysis;
+using QualaRix.Model.Service;
 
 namespace QualaRix.Settings.ViewModels
 {

@@ -27,9 +27,9 @@ namespace QualaRix.Settings.ViewModels
 
             // A null AboutPhoneInfo keeps the previous value, which starts as an empty AboutPhone,
             // so bindings never see null.
-            if (Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<AppContext>().AboutPhoneInfo != null)
+            if (CommonServiceLocator.ServiceLocator.Current.GetInstance<AppContext>().AboutPhoneInfo != null)
             {
-                PhoneInfo = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<AppContext>().AboutPhoneInfo;
+                PhoneInfo = CommonServiceLocator.ServiceLocator.Current.GetInstance<AppContext>().AboutPhoneInfo;
             }
         }
 	    private AboutPhone phoneInfo=new AboutPhone();

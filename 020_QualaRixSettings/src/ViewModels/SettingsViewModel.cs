@@ -11,6 +11,7 @@ using QualaRix.Common.Tools;
 using System.Linq;
 using QualaRix.Model.Client.DefineEventArgs;
 using System.IO;
+using QualaRix.Model.Service;
 using Microsoft.Practices.Prism.ViewModel;
 
 namespace QualaRix.Settings.ViewModels

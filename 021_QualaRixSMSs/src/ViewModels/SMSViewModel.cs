@@ -673,7 +673,7 @@ namespace QualaRix.SMSs.ViewModels
         /// </summary>
         private void SendSmsDetail()
         {
-            if (string.IsNullOrEmpty(Sms.address) && Sms.address != "请输入联系人号码")
+            if (string.IsNullOrEmpty(Sms.address) || Sms.address == "请输入联系人号码")
             {
                 _messageBoxService.Show("请选择联系人", true);
             }
@@ -1032,6 +1032,9 @@ namespace QualaRix.SMSs.ViewModels
                         {
                             newSendList.Add(item);
                             sendString = sendString + item + ",";
+                        }
+                        else
+                        {
                             _messageBoxService.Show("联系人已选择", true);
                         }
                     }

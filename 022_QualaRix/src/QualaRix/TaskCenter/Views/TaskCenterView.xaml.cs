@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using QualaRix.TaskCenter.ViewModels;
-using QualaRix.Common.Model;
 using QualaRix.Model.Server;
 using QualaRix.Model.Client;
 

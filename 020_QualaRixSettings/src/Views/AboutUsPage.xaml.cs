@@ -1,0 +1,13 @@
+using QualaRix.Settings.ViewModels;
+
+namespace QualaRix.Settings.Views
+{
+    public partial class AboutUsPage
+    {
+        public AboutUsPage(AboutUsPageViewModel viewModel)
+        {
+            InitializeComponent();
+            DataContext = viewModel;
+        }
+    }
+}
