@@ -59,9 +59,24 @@ namespace Snadb
             return 1;
         }
 
+        /// <summary>
+        /// The program's Windows absolute paths ("C:\Users\...") are file names in its working
+        /// folder here (README, Paths under Mono). ADBCommand starts adb in that folder's "C:\",
+        /// so such a path is looked up one level up.
+        /// </summary>
+        private static string HostFile(string path)
+        {
+            string cwd = Directory.GetCurrentDirectory();
+            if (path.Length > 2 && path[1] == ':' && path[2] == '\\' && Path.GetFileName(cwd) == "C:\\")
+            {
+                return Path.Combine(Path.GetDirectoryName(cwd), path);
+            }
+            return path;
+        }
+
         private int Install(string[] args)
         {
-            string apk = args.Last();
+            string apk = HostFile(args.Last());
             bool replace = args.Contains("-r");
             bool toSdcard = args.Contains("-s");
             Console.WriteLine("Performing Streamed Install");
@@ -186,6 +201,7 @@ namespace Snadb
 
         private int Push(string local, string remote)
         {
+            local = HostFile(local);
             if (!File.Exists(local))
             {
                 return Fail("adb: error: cannot stat '" + local + "': No such file or directory");
@@ -205,6 +221,7 @@ namespace Snadb
 
         private int Pull(string remote, string local)
         {
+            local = HostFile(local);
             string source = phone.Local(remote);
             if (!File.Exists(source))
             {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
+using QualaRix.Common.Tools;
 using QualaRix.Model;
 using QualaRix.Model.Extension;
 using QualaRix.Model.Service;
@@ -63,6 +64,17 @@ namespace QualaRix.Tests
             {
                 File.Move(about + ".unplugged", about);
             }
+        }
+
+        [Fact]
+        public void AnApkHandedOverByASecondStartIsInstalledOnThePhone()
+        {
+            ChangeApps(apps => new JArray(apps.Where(a => (string)a["packageName"] != "com.example.hello")));
+            string apk = Path.Combine(StandInPhone.Root, "stubs", "phone", "Sample.apk");
+            Assert.True(GetConfigureFolderPath.SaveRelativeApkPath(apk));
+            // What the running program does on message 101 (MainForm.WndProc, ThreadProcInstallLocalApp).
+            Factory.iAppDownloadService.LocalAppInstal(GetConfigureFolderPath.GetRelativeApkPath());
+            Assert.NotNull(App("com.example.hello"));
         }
 
         [Fact]
