@@ -186,9 +186,14 @@ namespace libfuncs
             }
         }
 
-        /// <summary>What the page does for a link.</summary>
+        /// <summary>What the page does for a link. A javascript: link is percent-decoded first, as
+        /// browsers do.</summary>
         public void Follow(string href)
         {
+            if (href.StartsWith("javascript:"))
+            {
+                href = Uri.UnescapeDataString(href);
+            }
             var call = Regex.Match(href, @"^javascript:\s*(\w+)\.(\w+)\('(.*)'\)\s*;?$");
             if (call.Success)
             {

@@ -27,7 +27,7 @@ namespace QualaRix.Tests
             var about = new BaseDataService().GetAboutPhoneInfo();
             Assert.Equal("Xiaomi", about.brand);
             Assert.Equal("/sdcard/qualaRix/Music/", AppConfig.MusicUploadPath);
-            Assert.Equal("76", new BaseDataService().GetPhoneMemoryInfo().batteryLevel);
+            Assert.Equal("76%", new BaseDataService().GetPhoneMemoryInfo().batteryLevel);
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace QualaRix.Tests
         public void BaseinfoReadsAboutMemoryAndAgentVersion()
         {
             Assert.Equal("MI 3", Baseinfo.AboutPhoneAction().data.model);
-            Assert.Equal("76", Baseinfo.BaseinfoAction().data.batteryLevel);
+            Assert.Equal("76%", Baseinfo.BaseinfoAction().data.batteryLevel);
             Assert.Equal(3, Baseinfo.AppVersionAction().data.versionCode);
         }
 
@@ -32,7 +32,7 @@ namespace QualaRix.Tests
         {
             new BaseInfo().Baseinfo();
             var memory = DataCache<QualaRix.Model.Service.ServerResult<QualaRix.Model.Service.ServerPhoneMemory>>.GetCache(DataCacheKey.ServerPhoneMemory);
-            Assert.Equal("76", memory.data.BatteryLevel);
+            Assert.Equal("76%", memory.data.BatteryLevel);
             Appinfo.SocketGetAppList(true);
             var system = DataCache<QualaRix.Model.Service.ServerResult<IList<QualaRix.Model.Service.ServerAppDetail>>>.GetCache(DataCacheKey.SystemAppList);
             Assert.Contains(system.data, a => a.PackageName == "com.android.settings");

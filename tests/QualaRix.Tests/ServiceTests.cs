@@ -129,7 +129,7 @@ namespace QualaRix.Tests
             {
                 Thread.Sleep(100);
             }
-            Assert.Equal("76", DataCache<ServerResult<ServerPhoneMemory>>.GetCache(DataCacheKey.ServerPhoneMemory).data.BatteryLevel);
+            Assert.Equal("76%", DataCache<ServerResult<ServerPhoneMemory>>.GetCache(DataCacheKey.ServerPhoneMemory).data.BatteryLevel);
         }
     }
 }

@@ -118,7 +118,7 @@ namespace QualaRix.Connectivity
             {
                 status.Element.Text = "已连接：" + about.data.Brand + " " + about.data.Model;
                 string battery = memory != null && memory.data != null
-                    ? "<div>可用内存：" + memory.data.AvailableROM + " / " + memory.data.TotalROM + "　电量：" + memory.data.BatteryLevel + "%</div>" : "";
+                    ? "<div>可用内存：" + memory.data.AvailableROM + " / " + memory.data.TotalROM + "　电量：" + memory.data.BatteryLevel + "</div>" : "";
                 phoneInfo.Element.InnerHtml = PhoneMessageMasterForm.LiElement(about.data) + battery;
             }
             else
