@@ -4,7 +4,8 @@
 // show the page plainly as WinForms controls: text as labels, links, buttons and elements with
 // an id as clickable labels, text inputs, checkboxes and radios usable. CSS is not applied. The
 // page is shown again whenever its DOM changes. A click raises the bound controls'
-// Mouse and BehaviorEvent twice (sinking, then bubbling) and ButtonControl.Click once.
+// Mouse and BehaviorEvent twice (sinking, then bubbling) and ButtonControl.Click once; typing
+// raises BehaviorEvent twice as well.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -51,6 +52,11 @@ namespace Expemerent.UI
         }
 
         internal Page Page { get; private set; }
+
+        internal void RaiseMouseDown()
+        {
+            OnMouseDown(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, 0, 0, 0));
+        }
 
         public SciterControlCollection SciterControls { get; private set; }
 
@@ -121,6 +127,9 @@ namespace Expemerent.UI
 
         public void Load(string html)
         {
+            // Sciter draws in the form's own window, so the WinForms controls the form holds
+            // stand above the page.
+            panel.SendToBack();
             Document = new HtmlParser().ParseDocument(html);
         }
 
@@ -176,6 +185,8 @@ namespace Expemerent.UI
             rendering = true;
             dirty = false;
             panel.SuspendLayout();
+            // The field being typed in keeps the focus across the redraw.
+            IElement focused = shown.Where(p => p.Value.Focused).Select(p => p.Key).FirstOrDefault();
             foreach (Control old in panel.Controls.Cast<Control>().ToList())
             {
                 old.Dispose();
@@ -187,6 +198,16 @@ namespace Expemerent.UI
                 Walk(Document.Body);
             }
             panel.ResumeLayout();
+            Control again;
+            if (focused != null && shown.TryGetValue(focused, out again))
+            {
+                again.Focus();
+                var box = again as TextBox;
+                if (box != null)
+                {
+                    box.SelectionStart = box.TextLength;
+                }
+            }
             rendering = false;
         }
 
@@ -335,7 +356,9 @@ namespace Expemerent.UI
             {
                 control.OnTextChanged();
             }
-            foreach (var control in Containing(node).Reverse())
+            // Like a click, a change goes down to the element and back up (sinking, bubbling).
+            var controls = Containing(node).ToList();
+            foreach (var control in controls.Concat(Enumerable.Reverse(controls)))
             {
                 control.OnBehavior(Wrap(node));
             }
@@ -377,6 +400,9 @@ namespace Expemerent.UI
                     control.OnMouse(Behaviors.MouseButtons.Left, MouseEvent.MouseLBtnDown);
                     control.OnBehavior(source);
                 }
+                // Sciter draws in the form's own window: the press reaches the form's MouseDown
+                // after the elements' events, and the click follows on release.
+                host.RaiseMouseDown();
                 foreach (var control in Enumerable.Reverse(controls))
                 {
                     control.OnClick();

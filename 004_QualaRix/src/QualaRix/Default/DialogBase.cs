@@ -292,7 +292,7 @@ namespace QualaRix.Default
                                 Invoke((MethodInvoker)delegate()
                                 {
                                     e.Source.Text = e.Source.Text.Substring(0, 1);
-                                    e.Element.Children[2].Children[0].Children[1].Attributes["maxlength"] = e.Source.Text.Length.ToString();
+                                    e.Element.Children[2].Children[1].Attributes["maxlength"] = e.Source.Text.Length.ToString();
                                     e.Element.Children[3].Attributes["style"] = "margin-left:110px; color: #666; font-size: 12px; text-align: left;";
                                     e.Element.Children[3].Children[1].InnerHtml = "联系方式不可有中文!";
                                     btnConfirm.Attributes["class"] = "after-btn ib behavior";
@@ -318,7 +318,7 @@ namespace QualaRix.Default
                             {
                                 Invoke((MethodInvoker)delegate()
                                 {
-                                    e.Element.Children[2].Children[0].Children[1].Attributes["maxlength"] = "30";
+                                    e.Element.Children[2].Children[1].Attributes["maxlength"] = "30";
                                     e.Element.Children[3].Attributes["style"] = "margin-left:110px; color: #666; font-size: 12px; text-align: left; visibility:hidden";
                                     //如果第一输入没用问题的话，就看第二个和意见反馈输入是否有问题
                                     if (!string.IsNullOrEmpty(textBox1.Text) && textBox1.Text != "用的不爽或有意见，欢迎来神吐槽!")
@@ -348,7 +348,7 @@ namespace QualaRix.Default
                             // returns to 30.
                             Invoke((MethodInvoker)delegate()
                             {
-                                e.Element.Children[2].Children[0].Children[1].Attributes["maxlength"] = "30";
+                                e.Element.Children[2].Children[1].Attributes["maxlength"] = "30";
                                 e.Element.Children[3].Attributes["style"] = "margin-left:110px; color: #666; font-size: 12px; text-align: left; visibility:hidden";
                                 //如果第一输入没用问题的话，就看第二个和意见反馈输入是否有问题
                                 if (!string.IsNullOrEmpty(textBox1.Text) && textBox1.Text != "用的不爽或有意见，欢迎来神吐槽!")

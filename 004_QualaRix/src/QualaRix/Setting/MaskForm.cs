@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace QualaRix.Setting
 {
     /// <summary>
-    /// 蒙版：盖住主窗口的半透明灰色窗体，名为 MaskForm，弹出的菜单和搜索列表按此名关闭它
+    /// 蒙版：盖住主窗口的半透明灰色窗体，名为 maskform，弹出的菜单和搜索列表按此名关闭它
     /// </summary>
     public class MaskForm : Form
     {
@@ -16,7 +16,7 @@ namespace QualaRix.Setting
             BackColor = Color.Gray;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.Manual;
-            Name = "MaskForm";
+            Name = "maskform";
             if (mainForm != null)
             {
                 Size = mainForm.Size;

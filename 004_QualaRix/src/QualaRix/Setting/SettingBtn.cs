@@ -482,8 +482,8 @@ namespace QualaRix.Setting
             if (maskForm == null)
             {
                 Form mainForm = Application.OpenForms[0];
-                // Half-opaque grey cover the size of the main form. It is named MaskForm so the
-                // case-insensitive lookups for "maskform" find it.
+                // Half-opaque grey cover the size of the main form, named as the lookups for
+                // "maskform" spell it (Mono's OpenForms lookup is case-sensitive).
                 maskForm = new Form()
                 {
                     FormBorderStyle = FormBorderStyle.None,
@@ -493,7 +493,7 @@ namespace QualaRix.Setting
                     Size = mainForm.Size,
                     StartPosition = FormStartPosition.Manual,
                     Location = mainForm.Location,
-                    Name = "MaskForm"
+                    Name = "maskform"
                 };
             }
             return maskForm;
