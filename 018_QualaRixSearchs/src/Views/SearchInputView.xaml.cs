@@ -37,5 +37,13 @@ namespace QualaRix.Searchs.Views
         }
 
         #endregion
+
+        /// <summary>
+        /// 输入变化时搜索
+        /// </summary>
+        private void Keywords_OnTextChanged(object sender, TextChangedEventArgs e)
+        {
+            ((SearchInputViewModel)DataContext).KeywordTextChangedCommand.Execute();
+        }
     }
 }
