@@ -1,5 +1,7 @@
 using System;
 using System.Windows;
+using CommonServiceLocator;
+using QualaRix.IService.Update;
 
 namespace QualaRix
 {
@@ -13,6 +15,8 @@ namespace QualaRix
         {
             var app = new App();
             new Bootstrapper().Run();
+            // 启动时检查更新，之后进入连接页面
+            ServiceLocator.Current.GetInstance<IAppUpdateService>().CheckUpdatePro(true);
             app.Run(app.MainWindow);
         }
     }
