@@ -70,6 +70,8 @@ namespace QualaRix.Tests
         public void AnApkHandedOverByASecondStartIsInstalledOnThePhone()
         {
             ChangeApps(apps => new JArray(apps.Where(a => (string)a["packageName"] != "com.example.hello")));
+            // The top bar's badge, which the running program has registered.
+            Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => { });
             string apk = Path.Combine(StandInPhone.Root, "stubs", "phone", "Sample.apk");
             Assert.True(GetConfigureFolderPath.SaveRelativeApkPath(apk));
             // What the running program does on message 101 (MainForm.WndProc, ThreadProcInstallLocalApp).
