@@ -29,6 +29,11 @@ namespace QualaRix.Infrastructure
             Close(RegionNames.ProgressRegion);
         }
 
+        public static void CloseSysSettingRegion()
+        {
+            Close(RegionNames.SysSettingRegion);
+        }
+
         private static void Close(string regionName)
         {
             var regions = ServiceLocator.Current.GetInstance<IRegionManager>().Regions;

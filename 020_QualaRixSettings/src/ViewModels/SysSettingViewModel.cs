@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using CommonServiceLocator;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
@@ -26,7 +25,7 @@ namespace QualaRix.Settings.ViewModels
             AboutUsCommand = new DelegateCommand(() => NavigateDialog(ViewNames.AboutUsPage));
             CheckUpdateCommand = new DelegateCommand(() =>
             {
-                CloseMenu();
+                RegionViewsManager.CloseSysSettingRegion();
                 ServiceLocator.Current.GetInstance<IAppUpdateService>().CheckUpdatePro();
             });
         }
@@ -39,20 +38,8 @@ namespace QualaRix.Settings.ViewModels
 
         private void NavigateDialog(string viewName)
         {
-            CloseMenu();
+            RegionViewsManager.CloseSysSettingRegion();
             _regionManager.RequestNavigate(RegionNames.DialogRegion, new NavigationUri(viewName, UriKind.Relative));
-        }
-
-        /// <summary>
-        /// 菜单选中后收起
-        /// </summary>
-        private void CloseMenu()
-        {
-            var region = _regionManager.Regions[RegionNames.SysSettingRegion];
-            foreach (var view in region.Views.ToList())
-            {
-                region.Remove(view);
-            }
         }
     }
 }

@@ -16,6 +16,7 @@ namespace QualaRix.Setting
             BackColor = Color.Gray;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.Manual;
+            // Named as the lookups spell it: Mono's OpenForms lookup is case-sensitive.
             Name = "maskform";
             if (mainForm != null)
             {

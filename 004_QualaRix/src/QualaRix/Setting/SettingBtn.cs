@@ -481,20 +481,9 @@ namespace QualaRix.Setting
             Form maskForm = DataCache<Form>.GetCache(DataCacheKey.MaskForm);
             if (maskForm == null)
             {
-                Form mainForm = Application.OpenForms[0];
                 // Half-opaque grey cover the size of the main form, named as the lookups for
-                // "maskform" spell it (Mono's OpenForms lookup is case-sensitive).
-                maskForm = new Form()
-                {
-                    FormBorderStyle = FormBorderStyle.None,
-                    Opacity = .5,
-                    BackColor = System.Drawing.Color.Gray,
-                    ShowInTaskbar = false,
-                    Size = mainForm.Size,
-                    StartPosition = FormStartPosition.Manual,
-                    Location = mainForm.Location,
-                    Name = "maskform"
-                };
+                // "maskform" spell it.
+                maskForm = new MaskForm();
             }
             return maskForm;
         }
