@@ -72,7 +72,7 @@ namespace QualaRix.Service
 
         public void AddTaskCenter(AppDetail appdetail)
         {
-            string path = GetDownLoadPath() + "\\" + appdetail.PackageName;
+            string path = Path.Combine(GetDownLoadPath(), appdetail.PackageName);
             appdetail.InstallLocation = path;
             GetTaskCenterAll();
            
@@ -134,7 +134,7 @@ namespace QualaRix.Service
 
         public void LocalAppInstal(string appPath)
         {
-            string appName = appPath.Split('\\').Last().Replace(".apk", "");
+            string appName = Path.GetFileNameWithoutExtension(appPath);
             var localDb = LocalDbHelper.GetList<AppDetail>();
             AppDetail appInfo = localDb.Where(s => s.AppName == appName).FirstOrDefault();
             
@@ -269,7 +269,7 @@ namespace QualaRix.Service
                 string path = string.Empty;
                 if (string.IsNullOrEmpty(appdetail.InstallLocation))
                 {
-                    path = GetDownLoadPath() + "\\" + appdetail.PackageName;
+                    path = Path.Combine(GetDownLoadPath(), appdetail.PackageName);
                 }
                 else {
                     path = appdetail.InstallLocation;
@@ -373,7 +373,7 @@ namespace QualaRix.Service
                 DataCollectionCache<bool>.AddCollectionCache(DataCacheKey.IsDowning, true, appdetail.AppName);
             }
 
-            string path = GetDownLoadPath() + "\\" + appdetail.PackageName;
+            string path = Path.Combine(GetDownLoadPath(), appdetail.PackageName);
             var fileinfo = new FileInfo(path);
             fileinfo.Delete();
 

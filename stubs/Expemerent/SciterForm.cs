@@ -274,7 +274,7 @@ namespace Expemerent.UI
                     {
                         return;
                     }
-                    label = "[" + (node.GetAttribute("title") ?? node.Id ?? node.GetAttribute("name") ?? node.GetAttribute("class") ?? node.LocalName) + "]";
+                    label = "[" + (node.GetAttribute("title") ?? (string.IsNullOrEmpty(node.Id) ? null : node.Id) ?? node.GetAttribute("name") ?? node.GetAttribute("class") ?? node.LocalName) + "]";
                 }
                 var link = new LinkLabel { Text = label, AutoSize = true, Enabled = !node.HasAttribute("disabled") };
                 link.LinkClicked += (s, e) => Dispatch(node);
@@ -330,7 +330,32 @@ namespace Expemerent.UI
                 }
                 node.SetAttribute("checked", "checked");
             }
-            else if (node.HasAttribute("checked"))
+            else
+            {
+                // Sciter's click changes the box's state, not its attribute: a handler that reads
+                // the attribute (a table row's box) sets it itself. A bound CheckBoxControl reads
+                // the new state as Checked, and a box that no handler changes follows its state.
+                bool before = node.HasAttribute("checked");
+                bool own = bound.Any(c => c is CheckBoxControl && c.Element != null && c.Element.Node == node);
+                if (own)
+                {
+                    Flip(node);
+                }
+                Dispatch(node);
+                if (!own && node.HasAttribute("checked") == before)
+                {
+                    Flip(node);
+                    Render();
+                }
+                return;
+            }
+            dirty = true;
+            Dispatch(node);
+        }
+
+        private void Flip(IElement node)
+        {
+            if (node.HasAttribute("checked"))
             {
                 node.RemoveAttribute("checked");
             }
@@ -339,7 +364,6 @@ namespace Expemerent.UI
                 node.SetAttribute("checked", "checked");
             }
             dirty = true;
-            Dispatch(node);
         }
 
         private void Typed(IElement node, string text)

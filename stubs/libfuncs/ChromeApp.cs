@@ -237,9 +237,10 @@ namespace libfuncs
             listeners.Add(listener);
         }
 
-        /// <summary>No script engine: scripts are not run.</summary>
+        /// <summary>No script engine: a script is not run, but written to the console.</summary>
         public void ExecuteScript(string script)
         {
+            Console.WriteLine("ExecuteScript: " + script);
         }
 
         public object EvaluateScript(string script)

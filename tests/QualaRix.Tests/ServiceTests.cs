@@ -53,10 +53,13 @@ namespace QualaRix.Tests
             Assert.Equal(3, (int)App("com.zalronia.market")["currentVersionCode"]);
 
             string about = Path.Combine(StandInPhone.Folder, "about.json");
+            DataCache<bool>.AddCache(DataCacheKey.IsLastPhoneConnect, true);
             File.Move(about, about + ".unplugged");
             try
             {
                 Assert.True(Factory.iConnectService.CheckPhoneOut());
+                // The next plug-in connects again (MainForm's USB arrival handler reads this).
+                Assert.False(DataCache<bool>.GetCache(DataCacheKey.IsLastPhoneConnect));
                 Assert.False(Factory.iConnectService.ConnecttingPhone());
                 Assert.False(DataCache<bool>.GetCache(DataCacheKey.DeviceIsConnected));
             }

@@ -57,6 +57,17 @@ namespace QualaRix.Tests
 
             OfferUpgrade("1");
             Assert.Equal(QualaRix.Model.Server.ProUpgradeNavi.Upgrade, Factory.iProUpgradeService.CheckUpgradePro(true));
+            // Without the web, the start's check offers nothing.
+            var web = System.Net.WebRequest.DefaultWebProxy;
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:9");
+            try
+            {
+                Assert.Equal(QualaRix.Model.Server.ProUpgradeNavi.NoNeedUpgrade, Factory.iProUpgradeService.CheckUpgradePro(true));
+            }
+            finally
+            {
+                System.Net.WebRequest.DefaultWebProxy = web;
+            }
             File.Delete(Path.Combine(StandInWeb.Folder, "upgrade.json"));
             VersionConfigHelper.SetDateCode("");
         }
@@ -93,6 +104,8 @@ namespace QualaRix.Tests
             Assert.True(Factory.iAppManageService.IgnoreApp(mm));
             Assert.Contains(Factory.iAppManageService.GetIgnoreAppsAppList(), a => a.PackageName == "com.tencent.mm");
             Assert.DoesNotContain(Factory.iAppManageService.GetUpdgradeAppList(), a => a.PackageName == "com.tencent.mm");
+            Assert.True(Factory.iAppManageService.IgnoreApp(mm));
+            Assert.Contains(Factory.iAppManageService.GetUpdgradeAppList(), a => a.PackageName == "com.tencent.mm");
         }
     }
 }
@@ -100,8 +113,8 @@ namespace QualaRix.Tests
 namespace QualaRix.Tests
 {
     /// <summary>
-    /// A program upgrade from the web stand-in: downloaded and unpacked by ProUpgradeService,
-    /// applied by update.exe to a copy of the program's folder.
+    /// A program upgrade from the web stand-in: downloaded, unpacked and handed to update.exe by
+    /// ProUpgradeService, applied by update.exe to a copy of the program's folder.
     /// </summary>
     public class UpgradeTests
     {
@@ -109,6 +122,13 @@ namespace QualaRix.Tests
         {
             StandInPhone.Start();
             Locator.None();
+        }
+
+        private static void Run(string folder, string program, string arguments)
+        {
+            var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(program, arguments) { UseShellExecute = false, WorkingDirectory = folder });
+            Assert.True(process.WaitForExit(60000));
+            Assert.Equal(0, process.ExitCode);
         }
 
         [Fact]
@@ -124,30 +144,32 @@ namespace QualaRix.Tests
                 "{\"innerVersion\":\"200\",\"newVersion\":\"2.0.0\",\"isUpgrade\":\"0\",\"package\":\"QualaRix-2.0.0.zip\"}");
             try
             {
-                QualaRix.Common.Tools.VersionConfigHelper.SetDateCode("");
-                Assert.Equal(QualaRix.Model.Server.ProUpgradeNavi.CanUpgrade, QualaRix.Service.Factory.iProUpgradeService.CheckUpgradePro(false));
-                Assert.Equal(QualaRix.Model.Server.ProUpgradeStartNavi.DownloadSuccess, QualaRix.Service.Factory.iProUpgradeService.UpgradeStart());
-                string unpacked = QualaRix.Common.Tools.VersionConfigHelper.UpdateFilesTempDirectoryPath;
-                Assert.True(System.IO.File.Exists(System.IO.Path.Combine(unpacked, "readme-2.0.txt")));
-
-                // What StartUpgradeExe does before it starts update.exe and exits.
-                QualaRix.Common.Tools.TempVersionConfigHelper.SetVersionCode("200");
-                QualaRix.Common.Tools.TempVersionConfigHelper.SetProVersionCode("2.0.0");
+                // The program's folder, and what the menu's 现在更新 runs: StartUpgradeExe ends the
+                // program, so it runs in a process of its own, started in another folder. update.exe
+                // restarts QualaRix.exe last: a copy of update.exe, which exits at once, stands in.
                 string program = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
                 System.IO.Directory.CreateDirectory(System.IO.Path.Combine(program, "Config"));
-                System.IO.File.Copy(System.IO.Path.Combine(StandInPhone.Root, "bin", "update.exe"), System.IO.Path.Combine(program, "update.exe"));
-                System.IO.File.Copy(QualaRix.Common.Tools.VersionConfigHelper.VersionFilePath, System.IO.Path.Combine(program, "Config", "version.xml"));
-                System.IO.Directory.CreateDirectory(program + "/AppFiles\\");
-                System.IO.File.Copy(System.IO.Path.Combine(unpacked, "readme-2.0.txt"), program + "/AppFiles\\/readme-2.0.txt");
-                var update = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + System.IO.Path.Combine(program, "update.exe") + "\" start in QualaRix")
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(program, "work"));
+                foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(StandInPhone.Root, "bin"), "*.*"))
                 {
-                    UseShellExecute = false,
-                    RedirectStandardError = true,
-                    WorkingDirectory = System.Environment.CurrentDirectory
-                });
-                update.WaitForExit(60000);
+                    if (!file.EndsWith("QualaRix.exe") && System.IO.Path.GetFileName(file).IndexOf('\\') < 0)
+                    {
+                        System.IO.File.Copy(file, System.IO.Path.Combine(program, System.IO.Path.GetFileName(file)));
+                    }
+                }
+                System.IO.File.Copy(System.IO.Path.Combine(program, "update.exe"), System.IO.Path.Combine(program, "QualaRix.exe"));
+                System.IO.File.Copy(QualaRix.Common.Tools.VersionConfigHelper.VersionFilePath, System.IO.Path.Combine(program, "Config", "version.xml"));
+                System.IO.File.WriteAllText(System.IO.Path.Combine(program, "upgrade.cs"), "class Upgrade { static void Main() { var s = QualaRix.Service.Factory.iProUpgradeService; "
+                    + "s.CheckUpgradePro(false); s.UpgradeStart(); s.StartUpgradeExe(); System.Threading.Thread.Sleep(60000); } }");
+                Run(program, "mcs", "-r:QualaRix.Service.dll -r:QualaRix.IService.dll -r:QualaRix.Model.dll upgrade.cs");
+                Run(System.IO.Path.Combine(program, "work"), "mono", "../upgrade.exe");
+                string version = System.IO.Path.Combine(program, "Config", "version.xml");
+                for (int i = 0; i < 300 && !System.IO.File.ReadAllText(version).Contains("<code>200</code>"); i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
                 Assert.Equal("2.0", System.IO.File.ReadAllText(System.IO.Path.Combine(program, "readme-2.0.txt")));
-                Assert.Contains("<code>200</code>", System.IO.File.ReadAllText(System.IO.Path.Combine(program, "Config", "version.xml")));
+                Assert.Contains("<code>200</code>", System.IO.File.ReadAllText(version));
             }
             finally
             {

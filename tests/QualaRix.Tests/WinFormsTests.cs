@@ -1,11 +1,15 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using QualaRix.Connectivity;
+using QualaRix.Common.Tools;
 using QualaRix.Model;
+using QualaRix.Model.Extension;
 using QualaRix.Model.Service;
+using QualaRix.Service;
 using Xunit;
 
 namespace QualaRix.Tests
@@ -29,7 +33,17 @@ namespace QualaRix.Tests
         /// <summary>Clicks the rendered link of a page as the user would.</summary>
         private static void Click(Control page, string text)
         {
-            var link = Descendants(page).OfType<LinkLabel>().First(l => l.Text == text);
+            Press(Descendants(page).OfType<LinkLabel>().First(l => l.Text == text));
+        }
+
+        private static void Press(Control control)
+        {
+            var link = control as LinkLabel;
+            if (link == null)
+            {
+                typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+                return;
+            }
             typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links.Count > 0 ? link.Links[0] : new LinkLabel.Link()) });
         }
@@ -44,6 +58,41 @@ namespace QualaRix.Tests
                     yield return grandChild;
                 }
             }
+        }
+
+        /// <summary>Shows the page in a window of this thread, as the program's window holds it.</summary>
+        private static Form Show(Func<Form, Control> page)
+        {
+            var form = new Form { Width = 1000, Height = 700 };
+            var control = page(form);
+            control.Dock = DockStyle.Fill;
+            form.Controls.Add(control);
+            form.Show();
+            return form;
+        }
+
+        /// <summary>Runs the window's messages until done holds (the workers Invoke onto it).</summary>
+        private static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 600 && !done(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Assert.True(done());
+        }
+
+        private static bool Shows(Control page, string text)
+        {
+            return Descendants(page).Any(c => c.Text == text);
+        }
+
+        /// <summary>Clicks what the page shows right after the text (a tab's count), or the box before it (a row's).</summary>
+        private static void ClickAfter(Control page, string text, bool box = false)
+        {
+            var all = Descendants(page).ToList();
+            int at = all.FindIndex(c => c.Text == text);
+            Press(box ? all.Take(at).OfType<CheckBox>().Last() : all[at + 1]);
         }
 
         [Fact]
@@ -72,6 +121,96 @@ namespace QualaRix.Tests
                 Assert.IsType<QualaRix.AppManage.AppManageList>(Field<Panel>(main, "panelContent").Controls[0]);
                 Click(leftMenu, "我的手机");
                 Assert.IsType<UnConnectView>(Field<Panel>(main, "panelContent").Controls[0]);
+            }
+        }
+
+        [Fact]
+        public void ReDownloadFetchesAndInstallsATaskAgain()
+        {
+            var settings = Factory.iSettingsService.ReadSettings();
+            settings.FileSavePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Assert.True(Factory.iSettingsService.SaveSettings(settings));
+            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => { });
+            LocalDbHelper.DeleteAll<AppDetail>();
+            LocalDbHelper.Save(new AppDetail { AppName = "开心消消乐", PackageName = "com.example.game", AppStatus = AppStatus.WaitDownload });
+            LocalDbHelper.Save(new AppDetail { AppName = "掌上阅读", PackageName = "com.example.reader", AppStatus = AppStatus.Complete,
+                ApkDownloadPath = "http://appstore.example/apk/com.example.reader.apk#name=掌上阅读&content-type=application&filename=com.example.reader" });
+            using (var form = Show(f => new QualaRix.TaskCenters.TaskCenter()))
+            {
+                Until(() => Shows(form, "等待下载"));
+                ClickAfter(form, "已完成");
+                Until(() => Shows(form, "掌上阅读"));
+                ClickAfter(form, "掌上阅读", true);
+                Click(form, "重新下载");
+                Until(() => StandInPhone.Read("apps.json").Contains("com.example.reader"));
+            }
+            Assert.True(File.Exists(Path.Combine(settings.FileSavePath, "com.example.reader")));
+        }
+
+        [Fact]
+        public void AppManagementIgnoresCancelsAndUninstallsTheTickedApps()
+        {
+            string apps = Path.Combine(StandInPhone.Folder, "apps.json");
+            File.Copy(Path.Combine(StandInPhone.Root, "stubs", "phone", "sample", "apps.json"), apps, true);
+            try
+            {
+                Assert.True(Factory.iConnectService.ConnecttingPhone());
+                Factory.iAppManageService.ReGetAppData();
+                Factory.iAppManageService.GetUpdgradeAppList();
+                using (var form = Show(f => new QualaRix.AppManage.AppManageList()))
+                {
+                    Until(() => Shows(form, "微信"));
+                    ClickAfter(form, "可升级");
+                    Until(() => Shows(form, "忽略"));
+                    Click(form, "忽略");
+                    Until(() => Factory.iAppManageService.GetIgnoreAppsAppList().Any(a => a.PackageName == "com.tencent.mm"));
+                    ClickAfter(form, "已忽略");
+                    Until(() => Shows(form, "取消忽略"));
+                    Click(form, "取消忽略");
+                    Until(() => !Factory.iAppManageService.GetIgnoreAppsAppList().Any(a => a.PackageName == "com.tencent.mm"));
+                    ClickAfter(form, "我的应用");
+                    Until(() => Shows(form, "便签"));
+                    ClickAfter(form, "微信", true);
+                    ClickAfter(form, "便签", true);
+                    Click(form, "批量卸载");
+                    Until(() => !File.ReadAllText(apps).Contains("com.tencent.mm") && !File.ReadAllText(apps).Contains("com.example.notes"));
+                    Assert.Contains("com.zalronia.market", File.ReadAllText(apps));
+                }
+            }
+            finally
+            {
+                File.Copy(Path.Combine(StandInPhone.Root, "stubs", "phone", "sample", "apps.json"), apps, true);
+            }
+        }
+
+        [Fact]
+        public void SearchShowsTheResultsOfTheWholeText()
+        {
+            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            Factory.iAppManageService.GetUpdgradeAppList();
+            using (var form = Show(f => new QualaRix.Default.PanelTop(f)))
+            {
+                var box = Descendants(form).OfType<TextBox>().First();
+                box.Text = "便";
+                Until(() => Application.OpenForms["SearchView"] != null && Shows(Application.OpenForms["SearchView"], "便签"));
+                box.Text = "便签x";
+                Until(() => !Shows(Application.OpenForms["SearchView"], "便签"));
+                box.Text = "";
+            }
+        }
+
+        [Fact]
+        public void TheTrayIconBringsTheWindowBack()
+        {
+            using (var main = new MainForm())
+            {
+                main.Show();
+                main.HideToTP();
+                typeof(MainForm).GetMethod("notifyIcon1_MouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(main, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                Assert.Equal(FormWindowState.Normal, main.WindowState);
+                Assert.True(main.Visible);
             }
         }
     }

@@ -20,6 +20,13 @@ namespace QualaRix
         public static void ShowForm(Form form)
         {
             form.Show();
+            // Off Windows there is no user32: WinForms restores and activates the form itself.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                form.WindowState = FormWindowState.Normal;
+                form.Activate();
+                return;
+            }
             ShowWindowAsync(form.Handle, 9);
             SetForegroundWindow(form.Handle);
         }

@@ -10,9 +10,13 @@ namespace QualaRix.Common.Tools
     {
         public static string GetDescription(Enum value)
         {
-            var field = value.GetType().GetField(value.ToString());
-            if (field != null)
+            // An enum's other names for a value (aliases) carry no description of their own.
+            foreach (var field in value.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
             {
+                if (!Equals(field.GetValue(null), value))
+                {
+                    continue;
+                }
                 var attributes = (DescriptionAttribute[])field.GetCustomAttributes(typeof(DescriptionAttribute), false);
                 if (attributes.Length > 0)
                 {

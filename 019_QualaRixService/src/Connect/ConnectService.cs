@@ -39,6 +39,7 @@ namespace QualaRix.Service.Connect
             bool isOut = !CheckPhoneIn();
             if (isOut)
             {
+                QualaRix.Model.DataCache<bool>.AddCache(QualaRix.Model.DataCacheKey.IsLastPhoneConnect, false);
                 RecordConnection(false);
             }
             return isOut;

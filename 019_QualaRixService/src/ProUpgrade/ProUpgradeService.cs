@@ -66,7 +66,16 @@ namespace QualaRix.Service.ProUpgrade
             string requestData = "currentVersion=" + versionCode;
 
             QualaRix.Common.HttpWebClient httpWebClient = new HttpWebClient();
-            string respondData = httpWebClient.RequestData(requestUrl, requestData);
+            string respondData;
+            try
+            {
+                respondData = httpWebClient.RequestData(requestUrl, requestData);
+            }
+            catch (Exception)
+            {
+                // An unreachable server is treated as an empty response: nothing is offered.
+                respondData = string.Empty;
+            }
 
             string jsonDataString = HttpUtility.UrlDecode(respondData);
             WebUpgradeInfo resultData = new WebUpgradeInfo();
@@ -143,7 +152,7 @@ namespace QualaRix.Service.ProUpgrade
                     TempVersionConfigHelper.SetProVersionCode(tempProVersion);
                     ProcessStartInfo process = new ProcessStartInfo()
                     {
-                        FileName = "update.exe",
+                        FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "update.exe"),
                         Arguments = "start in QualaRix",
                         UseShellExecute = false,
                         CreateNoWindow = true,

@@ -453,6 +453,8 @@ namespace QualaRix.AppManage
                         Invoke(UpdateTable);
                         ExcuteCount();
                     }
+                    // The package is released from objList so that it can be handled again.
+                    objList.Remove(appdetail.PackageName);
                 }
             }
             catch (Exception)
@@ -470,7 +472,7 @@ namespace QualaRix.AppManage
                 AppDetail appdetail = o as AppDetail;
                 if (appdetail == null) return;
 
-                if (!IsSafeTransactionManage(appdetail) || !appdetail.IsCanUpgrade)
+                if (!appdetail.IsCanUpgrade || !IsSafeTransactionManage(appdetail))
                 {
                     return;
                 }
@@ -578,6 +580,7 @@ namespace QualaRix.AppManage
                     Invoke(UpdateTableProcessComplete);
                 }
                 DataCollectionCache<AppDetail>.RemoveCollectionCache(DataCacheKey.AppDetailProcessCache, tempAppdetail.PackageName);
+                objList.Remove(tempAppdetail.PackageName);
                 // The counts are refreshed on every path except an exception.
                 ExcuteCount();
             }
@@ -766,6 +769,7 @@ namespace QualaRix.AppManage
                         }
 
                         DataCollectionCache<AppDetail>.RemoveCollectionCache(DataCacheKey.AppDetailProcessCache, tempAppdetail.PackageName);
+                        objList.Remove(tempAppdetail.PackageName);
                         ExcuteCount();
                     }
                 }
@@ -1598,9 +1602,9 @@ namespace QualaRix.AppManage
             String apkDownloadPath = o as string;
             if (apkDownloadPath != null)
             {
-                // The record key is the file name with its folder and every ".apk" removed; for
+                // The record key is the file name without its folder and extension; for
                 // example "C:\apps\foo.apk" gives "foo".
-                String name = apkDownloadPath.Split('\\').Last().Replace(".apk", "");
+                String name = System.IO.Path.GetFileNameWithoutExtension(apkDownloadPath);
                 bool outMemory = false;
                 QualaRix.Service.Factory.iAppDownloadService.LocalAppInstal(apkDownloadPath);
 

@@ -263,13 +263,17 @@ namespace QualaRix.Default
                 }
                 // Any open popup is closed first so it is not left behind at the old position.
                 DialogClose();            
-                // The panel holds the mouse capture after the button press, so it must let go
-                // before the system move loop can track the drag.
-                ReleaseCapture();
-                // SC_MOVE + HTCAPTION gives 0xF010 + 0x0002 = 0xF012. Sending that as
-                // WM_SYSCOMMAND starts the system move loop, as if the title bar were being
-                // dragged.
-                SendMessage(this._mainForm.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
+                // Off Windows there is no user32 and no system move loop.
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    // The panel holds the mouse capture after the button press, so it must let go
+                    // before the system move loop can track the drag.
+                    ReleaseCapture();
+                    // SC_MOVE + HTCAPTION gives 0xF010 + 0x0002 = 0xF012. Sending that as
+                    // WM_SYSCOMMAND starts the system move loop, as if the title bar were being
+                    // dragged.
+                    SendMessage(this._mainForm.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
+                }
             }
 
 
@@ -308,7 +312,9 @@ namespace QualaRix.Default
                     SearchView searchView = new SearchView(txtSearch.Text);
 
                     // lastSearchView keeps a copy of the view, taken before the dialog is built.
+                    // The copy puts itself in the cache, so the shown view is put back there.
                     lastSearchView = searchView.Clone() as SearchView;
+                    DataCache<SearchView>.AddCache(DataCacheKey.ShowSearch, searchView);
 
                     showdlg = new ShowDialog(searchView, this.ParentForm, 440, 55);
                     DataCache<ShowDialog>.AddCache(DataCacheKey.ShowSearchView, showdlg);

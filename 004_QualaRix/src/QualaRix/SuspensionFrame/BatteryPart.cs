@@ -370,8 +370,12 @@ namespace QualaRix.SuspensionFrame
             Form f = Application.OpenForms["PerPixelAlphaForm"];
             // Releasing capture and sending WM_SYSCOMMAND with SC_MOVE + HTCAPTION (0xF010 + 0x2 =
             // 0xF012) makes Windows run its move loop as if the title bar were dragged.
-            ReleaseCapture();
-            SendMessage(f.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
+            // Off Windows there is no user32 and no system move loop.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                ReleaseCapture();
+                SendMessage(f.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
+            }
         }
 
         /// <summary>
@@ -415,8 +419,12 @@ namespace QualaRix.SuspensionFrame
                 }
             }
             Form f = Application.OpenForms["PerPixelAlphaForm"];
-            ReleaseCapture();
-            SendMessage(f.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
+            // Off Windows there is no user32 and no system move loop.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                ReleaseCapture();
+                SendMessage(f.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
+            }
         }
 
         private static bool isdrag = false;

@@ -106,8 +106,12 @@ namespace QualaRix.SuspensionFrame
         {
             // Any button starts the system move loop; SC_MOVE + HTCAPTION sends 0xF012, the same
             // move as a title-bar drag.
-            ReleaseCapture();
-            SendMessage(this.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
+            // Off Windows there is no user32 and no system move loop.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                ReleaseCapture();
+                SendMessage(this.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
+            }
         }
         #endregion
 

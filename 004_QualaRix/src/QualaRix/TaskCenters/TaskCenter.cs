@@ -947,7 +947,7 @@ namespace QualaRix.TaskCenters
                 if (taskDetail == null || !isResume) //重新下载
                 {
                     isResume = false;
-                    appdetail.AppStatus = AppStatus.Down;
+                    appdetail.AppStatus = AppStatus.DownWait;
                     iTaskCenterService.AddTaskCenterCache(appdetail); //先添加到task中,使UpdateTableElement中的appStatus的值变化
                     UpdateTableElement(appdetail); //先点击后修改html
                 }
