@@ -40,7 +40,7 @@ namespace QualaRix.Backer
         public Service()
         {
             this.InitializeComponent();
-            this.currentPath = AppDomain.CurrentDomain.BaseDirectory;
+            this.currentPath = QualaRix.Model.AppConfig.BaseDirectory;
         }
 
         /// <summary>
@@ -217,9 +217,9 @@ namespace QualaRix.Backer
                     {
                         LogHelper.WriteLog("adb连接成功");
 
-                        if (!File.Exists(this.currentPath + "\\" + ProcessName + ".exe"))
+                        if (!File.Exists(Path.Combine(this.currentPath, ProcessName + ".exe")))
                         {
-                            LogHelper.WriteLog(this.currentPath + "\\" + ProcessName + ".exe文件不存在");
+                            LogHelper.WriteLog(Path.Combine(this.currentPath, ProcessName + ".exe") + "文件不存在");
                             return;
                         }
 
@@ -358,7 +358,7 @@ namespace QualaRix.Backer
                     //设置文件关联
                     if (setting.IsRelativeApk)
                     {
-                        string objPath = AppDomain.CurrentDomain.BaseDirectory + "QualaRix.exe";
+                        string objPath = QualaRix.Model.AppConfig.BaseDirectory + "QualaRix.exe";
                         string type = ".apk";
                         RegistryHelper.SaveReg(objPath, type);
                     }
@@ -427,7 +427,7 @@ namespace QualaRix.Backer
 
                         if (b)
                         {
-                            if (!File.Exists(this.currentPath + "\\" + ProcessName + ".exe"))
+                            if (!File.Exists(Path.Combine(this.currentPath, ProcessName + ".exe")))
                             {
                                 LogHelper.WriteLog("文件不存在");
                             }

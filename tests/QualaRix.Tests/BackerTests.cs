@@ -30,18 +30,29 @@ namespace QualaRix.Tests
             LocalDbHelper.Save(new SettingsInfo { IsStartSelf = true, IsRelativeApk = relativeApk, FileSavePath = Path.GetTempPath() });
         }
 
+        private static void ModifyReg()
+        {
+            Call(new QualaRix.Backer.Service(), "ModifyReg");
+        }
+
         [Fact]
         public void ModifyRegKeepsTheApkAssociationAsTheSettingsSay()
         {
-            var service = new QualaRix.Backer.Service();
             Settings(true);
-            Call(service, "ModifyReg");
+            // mono-service gives the service its folder without a trailing separator.
+            var host = AppDomain.CreateDomain("mono-service", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') });
+            host.DoCallBack(ModifyReg);
+            AppDomain.Unload(host);
             using (var key = Registry.ClassesRoot.OpenSubKey(".apk"))
             {
                 Assert.Equal("QualaRix.apk", key.GetValue(""));
             }
+            using (var command = Registry.ClassesRoot.OpenSubKey(@"QualaRix.apk\shell\open\command"))
+            {
+                Assert.True(File.Exists(((string)command.GetValue("")).Split('"')[1]));
+            }
             Settings(false);
-            Call(service, "ModifyReg");
+            ModifyReg();
             Assert.Null(Registry.ClassesRoot.OpenSubKey(".apk"));
         }
 
@@ -54,7 +65,7 @@ namespace QualaRix.Tests
             Directory.CreateDirectory(service.currentPath);
             Call(service, "OnStart", new object[] { new string[0] });
             Assert.True(service._timerReg.Enabled);
-            Assert.True(File.Exists(service.currentPath + "\\Config\\Device.ini"));
+            Assert.True(File.Exists(Path.Combine(service.currentPath, "Config", "Device.ini")));
             var device = new QualaRix.Model.Client.DeviceCode("2717", "FF48");
             Assert.True(new QualaRix.Common.DeviceInfo.DeviceInfo(service.currentPath).CheckDeviceId(ref device));
             Assert.Contains("deviceid=QRX0123456789", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", "Backer.log")));

@@ -72,7 +72,7 @@ namespace QualaRix.Tests
                 new Model.Client.DeviceCode("2717", "FF48", "Xiaomi", "MI 3")
             }));
 
-            string file = folder + "\\Config\\Device.ini";
+            string file = Path.Combine(folder, "Config", "Device.ini");
             Assert.DoesNotContain("<DeviceInfo", File.ReadAllText(file));
 
             var reread = new DeviceInfo(folder);

@@ -17,12 +17,29 @@ namespace QualaRix.Tests
     /// <summary>
     /// QualaRix.exe's own screens, under Xvfb, on the stand-in phone and web.
     /// </summary>
-    public class WinFormsTests
+    public class WinFormsTests : IDisposable
     {
         public WinFormsTests()
         {
             StandInPhone.Start();
             Locator.None();
+        }
+
+        /// <summary>The test's windows are gone: their change handlers go too, as when the program ends.</summary>
+        public void Dispose()
+        {
+            typeof(RegisterService).GetField("_EventHandlers", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>The sample phone's apps, connected, with the app lists read again.</summary>
+        private static string SampleApps()
+        {
+            string apps = Path.Combine(StandInPhone.Folder, "apps.json");
+            File.Copy(Path.Combine(StandInPhone.Root, "stubs", "phone", "sample", "apps.json"), apps, true);
+            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            Factory.iAppManageService.ReGetAppData();
+            Until(() => Factory.iAppManageService.GetAppList(false).Any(a => a.PackageName == "com.example.notes"));
+            return apps;
         }
 
         private static T Field<T>(object owner, string name)
@@ -151,13 +168,9 @@ namespace QualaRix.Tests
         [Fact]
         public void AppManagementIgnoresCancelsAndUninstallsTheTickedApps()
         {
-            string apps = Path.Combine(StandInPhone.Folder, "apps.json");
-            File.Copy(Path.Combine(StandInPhone.Root, "stubs", "phone", "sample", "apps.json"), apps, true);
+            string apps = SampleApps();
             try
             {
-                Assert.True(Factory.iConnectService.ConnecttingPhone());
-                Factory.iAppManageService.ReGetAppData();
-                Factory.iAppManageService.GetUpdgradeAppList();
                 using (var form = Show(f => new QualaRix.AppManage.AppManageList()))
                 {
                     Until(() => Shows(form, "微信"));
@@ -187,8 +200,7 @@ namespace QualaRix.Tests
         [Fact]
         public void SearchShowsTheResultsOfTheWholeText()
         {
-            Assert.True(Factory.iConnectService.ConnecttingPhone());
-            Factory.iAppManageService.GetUpdgradeAppList();
+            SampleApps();
             using (var form = Show(f => new QualaRix.Default.PanelTop(f)))
             {
                 var box = Descendants(form).OfType<TextBox>().First();

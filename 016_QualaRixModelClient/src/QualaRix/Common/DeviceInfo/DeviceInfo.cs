@@ -55,8 +55,8 @@ namespace QualaRix.Common.DeviceInfo
         /// </summary>
         public DeviceInfo(string path)
         {
-            FolderPath = path + "\\Config";
-            FilePath = FolderPath + "\\Device.ini";
+            FolderPath = Path.Combine(path, "Config");
+            FilePath = Path.Combine(FolderPath, "Device.ini");
             Init();
         }
 
