@@ -64,6 +64,9 @@ namespace QualaRix.Settings
     
             _container.RegisterType<object, MoreInfoView>(ViewNames.MoreInfoView);
 
+            _container.RegisterType<object, ConnectView>(ViewNames.ConnectView);
+            _container.RegisterType<object, UnConnectView>(ViewNames.UnConnectView);
+
             #region newcom
 
             #region 公共service
@@ -84,6 +87,8 @@ namespace QualaRix.Settings
              _container.RegisterInstance<IMessageBoxService>(new MessageBoxService(_container, _regionManager));
 
            _container.RegisterType<QualaRix.IService.TaskCenter.IAppDownloadService, QualaRix.Service.TaskCenter.AppDownloadService>();
+
+           _container.RegisterType<QualaRix.IService.Connect.IConnectService, QualaRix.Service.Connect.ConnectService>();
 
           _container.RegisterType<object, ProgressView>(ViewNames.ProgressView);
 

@@ -25,10 +25,14 @@ namespace QualaRix.Tests
             Locator.None();
         }
 
-        /// <summary>The test's windows are gone: their change handlers go too, as when the program ends.</summary>
+        /// <summary>
+        /// The test's windows are gone: their change handlers go too. A download still finishing
+        /// raises the top bar's badge, which the running program always has.
+        /// </summary>
         public void Dispose()
         {
             typeof(RegisterService).GetField("_EventHandlers", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => { });
         }
 
         /// <summary>The sample phone's apps, connected, with the app lists read again.</summary>
