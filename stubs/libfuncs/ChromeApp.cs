@@ -58,6 +58,10 @@ namespace libfuncs
         private int position = -1;
         private IDocument document;
 
+        public ChromeApp() : this(new CSettings())
+        {
+        }
+
         public ChromeApp(CSettings settings)
         {
             Settings = settings;

@@ -8,7 +8,7 @@ using QualaRix.Common;
 using QualaRix.Common.Tools;
 using QualaRix.Service.TaskCenter;
 using System.Collections.ObjectModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Web;
 
 namespace ralsarex
