@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # ./build.sh          builds the solution into bin/
-# ./build.sh test     builds, then runs the xunit tests under Mono (inside xvfb-run when there is
-#                     no display) in a fresh working folder, and prints "N passed, N failed".
+# ./build.sh test     builds, then runs the xunit tests under Mono (on an Xvfb display when there
+#                     is none) in a fresh working folder, and prints "N passed, N failed".
 set -euo pipefail
 cd "$(dirname "$0")"
 root=$(pwd)
@@ -29,11 +29,19 @@ run_tests() {
     rm -rf bin/C:*
     mkdir -p "bin/C:\\"
     local xml="$work/results.xml"
-    local wrap=()
-    if [ -z "${DISPLAY:-}" ]; then wrap=(xvfb-run -a); fi
+    local xvfb=""
+    if [ -z "${DISPLAY:-}" ]; then
+        # Xvfb picks a free display itself and writes its number once it is ready (xvfb-run -a
+        # can hand on a display whose server is not up yet).
+        Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>"$work/display" >/dev/null 2>&1 &
+        xvfb=$!
+        for _ in $(seq 100); do [ -s "$work/display" ] && break; sleep 0.1; done
+        export DISPLAY=":$(cat "$work/display")"
+    fi
     set +e
-    (cd "$work" && "${wrap[@]}" mono "$runner" "$root/bin/QualaRix.Tests.dll" -parallel none -noappdomain -xml "$xml")
+    (cd "$work" && mono "$runner" "$root/bin/QualaRix.Tests.dll" -parallel none -noappdomain -xml "$xml")
     local rc=$?
+    [ -n "$xvfb" ] && kill "$xvfb"
     set -e
     python3 - "$xml" <<'PY'
 import sys, xml.etree.ElementTree as ET

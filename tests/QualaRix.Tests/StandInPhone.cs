@@ -50,8 +50,16 @@ namespace QualaRix.Tests
                     {
                         using (var client = new TcpClient("127.0.0.1", 6100))
                         {
-                            return Folder;
                         }
+                        // The program fills its app lists once, at the first connection; a second
+                        // fill at the same moment (a test's, while a connection's runs on) would
+                        // race the first in the program's caches. So the first is made here.
+                        if (QualaRix.Model.DataCache<System.Collections.Generic.IList<QualaRix.Model.AppDetail>>.GetCache(QualaRix.Model.DataCacheKey.UpdateAppList) == null
+                            && QualaRix.Service.Factory.iConnectService.ConnecttingPhone())
+                        {
+                            QualaRix.Service.Factory.iAppManageService.GetUpdgradeAppList();
+                        }
+                        return Folder;
                     }
                     catch (SocketException)
                     {

@@ -37,6 +37,10 @@ namespace QualaRix.Tests
             var result = Factory.iSearchService.Search("消消");
             Assert.Equal("com.example.game", result.AppStoreAppList.list.Single().packageName);
             Assert.Contains("keywords=%e5%be%ae", Factory.iSearchService.GetAppStoreUri("微", true));
+            // The phone's apps, as the connection has just read them (the agent app among them).
+            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            QualaRix.Communicate.Appinfo.SocketGetAppList(false);
+            Assert.Equal("com.tencent.mm", Factory.iSearchService.Search("微").MobileAppList.Single().PackageName);
         }
 
         [Fact]

@@ -35,11 +35,19 @@ namespace QualaRix.Tests
             Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => { });
         }
 
+        /// <summary>The sample phone's apps (replaced whole, as the phone stores its files).</summary>
+        private static string PutSampleApps()
+        {
+            string apps = Path.Combine(StandInPhone.Folder, "apps.json");
+            File.Copy(Path.Combine(StandInPhone.Root, "stubs", "phone", "sample", "apps.json"), apps + ".new", true);
+            File.Replace(apps + ".new", apps, null);
+            return apps;
+        }
+
         /// <summary>The sample phone's apps, connected, with the app lists read again.</summary>
         private static string SampleApps()
         {
-            string apps = Path.Combine(StandInPhone.Folder, "apps.json");
-            File.Copy(Path.Combine(StandInPhone.Root, "stubs", "phone", "sample", "apps.json"), apps, true);
+            string apps = PutSampleApps();
             Assert.True(Factory.iConnectService.ConnecttingPhone());
             Factory.iAppManageService.ReGetAppData();
             Until(() => Factory.iAppManageService.GetAppList(false).Any(a => a.PackageName == "com.example.notes"));
@@ -197,7 +205,7 @@ namespace QualaRix.Tests
             }
             finally
             {
-                File.Copy(Path.Combine(StandInPhone.Root, "stubs", "phone", "sample", "apps.json"), apps, true);
+                PutSampleApps();
             }
         }
 

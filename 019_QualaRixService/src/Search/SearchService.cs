@@ -111,7 +111,8 @@ namespace QualaRix.Service.Search
             var apps = Model.DataCache<Model.Service.ServerResult<IList<Model.Service.ServerAppDetail>>>.GetCache(Model.DataCacheKey.OtherAppList);
             if (apps != null && apps.data != null)
             {
-                result.MobileAppList = apps.data.Where(i => i.AppName != null && i.AppName.ToUpper().Contains(keyword.ToUpper()))
+                // The matches are taken first: GetAppByPageName takes the agent app out of this list.
+                result.MobileAppList = apps.data.Where(i => i.AppName != null && i.AppName.ToUpper().Contains(keyword.ToUpper())).ToList()
                     .Select(i => Factory.iAppManageService.GetAppByPageName(i.PackageName)).Where(i => i != null).ToList();
             }
             return result;
