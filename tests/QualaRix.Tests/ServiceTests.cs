@@ -25,9 +25,7 @@ namespace QualaRix.Tests
 
         private static void ChangeApps(Func<JArray, JArray> change)
         {
-            string file = Path.Combine(StandInPhone.Folder, "apps.json");
-            File.WriteAllText(file + ".new", change(JArray.Parse(File.ReadAllText(file))).ToString());
-            File.Replace(file + ".new", file, null);
+            StandInPhone.Replace("apps.json", change(JArray.Parse(StandInPhone.Read("apps.json"))).ToString());
         }
 
         private static JObject App(string package)

@@ -88,6 +88,15 @@ namespace QualaRix.Tests
             return File.ReadAllText(Path.Combine(Folder, name));
         }
 
+        /// <summary>Replaces a phone file whole, as the phone stores its files (the agent reads them meanwhile).</summary>
+        public static string Replace(string name, string text)
+        {
+            string file = Path.Combine(Folder, name);
+            File.WriteAllText(file + ".new", text);
+            File.Replace(file + ".new", file, null);
+            return file;
+        }
+
         private static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);

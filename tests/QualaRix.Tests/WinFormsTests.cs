@@ -35,13 +35,10 @@ namespace QualaRix.Tests
             Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => { });
         }
 
-        /// <summary>The sample phone's apps (replaced whole, as the phone stores its files).</summary>
+        /// <summary>The sample phone's apps.</summary>
         private static string PutSampleApps()
         {
-            string apps = Path.Combine(StandInPhone.Folder, "apps.json");
-            File.Copy(Path.Combine(StandInPhone.Root, "stubs", "phone", "sample", "apps.json"), apps + ".new", true);
-            File.Replace(apps + ".new", apps, null);
-            return apps;
+            return StandInPhone.Replace("apps.json", File.ReadAllText(Path.Combine(StandInPhone.Root, "stubs", "phone", "sample", "apps.json")));
         }
 
         /// <summary>The sample phone's apps, connected, with the app lists read again.</summary>

@@ -21,7 +21,7 @@ namespace QualaRix
         {
             form.Show();
             // Off Windows there is no user32: WinForms restores and activates the form itself.
-            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            if (!SuspensionFrame.Win32.OnWindows)
             {
                 form.WindowState = FormWindowState.Normal;
                 form.Activate();

@@ -264,7 +264,7 @@ namespace QualaRix.Default
                 // Any open popup is closed first so it is not left behind at the old position.
                 DialogClose();            
                 // Off Windows there is no user32 and no system move loop.
-                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                if (QualaRix.SuspensionFrame.Win32.OnWindows)
                 {
                     // The panel holds the mouse capture after the button press, so it must let go
                     // before the system move loop can track the drag.

@@ -371,7 +371,7 @@ namespace QualaRix.SuspensionFrame
             // Releasing capture and sending WM_SYSCOMMAND with SC_MOVE + HTCAPTION (0xF010 + 0x2 =
             // 0xF012) makes Windows run its move loop as if the title bar were dragged.
             // Off Windows there is no user32 and no system move loop.
-            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            if (Win32.OnWindows)
             {
                 ReleaseCapture();
                 SendMessage(f.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
@@ -420,7 +420,7 @@ namespace QualaRix.SuspensionFrame
             }
             Form f = Application.OpenForms["PerPixelAlphaForm"];
             // Off Windows there is no user32 and no system move loop.
-            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            if (Win32.OnWindows)
             {
                 ReleaseCapture();
                 SendMessage(f.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);

@@ -107,7 +107,7 @@ namespace QualaRix.SuspensionFrame
             // Any button starts the system move loop; SC_MOVE + HTCAPTION sends 0xF012, the same
             // move as a title-bar drag.
             // Off Windows there is no user32 and no system move loop.
-            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            if (Win32.OnWindows)
             {
                 ReleaseCapture();
                 SendMessage(this.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);

@@ -51,7 +51,7 @@ namespace QualaRix.SuspensionFrame
             public byte AlphaFormat;
         }
 
-        private static readonly bool OnWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+        internal static readonly bool OnWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
         // Off Windows there is no user32 or gdi32: a memory DC is a number that remembers the
         // bitmap selected into it, and UpdateLayeredWindow shows that bitmap as the form's
