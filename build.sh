@@ -24,9 +24,9 @@ run_tests() {
     local work
     work=$(mktemp -d)
     # xunit runs the tests in the folder of the test assembly, bin/. The code's Windows paths
-    # (C:\Users\Public\...) are plain file names here, so they land there: each run starts
-    # without them. ADBCommand starts adb in "C:\", which must exist.
-    rm -rf bin/C:*
+    # (C:\Users\Public\..., AppFiles\<package>.apk) are plain file names here, so they land
+    # there: each run starts without them. ADBCommand starts adb in "C:\", which must exist.
+    rm -rf bin/C:* bin/AppFiles*
     mkdir -p "bin/C:\\"
     local xml="$work/results.xml"
     local xvfb=""

@@ -37,7 +37,7 @@ namespace QualaRix.Tests
         public void ConnectInstallsTheMissingAgentAndRecordsTheConnection()
         {
             ChangeApps(apps => new JArray(apps.Where(a => (string)a["packageName"] != "com.zalronia.market")));
-            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
             Assert.NotNull(App("com.zalronia.market"));
             Assert.True(DataCache<bool>.GetCache(DataCacheKey.DeviceIsConnected));
             Assert.Equal("Xiaomi", DataCache<ServerResult<ServerAboutPhone>>.GetCache(DataCacheKey.PhoneInformation).data.Brand);
@@ -47,7 +47,7 @@ namespace QualaRix.Tests
         public void ConnectUpdatesAnOldAgentAndFailsWithoutAPhone()
         {
             ChangeApps(apps => { apps.OfType<JObject>().First(a => (string)a["packageName"] == "com.zalronia.market")["currentVersionCode"] = 1; return apps; });
-            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
             Assert.Equal(3, (int)App("com.zalronia.market")["currentVersionCode"]);
 
             string about = Path.Combine(StandInPhone.Folder, "about.json");
@@ -83,9 +83,7 @@ namespace QualaRix.Tests
         [Fact]
         public void AppManagementListsMovesAndUninstalls()
         {
-            Assert.True(Factory.iConnectService.ConnecttingPhone());
-            // The connection refreshes the app lists in the background; this waits for it.
-            Factory.iAppManageService.GetUpdgradeAppList();
+            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
             var apps = Factory.iAppManageService.GetAppList(false);
             Assert.Contains(apps, a => a.PackageName == "com.tencent.mm");
             Assert.Contains(Factory.iAppManageService.GetAppList(true), a => a.PackageName == "com.android.settings");

@@ -74,7 +74,7 @@ namespace QualaRix.Tests
             Action<PhoneConnectStatusEventArgs> record = e => connected.Add(e.IsConnect);
             ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<PhoneConnectEvent>().Subscribe(record);
 
-            Assert.True(ServiceLocator.Current.GetInstance<IConnectService>().ConnecttingPhone());
+            Assert.True(StandInPhone.Connect(ServiceLocator.Current.GetInstance<IConnectService>().ConnecttingPhone));
             Assert.True(ServiceLocator.Current.GetInstance<QualaRix.Common.AppContext>().HasConnected);
 
             string about = Path.Combine(StandInPhone.Folder, "about.json");

@@ -51,13 +51,10 @@ namespace QualaRix.Tests
                         using (var client = new TcpClient("127.0.0.1", 6100))
                         {
                         }
-                        // The program fills its app lists once, at the first connection; a second
-                        // fill at the same moment (a test's, while a connection's runs on) would
-                        // race the first in the program's caches. So the first is made here.
-                        if (QualaRix.Model.DataCache<System.Collections.Generic.IList<QualaRix.Model.AppDetail>>.GetCache(QualaRix.Model.DataCacheKey.UpdateAppList) == null
-                            && QualaRix.Service.Factory.iConnectService.ConnecttingPhone())
+                        // The first connection fills the program's app lists.
+                        if (UpgradeList() == null)
                         {
-                            QualaRix.Service.Factory.iAppManageService.GetUpdgradeAppList();
+                            Connect(QualaRix.Service.Factory.iConnectService.ConnecttingPhone);
                         }
                         return Folder;
                     }
@@ -68,6 +65,28 @@ namespace QualaRix.Tests
                 }
                 throw new InvalidOperationException("the stand-in phone's agent did not start");
             }
+        }
+
+        private static object UpgradeList()
+        {
+            return QualaRix.Model.DataCache<System.Collections.Generic.IList<QualaRix.Model.AppDetail>>.GetCache(QualaRix.Model.DataCacheKey.UpdateAppList);
+        }
+
+        /// <summary>
+        /// Connects (the program's own connection, as a test starts it) and, when that succeeds,
+        /// waits for the app lists the connection reads again in the background; the upgrade list
+        /// is stored last. Two such reads at once race in the program's caches, as they would if
+        /// the user refreshed during one, so no test goes on while one runs.
+        /// </summary>
+        public static bool Connect(Func<bool> connect)
+        {
+            var before = UpgradeList();
+            bool connected = connect();
+            for (int i = 0; connected && i < 300 && ReferenceEquals(before, UpgradeList()); i++)
+            {
+                Thread.Sleep(100);
+            }
+            return connected;
         }
 
         public static void Stop()

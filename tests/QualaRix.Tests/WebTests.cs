@@ -38,7 +38,7 @@ namespace QualaRix.Tests
             Assert.Equal("com.example.game", result.AppStoreAppList.list.Single().packageName);
             Assert.Contains("keywords=%e5%be%ae", Factory.iSearchService.GetAppStoreUri("微", true));
             // The phone's apps, as the connection has just read them (the agent app among them).
-            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
             QualaRix.Communicate.Appinfo.SocketGetAppList(false);
             Assert.Equal("com.tencent.mm", Factory.iSearchService.Search("微").MobileAppList.Single().PackageName);
         }
@@ -101,8 +101,7 @@ namespace QualaRix.Tests
         [Fact]
         public void UpdatableAppsCanBeIgnored()
         {
-            Assert.True(Factory.iConnectService.ConnecttingPhone());
-            Factory.iAppManageService.ReGetAppData();
+            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
             var updates = Factory.iAppManageService.GetUpdgradeAppList();
             var mm = updates.Single(a => a.PackageName == "com.tencent.mm");
             Assert.True(Factory.iAppManageService.IgnoreApp(mm));

@@ -35,18 +35,22 @@ namespace QualaRix.Tests
             Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => { });
         }
 
-        /// <summary>The sample phone's apps.</summary>
+        /// <summary>The sample phone's apps, with the packages an uninstall took off the phone.</summary>
         private static string PutSampleApps()
         {
-            return StandInPhone.Replace("apps.json", File.ReadAllText(Path.Combine(StandInPhone.Root, "stubs", "phone", "sample", "apps.json")));
+            string sample = Path.Combine(StandInPhone.Root, "stubs", "phone", "sample");
+            foreach (var apk in Directory.GetFiles(Path.Combine(sample, "apks")))
+            {
+                File.Copy(apk, Path.Combine(StandInPhone.Folder, "apks", Path.GetFileName(apk)), true);
+            }
+            return StandInPhone.Replace("apps.json", File.ReadAllText(Path.Combine(sample, "apps.json")));
         }
 
         /// <summary>The sample phone's apps, connected, with the app lists read again.</summary>
         private static string SampleApps()
         {
             string apps = PutSampleApps();
-            Assert.True(Factory.iConnectService.ConnecttingPhone());
-            Factory.iAppManageService.ReGetAppData();
+            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
             Until(() => Factory.iAppManageService.GetAppList(false).Any(a => a.PackageName == "com.example.notes"));
             return apps;
         }
@@ -126,12 +130,15 @@ namespace QualaRix.Tests
         {
             var view = new UnConnectView(null, true);
             DataCache<bool>.AddCache(DataCacheKey.AdbDevice, false);
-            view.ThreadProc();
-            for (int i = 0; i < 300 && !DataCache<bool>.GetCache(DataCacheKey.AdbDevice); i++)
+            Assert.True(StandInPhone.Connect(() =>
             {
-                Thread.Sleep(100);
-            }
-            Assert.True(DataCache<bool>.GetCache(DataCacheKey.AdbDevice));
+                view.ThreadProc();
+                for (int i = 0; i < 300 && !DataCache<bool>.GetCache(DataCacheKey.AdbDevice); i++)
+                {
+                    Thread.Sleep(100);
+                }
+                return DataCache<bool>.GetCache(DataCacheKey.AdbDevice);
+            }));
             Assert.True(DataCache<bool>.GetCache(DataCacheKey.IsLastPhoneConnect));
             Assert.Equal("MI 3", DataCache<ServerResult<ServerAboutPhone>>.GetCache(DataCacheKey.PhoneInformation).data.Model);
             Assert.Contains("已连接：Xiaomi MI 3", Descendants(new UnConnectView(null)).Select(c => c.Text));
@@ -156,7 +163,7 @@ namespace QualaRix.Tests
             var settings = Factory.iSettingsService.ReadSettings();
             settings.FileSavePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Assert.True(Factory.iSettingsService.SaveSettings(settings));
-            Assert.True(Factory.iConnectService.ConnecttingPhone());
+            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
             Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => { });
             LocalDbHelper.DeleteAll<AppDetail>();
             LocalDbHelper.Save(new AppDetail { AppName = "开心消消乐", PackageName = "com.example.game", AppStatus = AppStatus.WaitDownload });
@@ -198,11 +205,13 @@ namespace QualaRix.Tests
                     Click(form, "批量卸载");
                     Until(() => !File.ReadAllText(apps).Contains("com.tencent.mm") && !File.ReadAllText(apps).Contains("com.example.notes"));
                     Assert.Contains("com.zalronia.market", File.ReadAllText(apps));
+                    // The page drops the rows, and the program its cached apps, once the phone has answered.
+                    Until(() => !Shows(form, "微信") && !Shows(form, "便签"));
                 }
             }
             finally
             {
-                PutSampleApps();
+                SampleApps();
             }
         }
 
