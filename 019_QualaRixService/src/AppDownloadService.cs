@@ -344,6 +344,8 @@ namespace QualaRix.Service
                             AppDownLoad(appdetail);
                             break;
                         case AppStatus.下载暂停:
+                            // Going on: the read loop stops on a paused cache entry, so it is downloading again.
+                            appdetail.AppStatus = AppStatus.下载中;
                             AppDownLoad(appdetail);
                             break;
                         default:
@@ -452,13 +454,14 @@ namespace QualaRix.Service
                                             isPause = false;
                                             break;
                                         }
+                                        // Set before the task centre is told: a pause made while it redraws stays.
+                                        appdetail.AppStatus = AppStatus.下载中;
                                         count++;
                                         if (count >= 200)
                                         {
                                             iTaskCenterService.AddTaskCenterCache(appdetail);
                                             count = 0;
                                         }
-                                        appdetail.AppStatus = AppStatus.下载中;
                                     }
                                 }
                                 if (isPause)

@@ -67,7 +67,7 @@ namespace QualaRix.Tests
             }
         }
 
-        private static object UpgradeList()
+        public static object UpgradeList()
         {
             return QualaRix.Model.DataCache<System.Collections.Generic.IList<QualaRix.Model.AppDetail>>.GetCache(QualaRix.Model.DataCacheKey.UpdateAppList);
         }

@@ -23,11 +23,12 @@ namespace QualaRix.Tests
         {
             StandInPhone.Start();
             Locator.None();
+            Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => { });
         }
 
         /// <summary>
-        /// The test's windows are gone: their change handlers go too. A download still finishing
-        /// raises the top bar's badge, which the running program always has.
+        /// The test's windows are gone: their change handlers go too. A download raises the top
+        /// bar's badge, which the running program always has.
         /// </summary>
         public void Dispose()
         {
@@ -164,7 +165,6 @@ namespace QualaRix.Tests
             settings.FileSavePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Assert.True(Factory.iSettingsService.SaveSettings(settings));
             Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
-            Factory.iRegisterService.RegisterContainer(RegisterType.TopRedPointRaise, e => { });
             LocalDbHelper.DeleteAll<AppDetail>();
             LocalDbHelper.Save(new AppDetail { AppName = "开心消消乐", PackageName = "com.example.game", AppStatus = AppStatus.WaitDownload });
             LocalDbHelper.Save(new AppDetail { AppName = "掌上阅读", PackageName = "com.example.reader", AppStatus = AppStatus.Complete,
@@ -179,6 +179,42 @@ namespace QualaRix.Tests
                 Until(() => StandInPhone.Read("apps.json").Contains("com.example.reader"));
             }
             Assert.True(File.Exists(Path.Combine(settings.FileSavePath, "com.example.reader")));
+        }
+
+        [Fact]
+        public void APausedDownloadGoesOnToItsEndAndInstalls()
+        {
+            // An APK large enough to be still downloading when it is paused.
+            using (var zip = Ionic.Zip.ZipFile.Read(Path.Combine(StandInWeb.Start(), "apks", "com.example.game.apk")))
+            {
+                zip.CompressionLevel = Ionic.Zlib.CompressionLevel.None;
+                zip.AddEntry("assets/pad", new byte[16 << 20]);
+                zip.Save();
+            }
+            var settings = Factory.iSettingsService.ReadSettings();
+            settings.FileSavePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Assert.True(Factory.iSettingsService.SaveSettings(settings));
+            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
+            LocalDbHelper.DeleteAll<AppDetail>();
+            LocalDbHelper.Save(new AppDetail { AppName = "开心消消乐", PackageName = "com.example.game", AppStatus = AppStatus.WaitDownload,
+                ApkDownloadPath = "http://appstore.example/apk/com.example.game.apk" });
+            using (var form = Show(f => new QualaRix.TaskCenters.TaskCenter()))
+            {
+                ClickAfter(form, "正在下载");
+                Until(() => Shows(form, "等待下载"));
+                ClickAfter(form, "开心消消乐", true);
+                Click(form, "[开心消消乐_install]");
+                // The download goes on until it waits for the page to show its progress, and is paused meanwhile.
+                Assert.True(SpinWait.SpinUntil(() => Factory.iTaskCenterService.GetTaskCenterCache("开心消消乐").AppStatus == AppStatus.Down, 30000));
+                Thread.Sleep(500);
+                Click(form, "全部暂停");
+                Until(() => Factory.iAppDownloadService.GetTaskCenterAll().Single().AppStatus == AppStatus.Pause);
+                var lists = StandInPhone.UpgradeList();
+                Click(form, "[开心消消乐_install]");
+                // Once installed, the program reads the phone's apps again.
+                Until(() => !ReferenceEquals(lists, StandInPhone.UpgradeList()));
+            }
+            Assert.Contains("com.example.game", StandInPhone.Read("apps.json"));
         }
 
         [Fact]
