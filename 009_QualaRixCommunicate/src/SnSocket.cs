@@ -95,7 +95,8 @@ namespace QualaRix.Communicate
                 // next GetSocket reconnects.
                 SocketPool.GetInstance().Destroy();
 
-                if (ServiceLocator.Current.GetInstance<AppContext>().IsConnect == ConnectStatus.Disconnected)
+                // The WinForms program sets no locator (and keeps no AppContext).
+                if (ServiceLocator.IsLocationProviderSet && ServiceLocator.Current.GetInstance<AppContext>().IsConnect == ConnectStatus.Disconnected)
                 {
                     SMS.NotifySmsAsync();
                 }

@@ -61,11 +61,26 @@ namespace Snadb
             }
         }
 
-        /// <summary>Changes a stored list or object under the lock and stores it again.</summary>
+        /// <summary>Changes a stored list or object under the lock and stores it again. The adb
+        /// processes and the agent change the files at the same time, so the lock also holds the
+        /// folder's .lock file, which the system frees when the process ends.</summary>
         public JToken Update(string name, Func<JToken, JToken> change, string empty = "[]")
         {
             lock (gate)
+            using (var hold = new FileStream(Path.Combine(Folder, ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
             {
+                for (bool held = false; !held; )
+                {
+                    try
+                    {
+                        hold.Lock(0, 1);
+                        held = true;
+                    }
+                    catch (IOException)
+                    {
+                        System.Threading.Thread.Sleep(5);
+                    }
+                }
                 var value = change(Read(name, empty));
                 Write(name, value);
                 return value;

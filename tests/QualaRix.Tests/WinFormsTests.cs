@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 using QualaRix.Connectivity;
 using QualaRix.Common.Tools;
 using QualaRix.Model;
@@ -244,6 +245,47 @@ namespace QualaRix.Tests
                     // The page drops the rows, and the program its cached apps, once the phone has answered.
                     Until(() => !Shows(form, "微信") && !Shows(form, "便签"));
                 }
+            }
+            finally
+            {
+                SampleApps();
+            }
+        }
+
+        [Fact]
+        public void BatchUpgradeBringsEveryTickedAppToItsNewVersion()
+        {
+            // 微信 and two of the store's apps, at versions older than the store's.
+            var list = JArray.Parse(File.ReadAllText(PutSampleApps()));
+            var mm = list.OfType<JObject>().First(a => (string)a["packageName"] == "com.tencent.mm");
+            foreach (var app in new[] { "开心消消乐 com.example.game", "掌上阅读 com.example.reader" }.Select(a => a.Split(' ')))
+            {
+                var old = (JObject)mm.DeepClone();
+                old["appName"] = app[0];
+                old["packageName"] = app[1];
+                old["currentVersionCode"] = 1;
+                list.Add(old);
+            }
+            string apps = StandInPhone.Replace("apps.json", list.ToString());
+            var settings = Factory.iSettingsService.ReadSettings();
+            settings.FileSavePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Assert.True(Factory.iSettingsService.SaveSettings(settings));
+            try
+            {
+                Factory.iAppManageService.ReGetAppData();
+                using (var form = Show(f => new QualaRix.AppManage.AppManageList()))
+                {
+                    Until(() => Shows(form, "微信"));
+                    ClickAfter(form, "可升级");
+                    Until(() => Shows(form, "开心消消乐") && Shows(form, "掌上阅读"));
+                    Press(Descendants(form).OfType<CheckBox>().First(c => c.Text == "全选"));
+                    Click(form, "一键升级");
+                    Until(() => !Shows(form, "微信") && !Shows(form, "开心消消乐") && !Shows(form, "掌上阅读"));
+                    // Each install reads the phone's apps again, and with them what can be upgraded.
+                    Until(() => Factory.iAppManageService.GetUpdgradeAppList().Count == 0);
+                }
+                var upgraded = JArray.Parse(File.ReadAllText(apps)).OfType<JObject>().ToDictionary(a => (string)a["packageName"], a => (int)a["currentVersionCode"]);
+                Assert.Equal(new[] { 421, 10, 5 }, new[] { "com.tencent.mm", "com.example.game", "com.example.reader" }.Select(p => upgraded[p]));
             }
             finally
             {

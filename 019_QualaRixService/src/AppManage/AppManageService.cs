@@ -747,7 +747,7 @@ namespace QualaRix.Service.AppManage
             // below stores new data.
             DataCache<ServerResult<IList<ServerAppDetail>>>.RemoveCache(DataCacheKey.SystemAppList);
             DataCache<ServerResult<IList<ServerAppDetail>>>.RemoveCache(DataCacheKey.OtherAppList);
-            DataCache<AppDetail>.RemoveCache(DataCacheKey.UpdateAppList);
+            DataCache<IList<AppDetail>>.RemoveCache(DataCacheKey.UpdateAppList);
             Factory.iAppManageService.RefreshAppDataCache();
         }
 
@@ -781,6 +781,12 @@ namespace QualaRix.Service.AppManage
         {
             var sucessFlag = false;
             var otherApplist = DataCache<ServerResult<IList<ServerAppDetail>>>.GetCache(DataCacheKey.OtherAppList);
+            // Not cached while ReGetAppData reads the lists again (after each install), and that
+            // read brings the change.
+            if (otherApplist == null)
+            {
+                return;
+            }
             // Third-party apps are searched first and system apps only when no match is found.
             // Fields are overwritten in place; a package in neither list is not added.
             foreach (var item in otherApplist.data)
