@@ -6,12 +6,18 @@ using Microsoft.Practices.Prism.Regions;
 namespace QualaRix.Infrastructure
 {
     /// <summary>
-    /// Closing the shell's overlay regions and giving the main window the focus back.
+    /// Closing the shell's overlay regions and giving the main window the focus back, on the UI
+    /// thread whichever thread asks.
     /// </summary>
     public static class RegionViewsManager
     {
         public static void ShellWindowsFocus()
         {
+            if (Application.Current != null && !Application.Current.Dispatcher.CheckAccess())
+            {
+                Application.Current.Dispatcher.Invoke(new System.Action(ShellWindowsFocus));
+                return;
+            }
             if (Application.Current != null && Application.Current.MainWindow != null)
             {
                 Application.Current.MainWindow.Activate();
@@ -36,6 +42,11 @@ namespace QualaRix.Infrastructure
 
         private static void Close(string regionName)
         {
+            if (Application.Current != null && !Application.Current.Dispatcher.CheckAccess())
+            {
+                Application.Current.Dispatcher.Invoke(new System.Action(() => Close(regionName)));
+                return;
+            }
             var regions = ServiceLocator.Current.GetInstance<IRegionManager>().Regions;
             if (regions.ContainsRegionWithName(regionName))
             {

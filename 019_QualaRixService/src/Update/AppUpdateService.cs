@@ -213,7 +213,8 @@ namespace QualaRix.Service.Update
         private void ConnectAndNavigationToIndexPage()
         {
             Uri uri = new Uri(ViewNames.ConnectView, UriKind.Relative);
-            _regionManager.RequestNavigate(RegionNames.DialogRegion, uri);
+            // UpdateStart runs on a worker task; regions are the UI thread's.
+            Application.Current.Dispatcher.Invoke(new Action(() => _regionManager.RequestNavigate(RegionNames.DialogRegion, uri)));
         }
 
         private void ConnectPhone()

@@ -1,3 +1,7 @@
+using System;
+using Microsoft.Practices.Prism.Events;
+using QualaRix.IService.DefineEvents;
+using QualaRix.Model.Client.DefineEventArgs;
 using QualaRix.TaskCenter.ViewModels;
 
 namespace QualaRix.TaskCenter.Views
@@ -7,7 +11,7 @@ namespace QualaRix.TaskCenter.Views
     /// </summary>
     public partial class AppStoreView
     {
-        public AppStoreView(AppStoreViewModel viewModel)
+        public AppStoreView(AppStoreViewModel viewModel, IEventAggregator eventAggregator)
         {
             InitializeComponent();
             DataContext = viewModel;
@@ -20,6 +24,22 @@ namespace QualaRix.TaskCenter.Views
                 address = url;
                 browser.OpenUrl(url);
             };
+            eventAggregator.GetEvent<ShowTaskCenterEvent>().Subscribe(ShowBrowser);
+            eventAggregator.GetEvent<CloseApplicationEvent>().Subscribe(FreeBrowser);
+        }
+
+        /// <summary>
+        /// The browser is a WinForms control, drawn over any WPF element above it, so it is hidden
+        /// while the task centre, the search box or an exit dialog is open over the store.
+        /// </summary>
+        private void ShowBrowser(ShowTaskCenterEventArgs e)
+        {
+            Dispatcher.Invoke(new Action(() => browser.Visible = e.IsAppStoreShow));
+        }
+
+        private void FreeBrowser(CloseApplicationEventArgs e)
+        {
+            Dispatcher.Invoke(new Action(browser.Free));
         }
     }
 }
