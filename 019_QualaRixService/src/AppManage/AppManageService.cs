@@ -21,6 +21,8 @@ namespace QualaRix.Service.AppManage
     /// </summary>
     public class AppManageService : IAppManageService
     {
+        private static readonly object _lockReGetAppData = new object();
+
         #region 基础服务
         /// <summary>
         /// 获取所有App
@@ -172,10 +174,14 @@ namespace QualaRix.Service.AppManage
                     {
                         // The market package is removed from appman.data before the list is built,
                         // so it never appears in the system or third-party lists.
-                        var marketApp = appman.data.FirstOrDefault(s => s.PackageName == "com.zalronia.market");
-                        if (marketApp != null)
+                        // The cached list is shared: two removals at once dropped another app too.
+                        lock (appman.data)
                         {
-                            appman.data.Remove(marketApp);
+                            var marketApp = appman.data.FirstOrDefault(s => s.PackageName == "com.zalronia.market");
+                            if (marketApp != null)
+                            {
+                                appman.data.Remove(marketApp);
+                            }
                         }
                     }
                     catch (Exception ex)
@@ -744,11 +750,15 @@ namespace QualaRix.Service.AppManage
         public void ReGetAppData()
         {
             // Once these keys are removed, readers of the lists block again until the refresh
-            // below stores new data.
-            DataCache<ServerResult<IList<ServerAppDetail>>>.RemoveCache(DataCacheKey.SystemAppList);
-            DataCache<ServerResult<IList<ServerAppDetail>>>.RemoveCache(DataCacheKey.OtherAppList);
-            DataCache<IList<AppDetail>>.RemoveCache(DataCacheKey.UpdateAppList);
-            Factory.iAppManageService.RefreshAppDataCache();
+            // below stores new data. One refresh at a time: after installs at once, overlapping
+            // refreshes stored lists read before the later installs last.
+            lock (_lockReGetAppData)
+            {
+                DataCache<ServerResult<IList<ServerAppDetail>>>.RemoveCache(DataCacheKey.SystemAppList);
+                DataCache<ServerResult<IList<ServerAppDetail>>>.RemoveCache(DataCacheKey.OtherAppList);
+                DataCache<IList<AppDetail>>.RemoveCache(DataCacheKey.UpdateAppList);
+                Factory.iAppManageService.RefreshAppDataCache();
+            }
         }
 
 
