@@ -13,9 +13,8 @@ namespace QualaRix.Infrastructure
     {
         public static void ShellWindowsFocus()
         {
-            if (Application.Current != null && !Application.Current.Dispatcher.CheckAccess())
+            if (ElsewhereThanUiThread(ShellWindowsFocus))
             {
-                Application.Current.Dispatcher.Invoke(new System.Action(ShellWindowsFocus));
                 return;
             }
             if (Application.Current != null && Application.Current.MainWindow != null)
@@ -42,9 +41,8 @@ namespace QualaRix.Infrastructure
 
         private static void Close(string regionName)
         {
-            if (Application.Current != null && !Application.Current.Dispatcher.CheckAccess())
+            if (ElsewhereThanUiThread(() => Close(regionName)))
             {
-                Application.Current.Dispatcher.Invoke(new System.Action(() => Close(regionName)));
                 return;
             }
             var regions = ServiceLocator.Current.GetInstance<IRegionManager>().Regions;
@@ -56,6 +54,19 @@ namespace QualaRix.Infrastructure
                 }
             }
             ShellWindowsFocus();
+        }
+
+        /// <summary>
+        /// Off the UI thread, runs the work there instead and answers true.
+        /// </summary>
+        private static bool ElsewhereThanUiThread(System.Action work)
+        {
+            if (Application.Current == null || Application.Current.Dispatcher.CheckAccess())
+            {
+                return false;
+            }
+            Application.Current.Dispatcher.Invoke(work);
+            return true;
         }
     }
 }
