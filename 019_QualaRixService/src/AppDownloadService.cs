@@ -285,11 +285,12 @@ namespace QualaRix.Service
                 var result = ADBManager.UpdateApp(path);
                 if (result.IndexOf("Success") != -1)
                 {
+                    // The app lists are read again before the task reads 已完成: its waiters count them.
+                    Factory.iAppManageService.ReGetAppData();
                     appdetail.CompleteDate = DateTime.Now;
                     appdetail.AppStatus = AppStatus.已完成;
                     SaveLocalData(appdetail);
                     iTaskCenterService.AddTaskCenterCache(appdetail);
-                    Factory.iAppManageService.ReGetAppData();
                 }
                 else
                 {

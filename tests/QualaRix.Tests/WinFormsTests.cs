@@ -103,13 +103,16 @@ namespace QualaRix.Tests
             return form;
         }
 
-        /// <summary>Runs the window's messages until done holds (the workers Invoke onto it).</summary>
+        /// <summary>
+        /// Runs the window's messages until done holds. The workers Invoke onto it, and the program's
+        /// message loop answers them at once.
+        /// </summary>
         private static void Until(Func<bool> done)
         {
-            for (int i = 0; i < 600 && !done(); i++)
+            for (int i = 0; i < 6000 && !done(); i++)
             {
                 Application.DoEvents();
-                Thread.Sleep(50);
+                Thread.Sleep(5);
             }
             Assert.True(done());
         }
@@ -275,14 +278,20 @@ namespace QualaRix.Tests
                 Factory.iAppManageService.ReGetAppData();
                 using (var form = Show(f => new QualaRix.AppManage.AppManageList()))
                 {
-                    Until(() => Shows(form, "微信"));
+                    Until(() => Shows(form, "微信") && Shows(form, "掌上阅读"));
+                    // One row's 升级, then the rest at once: the 可升级 badge counts the lists as the
+                    // phone has them once each install is done.
+                    Func<string> upgradable = () => { var all = Descendants(form).ToList(); return all[all.FindIndex(c => c.Text == "可升级") + 1].Text; };
+                    var shown = Descendants(form).ToList();
+                    Press(shown.Skip(shown.FindIndex(c => c.Text == "掌上阅读")).First(c => c.Text == "升级"));
+                    Until(() => upgradable() == "2");
                     ClickAfter(form, "可升级");
-                    Until(() => Shows(form, "开心消消乐") && Shows(form, "掌上阅读"));
+                    Until(() => Shows(form, "开心消消乐") && !Shows(form, "掌上阅读"));
                     Press(Descendants(form).OfType<CheckBox>().First(c => c.Text == "全选"));
                     Click(form, "一键升级");
-                    Until(() => !Shows(form, "微信") && !Shows(form, "开心消消乐") && !Shows(form, "掌上阅读"));
+                    Until(() => !Shows(form, "微信") && !Shows(form, "开心消消乐"));
                     // Each install reads the phone's apps again, and with them what can be upgraded.
-                    Until(() => Factory.iAppManageService.GetUpdgradeAppList().Count == 0);
+                    Until(() => Factory.iAppManageService.GetUpdgradeAppList().Count == 0 && upgradable() == "0");
                 }
                 var upgraded = JArray.Parse(File.ReadAllText(apps)).OfType<JObject>().ToDictionary(a => (string)a["packageName"], a => (int)a["currentVersionCode"]);
                 Assert.Equal(new[] { 421, 10, 5 }, new[] { "com.tencent.mm", "com.example.game", "com.example.reader" }.Select(p => upgraded[p]));

@@ -1776,7 +1776,7 @@ namespace QualaRix.AppManage
 
         void ExcuteCount()
         {
-            // After an install the lists are read again (ReGetAppData): the badges wait for them.
+            // While an install reads the lists again (ReGetAppData), the badges wait for them.
             iAppManageService.GetAppList(false);
             // Badge updates touch the document, so they are marshalled to the UI thread. Any
             // failure while counting leaves the badges as they were.
