@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using QualaRix.Common.DeviceInfo;
 using QualaRix.Common.Tools;
 using QualaRix.Model;
@@ -34,6 +36,27 @@ namespace QualaRix.Tests
             Assert.Equal(0, LocalDbHelper.Delete<PNPInfo>(first));
             Assert.Equal(-1, LocalDbHelper.Delete<PNPInfo>(first));
             Assert.Single(LocalDbHelper.GetList<PNPInfo>());
+        }
+
+        [Fact]
+        public void SavesOfTheTaskListAtOnceKeepEveryTask()
+        {
+            // A finished task, then two downloads saving their state while the task centre reads
+            // the list to redraw it.
+            LocalDbHelper.DeleteAll<AppDetail>();
+            LocalDbHelper.Save(new AppDetail { AppName = "便签", AppStatus = AppStatus.Complete });
+            var threads = new[] { "微信", "开心消消乐" }.Select(name => new Thread(() =>
+            {
+                var task = new AppDetail { AppName = name, AppStatus = AppStatus.Downing };
+                for (int i = 0; i < 40; i++)
+                {
+                    LocalDbHelper.Save(task);
+                }
+            })).Concat(new[] { new Thread(() => { for (int i = 0; i < 40; i++) LocalDbHelper.GetList<AppDetail>(); }) }).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.Equal(new[] { "便签", "开心消消乐", "微信" }, LocalDbHelper.GetList<AppDetail>().Select(t => t.AppName).OrderBy(n => n));
+            LocalDbHelper.DeleteAll<AppDetail>();
         }
 
         [Fact]

@@ -201,6 +201,9 @@ namespace QualaRix.Common.Tools
             {
                 string fileName = string.Empty;
                 FileStream fs = null;
+                // Reads, rewrites and deletes of a file take turns: a rewrite while another thread
+                // had the file open left it empty, and the next save wrote back only its record.
+                lock (_localSemaphore)
                 try
                 {
                     fileName = _xmlDbDirectoryPath + FileName<T>();
@@ -288,6 +291,7 @@ namespace QualaRix.Common.Tools
             string fileName = string.Empty;
             FileStream fs = null;
 
+            lock (_localSemaphore)
             try
             {
                 fileName = _xmlDbDirectoryPath + FileName<T>();
@@ -429,6 +433,7 @@ namespace QualaRix.Common.Tools
             string fileName = string.Empty;
             FileStream fs = null;
 
+            lock (_localSemaphore)
             try
             {
                 fileName = _xmlDbDirectoryPath + FileName<T>();
