@@ -318,6 +318,21 @@ namespace QualaRix.Tests
         }
 
         [Fact]
+        public void TheTopBarsCloseTakesTheTrayIconWithTheWindow()
+        {
+            var settings = Factory.iSettingsService.ReadSettings();
+            settings.IsCloseApp = false;
+            Assert.True(Factory.iSettingsService.SaveSettings(settings));
+            // Not shown, so the window's start-up (the upgrade check, on its Shown) does not begin.
+            var main = new MainForm();
+            var icon = (NotifyIcon)typeof(MainForm).GetField("notifyIcon1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+            Assert.True(icon.Visible);
+            Click(main, "关闭");
+            Assert.True(main.IsDisposed);
+            Assert.False(icon.Visible);
+        }
+
+        [Fact]
         public void TheTrayIconBringsTheWindowBack()
         {
             using (var main = new MainForm())

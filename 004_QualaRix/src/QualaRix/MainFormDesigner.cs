@@ -306,6 +306,8 @@ namespace QualaRix
         {
             if (disposing && (components != null))
             {
+                // The tray icon goes before the window (the top bar's 关闭 disposes it).
+                notifyIcon1.Visible = false;
                 components.Dispose();
             }
             base.Dispose(disposing);

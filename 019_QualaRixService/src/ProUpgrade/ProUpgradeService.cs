@@ -172,6 +172,13 @@ namespace QualaRix.Service.ProUpgrade
             QualaRix.Common.ADB.ADBCommand.KillProcess("adb");
             QualaRix.Common.ADB.ADBCommand.KillProcess("snadb");
             QualaRix.Common.ADB.ADBCommand.KillProcess("adbZh");
+            // The program's window goes first, and its tray icon with it, as the top bar's 关闭
+            // ends it: an icon still shown at the exit made Mono's finalizer crash.
+            var mainForm = System.Windows.Forms.Application.OpenForms["MainForm"];
+            if (mainForm != null)
+            {
+                mainForm.Invoke(new System.Windows.Forms.MethodInvoker(mainForm.Dispose));
+            }
             Environment.Exit(0);
         }
 
