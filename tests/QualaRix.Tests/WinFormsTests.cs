@@ -130,6 +130,13 @@ namespace QualaRix.Tests
             Press(box ? all.Take(at).OfType<CheckBox>().Last() : all[at + 1]);
         }
 
+        /// <summary>What the page shows right after the text (a tab's count).</summary>
+        private static string After(Control page, string text)
+        {
+            var all = Descendants(page).ToList();
+            return all[all.FindIndex(c => c.Text == text) + 1].Text;
+        }
+
         [Fact]
         public void ConnectViewConnectsThePhoneAndShowsIt()
         {
@@ -281,17 +288,16 @@ namespace QualaRix.Tests
                     Until(() => Shows(form, "微信") && Shows(form, "掌上阅读"));
                     // One row's 升级, then the rest at once: the 可升级 badge counts the lists as the
                     // phone has them once each install is done.
-                    Func<string> upgradable = () => { var all = Descendants(form).ToList(); return all[all.FindIndex(c => c.Text == "可升级") + 1].Text; };
                     var shown = Descendants(form).ToList();
                     Press(shown.Skip(shown.FindIndex(c => c.Text == "掌上阅读")).First(c => c.Text == "升级"));
-                    Until(() => upgradable() == "2");
+                    Until(() => After(form, "可升级") == "2");
                     ClickAfter(form, "可升级");
                     Until(() => Shows(form, "开心消消乐") && !Shows(form, "掌上阅读"));
                     Press(Descendants(form).OfType<CheckBox>().First(c => c.Text == "全选"));
                     Click(form, "一键升级");
                     Until(() => !Shows(form, "微信") && !Shows(form, "开心消消乐"));
                     // Each install reads the phone's apps again, and with them what can be upgraded.
-                    Until(() => Factory.iAppManageService.GetUpdgradeAppList().Count == 0 && upgradable() == "0");
+                    Until(() => Factory.iAppManageService.GetUpdgradeAppList().Count == 0 && After(form, "可升级") == "0");
                 }
                 var upgraded = JArray.Parse(File.ReadAllText(apps)).OfType<JObject>().ToDictionary(a => (string)a["packageName"], a => (int)a["currentVersionCode"]);
                 Assert.Equal(new[] { 421, 10, 5 }, new[] { "com.tencent.mm", "com.example.game", "com.example.reader" }.Select(p => upgraded[p]));
