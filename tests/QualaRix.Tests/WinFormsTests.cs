@@ -92,10 +92,25 @@ namespace QualaRix.Tests
             }
         }
 
+        /// <summary>
+        /// The test's window. When it goes, its page leaves it undisposed, as a page leaves the
+        /// program's content panel (MainForm.SetPanelContentControl): the threads the page started
+        /// (the task centre's install watcher polls until it sees the task's download end) still
+        /// find it when they call back.
+        /// </summary>
+        private class PageWindow : Form
+        {
+            protected override void Dispose(bool disposing)
+            {
+                Controls.Clear();
+                base.Dispose(disposing);
+            }
+        }
+
         /// <summary>Shows the page in a window of this thread, as the program's window holds it.</summary>
         private static Form Show(Func<Form, Control> page)
         {
-            var form = new Form { Width = 1000, Height = 700 };
+            var form = new PageWindow { Width = 1000, Height = 700 };
             var control = page(form);
             control.Dock = DockStyle.Fill;
             form.Controls.Add(control);
@@ -343,6 +358,9 @@ namespace QualaRix.Tests
         {
             using (var main = new MainForm())
             {
+                // Without its start-up (the upgrade check's thread, which calls back into the
+                // window), so none is left running when the window is disposed.
+                main.Shown -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), main, "MainForm_Shown");
                 main.Show();
                 main.HideToTP();
                 typeof(MainForm).GetMethod("notifyIcon1_MouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
