@@ -346,7 +346,7 @@ namespace QualaRix.Tests
             Assert.True(Factory.iSettingsService.SaveSettings(settings));
             // Not shown, so the window's start-up (the upgrade check, on its Shown) does not begin.
             var main = new MainForm();
-            var icon = (NotifyIcon)typeof(MainForm).GetField("notifyIcon1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+            var icon = Field<NotifyIcon>(main, "notifyIcon1");
             Assert.True(icon.Visible);
             Click(main, "关闭");
             Assert.True(main.IsDisposed);
