@@ -46,7 +46,7 @@ namespace QualaRix.Model
         Pause = PauseDownload,
         DownFail = DownloadFailed,
         DownloadSuccess = WaitInstall,
-        Install = WaitInstall,
+        Install = Complete,
         InstallSuccess = Complete,
         Finished = Complete,
         Failed = InstallFailed,

@@ -95,7 +95,7 @@ namespace QualaRix.Tests
         /// <summary>
         /// The test's window. When it goes, its page leaves it undisposed, as a page leaves the
         /// program's content panel (MainForm.SetPanelContentControl): the threads the page started
-        /// (the task centre's install watcher polls until it sees the task's download end) still
+        /// (the task centre's install watcher polls until it sees the task installed) still
         /// find it when they call back.
         /// </summary>
         private class PageWindow : Form
@@ -239,8 +239,45 @@ namespace QualaRix.Tests
                 Click(form, "[开心消消乐_install]");
                 // Once installed, the program reads the phone's apps again.
                 Until(() => !ReferenceEquals(lists, StandInPhone.UpgradeList()));
+                // Installed, the task leaves 正在下载.
+                Until(() => !Shows(form, "开心消消乐"));
             }
             Assert.Contains("com.example.game", StandInPhone.Read("apps.json"));
+        }
+
+        [Fact]
+        public void AFailedInstallStaysInDownloadingWithItsState()
+        {
+            string memory = StandInPhone.Read("memory.json");
+            var settings = Factory.iSettingsService.ReadSettings();
+            settings.FileSavePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Assert.True(Factory.iSettingsService.SaveSettings(settings));
+            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
+            LocalDbHelper.DeleteAll<AppDetail>();
+            LocalDbHelper.Save(new AppDetail { AppName = "掌上阅读", PackageName = "com.example.reader", AppStatus = AppStatus.WaitDownload,
+                ApkDownloadPath = "http://appstore.example/apk/com.example.reader.apk" });
+            // An earlier test's task for the app is gone from the program's tasks too.
+            Factory.iTaskCenterService.RemoveTaskCenterCacheClear("掌上阅读");
+            try
+            {
+                // No room left on the phone for the app.
+                var full = JObject.Parse(memory);
+                full["availableROM"] = "0 B";
+                StandInPhone.Replace("memory.json", full.ToString());
+                using (var form = Show(f => new QualaRix.TaskCenters.TaskCenter()))
+                {
+                    ClickAfter(form, "正在下载");
+                    Until(() => Shows(form, "等待下载"));
+                    ClickAfter(form, "掌上阅读", true);
+                    Click(form, "[掌上阅读_install]");
+                    Until(() => Shows(form, "安装失败"));
+                    Assert.True(Shows(form, "掌上阅读"));
+                }
+            }
+            finally
+            {
+                StandInPhone.Replace("memory.json", memory);
+            }
         }
 
         [Fact]
