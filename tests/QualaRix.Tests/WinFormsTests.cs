@@ -184,16 +184,29 @@ namespace QualaRix.Tests
             }
         }
 
-        [Fact]
-        public void ReDownloadFetchesAndInstallsATaskAgain()
+        /// <summary>
+        /// The connected phone and the download centre's stored tasks, downloading into a new
+        /// folder, which is returned.
+        /// </summary>
+        private static string Tasks(params AppDetail[] tasks)
         {
             var settings = Factory.iSettingsService.ReadSettings();
             settings.FileSavePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Assert.True(Factory.iSettingsService.SaveSettings(settings));
             Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
             LocalDbHelper.DeleteAll<AppDetail>();
-            LocalDbHelper.Save(new AppDetail { AppName = "开心消消乐", PackageName = "com.example.game", AppStatus = AppStatus.WaitDownload });
-            LocalDbHelper.Save(new AppDetail { AppName = "掌上阅读", PackageName = "com.example.reader", AppStatus = AppStatus.Complete,
+            foreach (var task in tasks)
+            {
+                LocalDbHelper.Save(task);
+            }
+            return settings.FileSavePath;
+        }
+
+        [Fact]
+        public void ReDownloadFetchesAndInstallsATaskAgain()
+        {
+            string downloads = Tasks(new AppDetail { AppName = "开心消消乐", PackageName = "com.example.game", AppStatus = AppStatus.WaitDownload },
+                new AppDetail { AppName = "掌上阅读", PackageName = "com.example.reader", AppStatus = AppStatus.Complete,
                 ApkDownloadPath = "http://appstore.example/apk/com.example.reader.apk#name=掌上阅读&content-type=application&filename=com.example.reader" });
             using (var form = Show(f => new QualaRix.TaskCenters.TaskCenter()))
             {
@@ -204,7 +217,7 @@ namespace QualaRix.Tests
                 Click(form, "重新下载");
                 Until(() => StandInPhone.Read("apps.json").Contains("com.example.reader"));
             }
-            Assert.True(File.Exists(Path.Combine(settings.FileSavePath, "com.example.reader")));
+            Assert.True(File.Exists(Path.Combine(downloads, "com.example.reader")));
         }
 
         [Fact]
@@ -217,12 +230,7 @@ namespace QualaRix.Tests
                 zip.AddEntry("assets/pad", new byte[16 << 20]);
                 zip.Save();
             }
-            var settings = Factory.iSettingsService.ReadSettings();
-            settings.FileSavePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Assert.True(Factory.iSettingsService.SaveSettings(settings));
-            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
-            LocalDbHelper.DeleteAll<AppDetail>();
-            LocalDbHelper.Save(new AppDetail { AppName = "开心消消乐", PackageName = "com.example.game", AppStatus = AppStatus.WaitDownload,
+            Tasks(new AppDetail { AppName = "开心消消乐", PackageName = "com.example.game", AppStatus = AppStatus.WaitDownload,
                 ApkDownloadPath = "http://appstore.example/apk/com.example.game.apk" });
             using (var form = Show(f => new QualaRix.TaskCenters.TaskCenter()))
             {
@@ -249,12 +257,7 @@ namespace QualaRix.Tests
         public void AFailedInstallStaysInDownloadingWithItsState()
         {
             string memory = StandInPhone.Read("memory.json");
-            var settings = Factory.iSettingsService.ReadSettings();
-            settings.FileSavePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Assert.True(Factory.iSettingsService.SaveSettings(settings));
-            Assert.True(StandInPhone.Connect(Factory.iConnectService.ConnecttingPhone));
-            LocalDbHelper.DeleteAll<AppDetail>();
-            LocalDbHelper.Save(new AppDetail { AppName = "掌上阅读", PackageName = "com.example.reader", AppStatus = AppStatus.WaitDownload,
+            Tasks(new AppDetail { AppName = "掌上阅读", PackageName = "com.example.reader", AppStatus = AppStatus.WaitDownload,
                 ApkDownloadPath = "http://appstore.example/apk/com.example.reader.apk" });
             // An earlier test's task for the app is gone from the program's tasks too.
             Factory.iTaskCenterService.RemoveTaskCenterCacheClear("掌上阅读");
