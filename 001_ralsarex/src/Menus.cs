@@ -82,7 +82,8 @@ namespace ralsarex
         
         /// <summary>
         /// Recomputes every item's enabled state before the menu is shown. Back and forward follow
-        /// the browser history; any menuType not listed leaves the other items enabled.
+        /// the browser history; any menuType not listed leaves the other items but save image
+        /// enabled.
         /// </summary>
         public void SetMenuType(long menuType, long editFlags, string imageUrl, string linkUrl, string selectText, string pageUrl, string frameUrl)
         {
@@ -91,7 +92,7 @@ namespace ralsarex
             bool bAllSelect = true;
             bool bCopy = true;
             bool bPaste = true;
-            bool bSaveImg = true;
+            bool bSaveImg = false;
             bool bPrint = true;
             bool bFlush = true;
             bool bViewSource = true;
