@@ -250,10 +250,10 @@ namespace QualaRix.Default
                                         {
                                             Directory.CreateDirectory(exmapePath);
                                             settingInfo.FileSavePath = path;
+                                            Directory.Delete(exmapePath);
                                         }
                                         catch
                                         {
-                                            Directory.Delete(exmapePath);
                                         }
                                     }
                                 }
@@ -378,6 +378,7 @@ namespace QualaRix.Default
                             e.Source.Attributes["class"] = "pause ib vm on";
                             buttonStatus = new ProUpgradeOperate();
                             buttonStatus.IsProUpgradePlay = true;
+                            DataCache<ProUpgradeOperate>.AddCache((DataCacheKey)26, buttonStatus);
                         }
                         else if (buttonStatus.IsProUpgradePlay)
                         {
@@ -403,6 +404,7 @@ namespace QualaRix.Default
                             buttonStatus = new ProUpgradeOperate();
                             buttonStatus.IsProUpgradePlay = false;
                             buttonStatus.IsProUpgradeStop = false;
+                            DataCache<ProUpgradeOperate>.AddCache((DataCacheKey)26, buttonStatus);
                         }
                         // The stop flag is set before the dialog closes.
                         buttonStatus.IsProUpgradeStop = true;
@@ -595,9 +597,9 @@ namespace QualaRix.Default
                 upgradeInfo.newVersion = "1.0.0";
             }
             var info = DataCache<ProUpgradeProcess>.GetCache((DataCacheKey)20);
-            // This pool thread spins with a 1 ms sleep until progress data is cached. It never
-            // leaves the loop if none arrives.
-            while (info == null)
+            // This pool thread spins with a 1 ms sleep until progress data is cached. It
+            // leaves the loop early only if the dialog is disposed.
+            while (info == null && !IsDisposed)
             {
                 info = DataCache<ProUpgradeProcess>.GetCache((DataCacheKey)20);
                 Thread.Sleep(1);
@@ -605,9 +607,9 @@ namespace QualaRix.Default
             try
             {
 
-                // The loop continues while the percent is 100 or less. It keeps refreshing at 100
-                // and ends only when a larger value is cached or an exception occurs.
-                while (info.DownloadPercent <= 100)
+                // The loop refreshes until the percent reaches 100, the dialog is disposed, the
+                // display fails or an exception occurs.
+                while (info.DownloadPercent <= 100 && !IsDisposed)
                 {
                     info = DataCache<ProUpgradeProcess>.GetCache((DataCacheKey)20);
                     upgradeInfo = DataCache<WebUpgradeInfo>.GetCache((DataCacheKey)19);
@@ -634,7 +636,11 @@ namespace QualaRix.Default
                             dialogContent.Element.Children[0].Find("#downloadPercent").OuterHtml = dialogContent.Element.Children[0].Find("#downloadPercent").OuterHtml;
                         });
                     }
-                    catch { }
+                    catch { break; }
+                    if (info2 != null && info2.DownloadPercent >= 100)
+                    {
+                        break;
+                    }
                     Thread.Sleep(100);
                 }
             }
