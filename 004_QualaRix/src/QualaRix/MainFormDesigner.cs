@@ -147,7 +147,8 @@ namespace QualaRix
             {
                 // IsCloseApp false means the close button quits. True means it only hides the
                 // window to the tray.
-                bool flag = Factory.iSettingsService.ReadSettings().IsCloseApp;
+                Model.Service.SettingsInfo settings = Factory.iSettingsService.ReadSettings();
+                bool flag = settings != null && settings.IsCloseApp;
                 if (!flag)
                 {
                     notifyIcon1.Visible = false;
