@@ -352,8 +352,7 @@ namespace QualaRix.Setting
             dialog.CancelButton = "取消";
             SettingsInfo si = new SettingsInfo();
             bool b = true;
-            // Retries without delay until ReadSettings stops throwing; the UI thread stays blocked
-            // until then.
+            // Reads the settings; if that throws, the settings dialog is not shown.
             while (b)
             {
                 try
@@ -365,7 +364,7 @@ namespace QualaRix.Setting
                 }
                 catch
                 {
-
+                    return;
                 }
             }
             //设置
