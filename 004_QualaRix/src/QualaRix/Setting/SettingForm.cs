@@ -136,7 +136,7 @@ namespace QualaRix.Setting
                     SettingsInfo settingsInfo = new SettingsInfo()
                     {
                         IsRom = isRomRadio.Checked,
-                        IsCloseApp = clickCloseRadio.Checked,
+                        IsCloseApp = clickMinRadio.Checked,
                         IsStartSelf = IsStartSelfRadio.Checked,
                         FileSavePath = downloadText.Text,
                         IsRelativeApk = apkRadio.Checked,
