@@ -82,7 +82,7 @@ namespace QualaRix
                 this.Name = control.Tag.ToString();
             }
             QualaRix.Setting.MaskForm maskForm = new QualaRix.Setting.MaskForm();
-            maskForm.Show(this.ParentForm);
+            maskForm.Show(parentForm);
             // Must follow Init, which sets CenterParent; otherwise Location would not be used.
             this.StartPosition = FormStartPosition.Manual;
             Point point = parentForm.Location;
