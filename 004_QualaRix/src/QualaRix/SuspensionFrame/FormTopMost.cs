@@ -92,6 +92,11 @@ namespace QualaRix.SuspensionFrame
         private void UpdateBattery(object sender, EventArgs e)
         {
             MethodInvoker mi = null;
+            if (base.IsDisposed)
+            {
+                ((System.Timers.Timer)sender).Dispose();
+                return;
+            }
             // Skipped once the form is disposed or has no handle. Invoke waits until loadStatus
             // finishes.
             if (!base.IsDisposed && base.IsHandleCreated && base.InvokeRequired)
