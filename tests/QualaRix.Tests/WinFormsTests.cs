@@ -218,6 +218,20 @@ namespace QualaRix.Tests
                 Until(() => StandInPhone.Read("apps.json").Contains("com.example.reader"));
             }
             Assert.True(File.Exists(Path.Combine(downloads, "com.example.reader")));
+            // A failed download's refresh link fetches it again, and it is installed.
+            downloads = Tasks(new AppDetail { AppName = "开心消消乐", PackageName = "com.example.game", AppStatus = AppStatus.DownFail,
+                ApkDownloadPath = "http://appstore.example/apk/com.example.game.apk" });
+            Factory.iTaskCenterService.RemoveTaskCenterCacheClear("开心消消乐");
+            using (var form = Show(f => new QualaRix.TaskCenters.TaskCenter()))
+            {
+                ClickAfter(form, "正在下载");
+                Until(() => Shows(form, "下载失败"));
+                Click(form, "[开心消消乐_refresh]");
+                Until(() => !Shows(form, "开心消消乐"));
+            }
+            Assert.True(File.Exists(Path.Combine(downloads, "com.example.game")));
+            // The installed task leaves the program's tasks, so a later download of the app starts anew.
+            Factory.iTaskCenterService.RemoveTaskCenterCacheClear("开心消消乐");
         }
 
         [Fact]

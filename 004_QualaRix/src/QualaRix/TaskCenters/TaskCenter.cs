@@ -1012,7 +1012,7 @@ namespace QualaRix.TaskCenters
         private void AppRefresh(AppDetail appdetail)
         {
             // Pause and Reload restart the install thread under _lockIsInstall. Any other status
-            // except Downing goes through AppPause.
+            // except Downing goes through AppInstall.
             if (appdetail.AppStatus == AppStatus.Downing)
             {
                 return;
@@ -1032,7 +1032,7 @@ namespace QualaRix.TaskCenters
             }
             else
             {
-                AppPause(appdetail);
+                AppInstall(appdetail);
             }
         }
 
@@ -1292,13 +1292,20 @@ namespace QualaRix.TaskCenters
             string key = appdetail.AppName;
 
             // While the cache entry exists, each pass waits 200 ms across both sleeps. While it is
-            // missing, each pass waits 100 ms. The loop ends only on Install, which removes the
-            // row, or Reload, which updates it.
-            while (true)
+            // missing, each pass waits 100 ms. The loop ends on Install, which removes the row,
+            // on Reload, DownFail, Pause or DownWait, which update it, when an entry once seen is
+            // removed, or when the form is disposed.
+            bool seen = false;
+            while (!this.IsDisposed)
             {
                 appdetail = iTaskCenterService.GetTaskCenterCache(key);
+                if (appdetail == null && seen)
+                {
+                    return;
+                }
                 if (appdetail != null)
                 {
+                    seen = true;
                     if (appdetail.AppStatus == AppStatus.Install)
                     {
                         if (invoker == null)
@@ -1312,7 +1319,7 @@ namespace QualaRix.TaskCenters
                         this.Invoke(invoker); //先Invoke() 满足才能，再释放app
                         return;
                     }
-                    else if (appdetail.AppStatus == AppStatus.Reload)
+                    else if (appdetail.AppStatus == AppStatus.Reload || appdetail.AppStatus == AppStatus.DownFail || appdetail.AppStatus == AppStatus.Pause || appdetail.AppStatus == AppStatus.DownWait)
                     {
                         if (invoker2 == null)
                         {
