@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.Windows.Forms;
 using System.IO;
+using System.Web;
 
 namespace ralsarex
 {
@@ -67,7 +68,7 @@ namespace ralsarex
                     jsonStrRows += "{";
                     foreach (DataColumn column in dt.Columns)
                     {
-                        jsonStrRows += ("\"" + column.ColumnName + "\":\"" + row[column].ToString() + "\"");
+                        jsonStrRows += ("\"" + column.ColumnName + "\":\"" + HttpUtility.JavaScriptStringEncode(row[column].ToString()) + "\"");
                         if (column != dt.Columns[colensCount - 1])
                         {
                             jsonStrRows += ",";
