@@ -77,8 +77,10 @@ namespace ralsarex
                     appDetail.IconLocation = filters["icon"];
                 if (filters.ContainsKey("filename"))
                     appDetail.PackageName = filters["filename"];
-                else
+                else if (filters.ContainsKey("name"))
                     appDetail.PackageName = filters["name"];
+                else
+                    return;
 
                 if (filters.ContainsKey("vcode"))
                     appDetail.CurrentVersionCode = int.Parse(filters["vcode"]);
