@@ -399,14 +399,14 @@ namespace ralsarex
             
             Type tp = this.FindForm().GetType();
             MethodInfo mi = tp.GetMethod(methodName);
-            string[] pvalues = paramValues.Split(',');
+            ParameterInfo[] paramInfos = mi.GetParameters();
+            string[] pvalues = paramValues.Split(new char[] { ',' }, paramInfos.Length);
 
             //params
-            object[] paramValueList = new object[pvalues.Length];
+            object[] paramValueList = new object[paramInfos.Length];
 
             
 
-            ParameterInfo[] paramInfos = mi.GetParameters();
             int index = 0;
             foreach (ParameterInfo paramInfo in paramInfos)
             {
