@@ -190,13 +190,13 @@ namespace ralsarex
             /* Init the popupmenu that is MenuItems' state Variable. */
             bool bForward = browser.canGoForward();
             // Back and forward are asked of the browser on each call, so they match the history
-            // when the menu is prepared. All other items start enabled.
+            // when the menu is prepared. All other items except save image start enabled.
             bool bBack = browser.canGoBack();
 
             bool bAllSelect = true;
             bool bCopy = true;
             bool bPaste = true;
-            bool bSaveImg = true;
+            bool bSaveImg = false;
             bool bPrint = true;
             bool bFlush = true;
             bool bViewSource = true;
@@ -206,8 +206,8 @@ namespace ralsarex
             {
                 default:
                     break;
-                // Any menuType not listed takes the default branch and leaves every item enabled,
-                // including copy, paste and save image, with ImageUrl left as it was.
+                // Any menuType not listed takes the default branch and leaves every item but save
+                // image enabled, including copy and paste, with ImageUrl left as it was.
                 case 1:
                 case 5:
                     bCopy = false;
