@@ -595,7 +595,7 @@ namespace QualaRix.Apps.ViewModels
         /// <param name="appDetail"></param>
         private void RemoveUpdateApp(AppDetail appDetail)
         {
-            var item1 = UpdateApps.FirstOrDefault(i => i.appName == appDetail.appName);
+            var item1 = UpdateApps == null ? null : UpdateApps.FirstOrDefault(i => i.appName == appDetail.appName);
             if (item1 != null)
             {
                 Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new ThreadStart(() =>
@@ -707,7 +707,8 @@ namespace QualaRix.Apps.ViewModels
                         }
                     }
                     //在可更新应用缓存列表中寻找该应用
-                    var appDetail1 = ServiceLocator.Current.GetInstance<AppContext>().CanUpdateAppList.FirstOrDefault(i => i.packageName == str);
+                    var canUpdateAppList = ServiceLocator.Current.GetInstance<AppContext>().CanUpdateAppList;
+                    var appDetail1 = canUpdateAppList == null ? null : canUpdateAppList.FirstOrDefault(i => i.packageName == str);
                     if (appDetail1 != null)
                     {
                         appDetail1.AppProcess = AppProcess.None;
@@ -1425,8 +1426,12 @@ namespace QualaRix.Apps.ViewModels
                 Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new ThreadStart(() =>
                 {
                     // Clears and refills the existing collection instead of replacing it, so
-                    // bindings keep the same instance and rows start unchecked. This needs MyApps
-                    // to be non-null; ClearData can leave it null.
+                    // bindings keep the same instance and rows start unchecked. A MyApps left null
+                    // by ClearData is replaced with an empty collection first.
+                    if (MyApps == null)
+                    {
+                        MyApps = new ObservableCollection<AppDetail>();
+                    }
                     MyApps.Clear();
                     var appList = ServiceLocator.Current.GetInstance<AppContext>().MyAppList;
                     if (appList != null)
