@@ -430,7 +430,10 @@ namespace QualaRix.Backer
                             if (!File.Exists(Path.Combine(this.currentPath, ProcessName + ".exe")))
                             {
                                 LogHelper.WriteLog("文件不存在");
+                                return;
                             }
+
+                            Interop.CreateProcess(ProcessName + ".exe", this.currentPath);
 
                             //隐藏的情况下，先前置，
                             procslist = Process.GetProcessesByName(ProcessName);
