@@ -11,6 +11,8 @@ namespace QualaRix.Common.ADB
 
         private static bool isKill = false;
 
+        private static int killId = 0;
+
         public static string ADBPATH = Model.AppConfig.BaseDirectory+ "ScreenShot\\snadb.exe";
 
         /// <summary>
@@ -41,12 +43,13 @@ namespace QualaRix.Common.ADB
 #region MyRegion
             if (waitmillisecond == 0)
             {
-                proCommand.WaitForExit(); 
+                // 读取输出后再等待退出
             }
             else
             {
                 isKill = true;
-                Thread t = new Thread(KillAdb);
+                int id = ++killId;
+                Thread t = new Thread(() => KillAdbIfCurrent(id, waitmillisecond));
                 t.Start();
                 proCommand.WaitForExit(waitmillisecond);
             }
@@ -65,9 +68,23 @@ namespace QualaRix.Common.ADB
             }
             else if(readerLineCnt==0)
             { returnValue = sOut.ReadToEnd(); }
+            if (waitmillisecond == 0)
+            {
+                sOut.ReadToEnd();
+                proCommand.WaitForExit();
+            }
             proCommand.Close();
             isKill = false;
             return returnValue;
+        }
+        private static void KillAdbIfCurrent(int id, int wait)
+        {
+            Thread.Sleep(wait);
+            if (isKill && id == killId)
+            {
+                KillProcess("adb");
+                KillProcess("snadb");
+            }
         }
         private static void KillAdb()
         {
