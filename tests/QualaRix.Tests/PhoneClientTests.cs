@@ -120,6 +120,11 @@ namespace QualaRix.Tests
             string back = Path.Combine(Path.GetTempPath(), "note-back.txt");
             ADBManager.DownloadResource(back, "/sdcard/Download/note.txt");
             Assert.Equal("hello", File.ReadAllText(back));
+            // A local folder whose name has a space, as a user's folder can have.
+            string spaced = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "my notes");
+            Directory.CreateDirectory(spaced);
+            ADBManager.DownloadResource(Path.Combine(spaced, "note.txt"), "/sdcard/Download/note.txt");
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(spaced, "note.txt")));
             ADBManager.DeleteResource("/sdcard/Download/note.txt");
             Assert.Contains("No such", ADBManager.TestResource("/sdcard/Download/note.txt"));
         }

@@ -170,7 +170,7 @@ namespace QualaRix.Common.ADB
         public static string AddResource(string localFilePath, string mobileFilePath)
         {
             //adb push  /sdcard/ /sdcard/apkPackageName/test.jpg;
-            string cmdString = "push " + localFilePath + " " + mobileFilePath;
+            string cmdString = "push \"" + localFilePath + "\" \"" + mobileFilePath + "\"";
             return ADBCommand.Execute(cmdString, 0, 0, 0);
         }
 
@@ -184,7 +184,7 @@ namespace QualaRix.Common.ADB
         {
             //adb pull /sdcard/apkPackageName/gao /sdcard/
            
-            string cmdString = "pull " + mobileFilePath + " " + localFilePath;
+            string cmdString = "pull \"" + mobileFilePath + "\" \"" + localFilePath + "\"";
             return ADBCommand.Execute(cmdString, 0, 0, 0);
         }
 
@@ -244,7 +244,7 @@ namespace QualaRix.Common.ADB
         public static string Screenshot(string mobilePath,string localPath)
         {
             string cmdStringScreen = "shell /system/bin/screencap -p " + QuoteShellArgument(mobilePath);
-            string cmdStringPull = "pull " + mobilePath+" "+localPath;
+            string cmdStringPull = "pull \"" + mobilePath + "\" \"" + localPath + "\"";
             ADBCommand.Execute(cmdStringScreen, 0, 0, 0);
             return ADBCommand.Execute(cmdStringPull, 0, 0, 0); 
         }
