@@ -135,7 +135,7 @@ namespace QualaRix.Communicate
             // int.Parse throws FormatException if fileFormat or state is not numeric. That happens
             // before anything is sent.
             string args = "{\"data\":{\"fileFormat\":\"" + int.Parse(fileFormat) + "\",\"path\":\"" + path + "\",\"state\":\"" + int.Parse(state) + "\",\"duration\":\""
-                           + duration + "\",\"title\":\"" + title + "\",\"size\":\"" + size + "\",\"album\":\"" + album + "\",\"artist\":\"" + artist + "\"}}";
+                           + duration + "\",\"title\":\"" + SMS.EscapeJson(title) + "\",\"size\":\"" + size + "\",\"album\":\"" + SMS.EscapeJson(album) + "\",\"artist\":\"" + SMS.EscapeJson(artist) + "\"}}";
 
             SocketProxy<string> proxy = new SocketProxy<string>();
             ServerResult<string> br = proxy.SocketSend(cmd, args, CodeTpye.TYPE_SIMPLE_JSON);
@@ -249,8 +249,8 @@ namespace QualaRix.Communicate
             string cmd = "file/push";
             // The media metadata goes in a nested "attch" object, and size is sent both there and
             // at the top level.
-            string attchstr = "\"attch\":{\"duration\":\"" + duration + "\",\"title\":\"" + title
-                + "\",\"artist\":\"" + artist + "\",\"album\":\"" + album + "\""
+            string attchstr = "\"attch\":{\"duration\":\"" + duration + "\",\"title\":\"" + SMS.EscapeJson(title)
+                + "\",\"artist\":\"" + SMS.EscapeJson(artist) + "\",\"album\":\"" + SMS.EscapeJson(album) + "\""
                 + ",\"fileFormat\":\"" + fileFormat + "\",\"state\":\"" + state + "\",\"size\":\"" + size + "\"}";
             string args = "{\"data\":{\"path\":\"" + path + "\",\"size\":\"" + size + "\",\"action\":\"" + action + "\"," + attchstr + "}}";
             SocketProxy<ServerSdcardState> proxy = new SocketProxy<ServerSdcardState>();

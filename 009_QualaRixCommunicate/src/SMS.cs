@@ -101,7 +101,7 @@ namespace QualaRix.Communicate
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        private static string EscapeJson(string value)
+        internal static string EscapeJson(string value)
         {
             // Null and empty strings are returned unchanged, so a null address is inserted as an
             // empty string.
