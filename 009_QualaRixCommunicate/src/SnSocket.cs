@@ -74,9 +74,8 @@ namespace QualaRix.Communicate
                     int n = Receive(recedate);
                     if (n > 0)
                     {
-                        // The whole buffer is decoded, not just the n bytes received, so leftover
-                        // bytes from an earlier read, or trailing zeros, can end up in the text.
-                        return Encoding.UTF8.GetString(recedate);
+                        // Only the n bytes received are decoded.
+                        return Encoding.UTF8.GetString(recedate, 0, n);
                     }
 
                     // Zero bytes means the peer closed the connection; null is returned to signal
