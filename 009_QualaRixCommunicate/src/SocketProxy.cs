@@ -515,8 +515,8 @@ namespace QualaRix.Communicate
                     return null;
                 }
                 int cLength = 0; //实际接收到的字节数量
-                // Unlike the other readers, this buffer is not cut to the remaining length, so a
-                // read may take bytes past the declared file size.
+                // Like the other readers, the last buffer is cut to the remaining length, so a
+                // read never takes bytes past the declared file size.
                 byte[] receive = new byte[60 * 1024];
 
                 string filePath = Path.GetDirectoryName(outputStreamName);
@@ -530,6 +530,11 @@ namespace QualaRix.Communicate
 
                 while (length > 0)
                 {
+                    if (length < receive.Length)
+                    {
+                        receive = new byte[length];
+                    }
+
                     cLength = snSocket.Receive(receive);
                     if (cLength <= 0)
                     {
