@@ -111,6 +111,10 @@ namespace QualaRix.Medias.ViewModels
                                     {
                                         NoDataVisibility = Visibility.Visible;
                                     }
+                                    else
+                                    {
+                                        NoDataVisibility = Visibility.Collapsed;
+                                    }
                                 }
                                 else
                                 {
@@ -484,6 +488,7 @@ namespace QualaRix.Medias.ViewModels
                     BookList = new ObservableCollection<Ebook>();
                 }
                 BookList.Add(book);
+                NoDataVisibility = Visibility.Collapsed;
             }));
         }
 
