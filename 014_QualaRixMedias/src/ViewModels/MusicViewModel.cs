@@ -96,14 +96,20 @@ namespace QualaRix.Medias.ViewModels
                                 {
                                     NoDataVisibility = Visibility.Visible;
                                 }
+                                else
+                                {
+                                    NoDataVisibility = Visibility.Collapsed;
+                                }
                             }
                             ServiceLocator.Current.GetInstance<IProgressService>().Close();
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
                         // Any failure while loading shows the no-data panel. The progress box is
-                        // not closed on this path.
+                        // closed on this path too.
+                        LoggingHelper.Debug(ex.Message);
+                        ServiceLocator.Current.GetInstance<IProgressService>().Close();
                         NoDataVisibility = Visibility.Visible;
                     }
                 });
@@ -299,6 +305,7 @@ namespace QualaRix.Medias.ViewModels
                     m.Artist = info[3];
                     m.Size = info[4];
                     MusicList.Add(m);
+                    NoDataVisibility = Visibility.Collapsed;
                 }));
         }
 
