@@ -167,7 +167,7 @@ namespace QualaRix.Medias.ViewModels
             // Wraps backward: from the first picture (index 0) it moves to the last one. An empty
             // list makes the index -1 and the lookup throws.
             int index = _pictureList.IndexOf(_picture);
-            if (index == 0)
+            if (index <= 0)
             {
                 index = _pictureList.Count - 1;
             }
