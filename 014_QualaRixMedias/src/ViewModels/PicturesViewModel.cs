@@ -283,6 +283,7 @@ namespace QualaRix.Medias.ViewModels
             {
                 string str = string.Format("Exception Type:{0}\nException Message:{1}", ex.GetType().ToString(), ex.Message);
                 LoggingHelper.Error(str, ex, true);
+                ServiceLocator.Current.GetInstance<IProgressService>().Close();
             }
         }
         #endregion Override
@@ -559,6 +560,10 @@ namespace QualaRix.Medias.ViewModels
                 pc.displayName = System.IO.Path.GetFileName(pc.path);
 
                 //文件夹列表
+                if (PictureFolderList == null)
+                {
+                    PictureFolderList = new ObservableCollection<PictureFolder>();
+                }
                 var fold = PictureFolderList.FirstOrDefault(i => (i as PictureFolder).bucketPath == AppConfig.PicturesUploadPath || (i as PictureFolder).bucketPath.Contains("qualaRix/Pictures"));
                 if (fold == null)
                 {
@@ -638,6 +643,7 @@ namespace QualaRix.Medias.ViewModels
                 return;
             }
             localPath = localPath.Replace("\"", "");
+            Directory.CreateDirectory(System.IO.Path.GetDirectoryName(filePath));
             // Overwrite is true, so adding the same remote path again replaces the earlier temp
             // copy.
             System.IO.File.Copy(localPath, filePath, true);
@@ -646,12 +652,11 @@ namespace QualaRix.Medias.ViewModels
             System.Drawing.Image sourceImage = System.Drawing.Image.FromFile(filePath);
             System.Drawing.Bitmap bitmap = CreateThumbnail(sourceImage, 160, 160, System.Drawing.Brushes.White);
             BitmapSource bm = BitmapToBitmapSource(bitmap);
-            // The thumbnail goes through the system clipboard and stays there afterwards,
-            // replacing whatever the user had copied.
-            System.Windows.Clipboard.SetImage(bm);
-            BitmapSource img = System.Windows.Clipboard.GetImage();
+            bitmap.Dispose();
+            sourceImage.Dispose();
+            // The thumbnail is encoded directly from the converted bitmap source.
             JpegBitmapEncoder encoder = new JpegBitmapEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(img));
+            encoder.Frames.Add(BitmapFrame.Create(bm));
             using (MemoryStream ms = new MemoryStream())
             {
                 BitmapImage m = new BitmapImage();
