@@ -30,13 +30,16 @@ namespace QualaRix.Model.MasterControl
             ProUpgradeProcess process = DataCache<ProUpgradeProcess>.GetCache(DataCacheKey.ProUpgradeProcessInfo);
 
             //为测试客户机而设的
-            process = new ProUpgradeProcess()
+            if (process == null)
             {
-                DownloadPercent = 0,
-                DownloadSize = "0",
-                DownloadSpeed = "0",
-                DownloadTotalSize = "0"
-            };
+                process = new ProUpgradeProcess()
+                {
+                    DownloadPercent = 0,
+                    DownloadSize = "0",
+                    DownloadSpeed = "0",
+                    DownloadTotalSize = "0"
+                };
+            }
 
             StringBuilder html = new StringBuilder();
             html.Append("<div class=\"btn-set\">");
