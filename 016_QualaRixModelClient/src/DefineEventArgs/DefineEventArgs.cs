@@ -290,7 +290,7 @@ namespace QualaRix.Model.Client.DefineEventArgs
         public bool IsReadingPageChange
         {
             get { return _isReadingPageChange; }
-            set { _isReadingPageChange = false; }
+            set { _isReadingPageChange = value; }
         }
     }
     /// <summary>
