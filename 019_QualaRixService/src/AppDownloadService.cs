@@ -196,7 +196,7 @@ namespace QualaRix.Service
             {
                 Directory.CreateDirectory(BaseDirectoryPath + "apps\\");
             }
-            if (!File.Exists(appInfo.InstallLocation))
+            if (!string.Equals(Path.GetFullPath(appPath), Path.GetFullPath(appInfo.InstallLocation), StringComparison.OrdinalIgnoreCase))
             {
                 File.Copy(appPath, appInfo.InstallLocation, true);
             }

@@ -78,6 +78,13 @@ namespace QualaRix.Tests
             // What the running program does on message 101 (MainForm.WndProc, ThreadProcInstallLocalApp).
             Factory.iAppDownloadService.LocalAppInstal(GetConfigureFolderPath.GetRelativeApkPath());
             Assert.NotNull(App("com.example.hello"));
+            // Another package handed over under the same name is the one installed.
+            ChangeApps(apps => new JArray(apps.Where(a => (string)a["packageName"] != "com.example.reader")));
+            string again = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Sample.apk");
+            Directory.CreateDirectory(Path.GetDirectoryName(again));
+            File.Copy(Path.Combine(StandInWeb.Folder, "apks", "com.example.reader.apk"), again);
+            Factory.iAppDownloadService.LocalAppInstal(again);
+            Assert.NotNull(App("com.example.reader"));
         }
 
         [Fact]
