@@ -109,7 +109,7 @@ namespace QualaRix.Service.AppManage
             // The update list already excludes ignored apps. Only apps still eligible receive
             // VersionName and ApkDownloadPath here, and those fields describe the newer version
             // offered by the server.
-            if (upgradeAppList != null && upgradeAppList.Count > 0)
+            if (cacheAppList != null && upgradeAppList != null && upgradeAppList.Count > 0)
             {
                 
                 foreach (var up in upgradeAppList)
