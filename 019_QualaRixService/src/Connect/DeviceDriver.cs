@@ -68,7 +68,7 @@ namespace QualaRix.Service.Connect
                 //下载驱动
                 httpWebClient.DownloadFile(deviceCode.DOWNLOADURL, zipFilePath);
                 //解压驱动
-                var zip = new ZipFile(zipFilePath);
+                using (var zip = new ZipFile(zipFilePath))
                 {
                     zip.ExtractAll(decompressionFilePath, ExtractExistingFileAction.OverwriteSilently);
                 }
@@ -228,7 +228,7 @@ namespace QualaRix.Service.Connect
             string deviceMsg = execOuterProgram(currentDriverPath + "\\" + installCommonProgram, args);
 
             int flag = deviceMsg.ToUpper().IndexOf("SUCCESS");
-            return true;
+            return flag >= 0;
         }
 
         /// <summary>
