@@ -154,7 +154,7 @@ namespace QualaRix.Service.ProUpgrade
                     {
                         FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "update.exe"),
                         Arguments = "start in QualaRix",
-                        UseShellExecute = false,
+                        UseShellExecute = true,
                         CreateNoWindow = true,
                         WindowStyle = ProcessWindowStyle.Hidden,
                         Verb = "runas"
@@ -237,7 +237,7 @@ namespace QualaRix.Service.ProUpgrade
                 }
             }
 
-            if (File.Exists(_downloadFile))
+            if (result && File.Exists(_downloadFile))
             {
                 #region Problem Solve:缓存目录已存在，新建文件不成功 解决方案
                 try
@@ -401,8 +401,6 @@ namespace QualaRix.Service.ProUpgrade
                         }
                     }
                 }
-                catch (Exception)
-                { }
                 finally 
                 {
                     cacheProProgress = new ProUpgradeProcess();//关键
