@@ -97,8 +97,8 @@ namespace QualaRix.Service
         {
             Task<ClientResult<ObservableCollection<SMS>>> task = GetSmsListAsync();
             ClientResult<ObservableCollection<SMS>> cr = task.Result;
-            // This caches Data even when the load failed, in which case the cached list is null.
-            ServiceLocator.Current.GetInstance<AppContext>().SmsList = cr.Data;
+            // This caches Data even when the load failed, in which case the cached list is empty.
+            ServiceLocator.Current.GetInstance<AppContext>().SmsList = cr.Data ?? new ObservableCollection<SMS>();
             return GetSmsListCacheAsync();
         }
 
