@@ -27,10 +27,10 @@ namespace QualaRix.Settings.ViewModels
         private readonly IEventAggregator _eventAggregator;
         
         /// <summary>
-        /// Default folder when no setting is stored; the getter falls back to the C: drive only
-        /// when this field is null or empty.
+        /// Folder chosen or stored; left empty until set, so the getter supplies the drive-based
+        /// default when no setting is stored.
         /// </summary>
-        private string _savePath = @"D:\Zalronia\app";
+        private string _savePath;
         
         private DelegateCommand _modifySaveFileCommand;
         private DelegateCommand _comfirmCommand;
@@ -243,8 +243,8 @@ namespace QualaRix.Settings.ViewModels
                 IsRelativeApk = IsRelativeApk,
                 IsFirstStart=IsFirstStart,
             };
-            // Retries the delete and save until neither throws. A lasting storage error loops
-            // forever on the UI thread, and each exception is swallowed.
+            // Attempts the delete and save; on a storage error the dialog stays open so the user
+            // can confirm again.
             bool isTrue = true;
             do
             {
@@ -261,7 +261,7 @@ namespace QualaRix.Settings.ViewModels
                 }
                 catch
                 { 
-
+                    return;
                 }
             } while (isTrue);
             // Closes the dialog before the auto-start change, so a failure there happens after the
