@@ -754,8 +754,8 @@ namespace QualaRix.SMSs.ViewModels
         private void GetBack(ContactsEventArgs obj)
         {
             // This is the picker's result. The chosen number replaces the whole address. When
-            // IsLastView is set, the pane recorded in _isLastView is shown again, but the compose
-            // pane is not collapsed here.
+            // IsLastView is set, the pane recorded in _isLastView is shown again and the compose
+            // pane is collapsed.
             if (obj != null && Sms != null)
             {
                 this.Sms.address = obj.ContactsNumber;
@@ -769,6 +769,7 @@ namespace QualaRix.SMSs.ViewModels
                     {
                         IsSmsDetail = Visibility.Visible;
                     }
+                    IsSmsCreate = Visibility.Collapsed;
                 }
                 IsContactBox = Visibility.Collapsed;
             }
