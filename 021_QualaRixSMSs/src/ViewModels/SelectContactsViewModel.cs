@@ -354,7 +354,7 @@ namespace QualaRix.SMSs.ViewModels
         //联系人列表
         ContactsList = _contactsService.GetContactsListCacheAsync();
         //选择联系人列表
-        _selectContactsList = new ObservableCollection<Contacts>();
+        System.Threading.Interlocked.CompareExchange(ref _selectContactsList, new ObservableCollection<Contacts>(), null);
         //选择联系人个数
         SelectCount = string.Format("已选收件人({0}):", SelectContactsList.Count);
         //输入关键字
@@ -456,8 +456,7 @@ namespace QualaRix.SMSs.ViewModels
     private void TextChangedContacts()
     {
       // The placeholder text is treated as no keyword, so the list is not filtered down to nothing
-      // before the user types. On an empty or placeholder keyword the current list is kept as it
-      // is.
+      // before the user types. On an empty or placeholder keyword the full list is shown again.
       if (!string.IsNullOrEmpty(KeyWords) && KeyWords != "输入联系人姓名、号码")
       {
         ObservableCollection<Contacts> _tempList;
@@ -467,6 +466,10 @@ namespace QualaRix.SMSs.ViewModels
         // 0.
         IList<Contacts> _searchList = _tempList.Where(s => (s.FamilyName + s.GivenName).IndexOf(KeyWords) != -1 || s.PhoneNumber.IndexOf(KeyWords) != -1).ToList();
         ContactsList = new ObservableCollection<Contacts>(_searchList);
+      }
+      else
+      {
+        ContactsList = _contactsService.GetContactsListCacheAsync();
       }
       //添加按钮状态
       this.AddSelectEnabledStatus = false;
