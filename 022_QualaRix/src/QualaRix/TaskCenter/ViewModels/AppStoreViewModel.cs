@@ -142,6 +142,11 @@ namespace QualaRix.TaskCenter.ViewModels
                 _shellWindow.Height = AppConfig.WindowHeight;
                 _shellWindow.Width = AppConfig.WindowWidth;
             }
+            else if (_shellWindow.WindowState == WindowState.Maximized)
+            {
+                Width = e.NewSize.Width - 200;
+                Height = e.NewSize.Height - 60;
+            }
         }
 
         /// <summary>
@@ -173,15 +178,16 @@ namespace QualaRix.TaskCenter.ViewModels
         }
 
         /// <summary>
-        /// Maximized and Normal use the same formula; Minimized leaves the last size unchanged.
+        /// Maximized takes the window's actual size and Normal its set size, less the same margins;
+        /// Minimized leaves the last size unchanged.
         /// </summary>
         private void OnWindowsStateChange(WindowStateChangeEventArgs args)
         {
             switch (args.WindowState)
             {
                 case WindowState.Maximized:
-                    Width = System.Windows.Application.Current.MainWindow.Width - 200;
-                    Height = System.Windows.Application.Current.MainWindow.Height - 60;
+                    Width = System.Windows.Application.Current.MainWindow.ActualWidth - 200;
+                    Height = System.Windows.Application.Current.MainWindow.ActualHeight - 60;
                     break;
                 case WindowState.Normal:
                     Width = System.Windows.Application.Current.MainWindow.Width - 200;
