@@ -115,12 +115,13 @@ namespace ralsarex
             bool boolAllSelect = true;
             bool boolCopy = true;
             bool boolPaste = true;
-            bool boolSaveImg = true;
+            bool boolSaveImg = false;
             bool boolPrint = true;
             bool boolFlush = true;
             bool boolViewSource = true;
 
-            // A menu type not listed here leaves every item except forward and back enabled.
+            // A menu type not listed here leaves every item except forward, back and Save image
+            // enabled.
             switch (menuType)
             {
                 case 1L:
