@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.Windows.Forms;
 using System.IO;
+using System.Web;
 
 namespace ralsarex
 {
@@ -75,7 +76,7 @@ namespace ralsarex
                     rowsJson += "{";
                     foreach(DataColumn column in table.Columns)
                     {
-                        rowsJson += "\"" + column.ColumnName + "\":\"" + row[column].ToString() + "\"";
+                        rowsJson += "\"" + column.ColumnName + "\":\"" + HttpUtility.JavaScriptStringEncode(row[column].ToString()) + "\"";
                         if(column != table.Columns[colCount - 1])
                         {
                             rowsJson += ",";
