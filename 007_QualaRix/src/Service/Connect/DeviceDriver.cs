@@ -123,8 +123,10 @@ namespace QualaRix.Service.Connect
                 Directory.CreateDirectory(unzipPath);
                 http.DownloadFile(deviceCode.DOWNLOADURL, zipPath);
 
-                ZipFile zip = new ZipFile(zipPath);
-                zip.ExtractAll(unzipPath, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
+                using (ZipFile zip = new ZipFile(zipPath))
+                {
+                    zip.ExtractAll(unzipPath, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
+                }
 
                 DirectoryInfo defaultUnzipFileInfo = new DirectoryInfo(unzipPath);
                 if (defaultUnzipFileInfo.GetFiles().Length == 0 && defaultUnzipFileInfo.GetDirectories().Length == 1)
