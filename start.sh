@@ -18,8 +18,9 @@ mkdir -p "$run"
 # its Windows paths are file names in that working folder; adb starts in "C:\".
 work="$root/bin"
 mkdir -p "$work/C:\\"
-# The default download folder (D:\Zalronia\app) means nothing here: the first start gets
-# settings whose download folder is in the run folder (the settings dialog changes it).
+# The default download folder (D:\Zalronia\app, or C:\Zalronia\app without a D: drive) means
+# nothing here: the first start gets settings whose download folder is in the run folder (the
+# settings dialog changes it).
 data="$work/C:\\Users\\Public\\Documents\\QualaRix\\QualaRix\\XmlData\\"
 if [ ! -e "${data}QualaRix.Model.Service.SettingsInfo.xml" ]; then
     mkdir -p "$data" "$run/Downloads"

@@ -11,7 +11,7 @@ namespace QualaRix.Service.Settings
 {
     public class SettingsService : ISettingsService, IService.ISettingsService
     {
-        private string _savePath = "D:\\Zalronia\\app";
+        private string _savePath;
         public string SavePath
         {
             get
