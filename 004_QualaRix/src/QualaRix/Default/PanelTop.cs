@@ -413,9 +413,9 @@ namespace QualaRix.Default
             try
             {
                 SettingsInfo settingInfo = Factory.iSettingsService.ReadSettings();
-                // When IsCloseApp is false the parent form is disposed; when it is true the window
-                // goes to the tray through HideToTP.
-                if (!settingInfo.IsCloseApp)
+                // When IsCloseApp is false, or no settings are stored, the parent form is disposed;
+                // when it is true the window goes to the tray through HideToTP.
+                if (settingInfo == null || !settingInfo.IsCloseApp)
                 {
                     
                     this.ParentForm.Dispose();
