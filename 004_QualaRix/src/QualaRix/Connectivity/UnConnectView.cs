@@ -89,7 +89,7 @@ namespace QualaRix.Connectivity
         /// </summary>
         private void SetStatus(int begin, int end, string text)
         {
-            DataCache<QualaRix.Model.Connect.ConnectStatus>.AddCache((DataCacheKey)10,
+            DataCache<QualaRix.Model.Connect.ConnectStatus>.AddCache(DataCacheKey.ProgressBarGif,
                 new QualaRix.Model.Connect.ConnectStatus { BeginPercent = begin, EndPercent = end, ConnectStatusDes = text });
             if (end == 0)
             {

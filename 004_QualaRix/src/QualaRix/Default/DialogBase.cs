@@ -121,7 +121,7 @@ namespace QualaRix.Default
             {
                 // The cache may return null. In that case every settings radio and the save-path
                 // link are ignored.
-                settingInfo = DataCache<SettingsInfo>.GetCache((DataCacheKey)21);
+                settingInfo = DataCache<SettingsInfo>.GetCache(DataCacheKey.SettingInfo);
             }
 
             if (feedBack == null)
@@ -273,7 +273,7 @@ namespace QualaRix.Default
 
                         // Runs after every handled event with settings present, even when the id
                         // matched none of the radios above.
-                        DataCache<SettingsInfo>.AddCache((DataCacheKey)21, settingInfo);
+                        DataCache<SettingsInfo>.AddCache(DataCacheKey.SettingInfo, settingInfo);
                     }
                     #endregion
 
@@ -359,8 +359,7 @@ namespace QualaRix.Default
                             });
                             canFeedback = true;
                         }
-                        DataCache<FeedBackContent>.AddCache((DataCacheKey)QualaRix.Model.DataCacheKey.FeedbackInfo, feedBack);
-                        var tt = DataCache<FeedBackContent>.GetCache((DataCacheKey)QualaRix.Model.DataCacheKey.FeedbackInfo);
+                        DataCache<FeedBackContent>.AddCache(DataCacheKey.FeedbackInfo, feedBack);
                     }
 
 
@@ -372,13 +371,13 @@ namespace QualaRix.Default
                     {
                         // When no state is cached, the first click shows the pause icon and marks
                         // the state as playing.
-                        var buttonStatus = DataCache<ProUpgradeOperate>.GetCache((DataCacheKey)26);
+                        var buttonStatus = DataCache<ProUpgradeOperate>.GetCache(DataCacheKey.ProUpgradeOperate);
                         if (buttonStatus == null)
                         {
                             e.Source.Attributes["class"] = "pause ib vm on";
                             buttonStatus = new ProUpgradeOperate();
                             buttonStatus.IsProUpgradePlay = true;
-                            DataCache<ProUpgradeOperate>.AddCache((DataCacheKey)26, buttonStatus);
+                            DataCache<ProUpgradeOperate>.AddCache(DataCacheKey.ProUpgradeOperate, buttonStatus);
                         }
                         else if (buttonStatus.IsProUpgradePlay)
                         {
@@ -398,13 +397,13 @@ namespace QualaRix.Default
                     //取消下载
                     if (e.Source.Attributes["id"] == "proUpgradeStop")
                     {
-                        var buttonStatus = DataCache<ProUpgradeOperate>.GetCache((DataCacheKey)26);
+                        var buttonStatus = DataCache<ProUpgradeOperate>.GetCache(DataCacheKey.ProUpgradeOperate);
                         if (buttonStatus == null)
                         {
                             buttonStatus = new ProUpgradeOperate();
                             buttonStatus.IsProUpgradePlay = false;
                             buttonStatus.IsProUpgradeStop = false;
-                            DataCache<ProUpgradeOperate>.AddCache((DataCacheKey)26, buttonStatus);
+                            DataCache<ProUpgradeOperate>.AddCache(DataCacheKey.ProUpgradeOperate, buttonStatus);
                         }
                         // The stop flag is set before the dialog closes.
                         buttonStatus.IsProUpgradeStop = true;
@@ -440,8 +439,8 @@ namespace QualaRix.Default
                             }
                         }
 
-                        DataCache<ConnectFeedback>.AddCache((DataCacheKey)25, connectFeedback);//下次点开获取值
-                        var cConnectFeedback = DataCache<ConnectFeedback>.GetCache((DataCacheKey)25);
+                        DataCache<ConnectFeedback>.AddCache(DataCacheKey.ConnectFeedback, connectFeedback);//下次点开获取值
+                        var cConnectFeedback = DataCache<ConnectFeedback>.GetCache(DataCacheKey.ConnectFeedback);
 
                         // Confirm is enabled only when both brand and model are non-empty, reading
                         // the values just cached.
@@ -477,8 +476,8 @@ namespace QualaRix.Default
                             }
                         }
 
-                        DataCache<ConnectFeedback>.AddCache((DataCacheKey)25, connectFeedback);//下次点开获取值
-                        var cConnectFeedback = DataCache<ConnectFeedback>.GetCache((DataCacheKey)25);
+                        DataCache<ConnectFeedback>.AddCache(DataCacheKey.ConnectFeedback, connectFeedback);//下次点开获取值
+                        var cConnectFeedback = DataCache<ConnectFeedback>.GetCache(DataCacheKey.ConnectFeedback);
                         if (string.IsNullOrEmpty(cConnectFeedback.brand) || string.IsNullOrEmpty(cConnectFeedback.model))
                         {
                             btnConfirm.Attributes["class"] = "after-btn ib behavior";
@@ -590,18 +589,18 @@ namespace QualaRix.Default
         private void ThreadProcDownloadPercent(object state)
         {
             // If no upgrade info is cached, "1.0.0" is used as the version shown.
-            var upgradeInfo = DataCache<WebUpgradeInfo>.GetCache((DataCacheKey)19);
+            var upgradeInfo = DataCache<WebUpgradeInfo>.GetCache(DataCacheKey.UpgradeInfo);
             if (upgradeInfo == null)
             {
                 upgradeInfo = new WebUpgradeInfo();
                 upgradeInfo.newVersion = "1.0.0";
             }
-            var info = DataCache<ProUpgradeProcess>.GetCache((DataCacheKey)20);
+            var info = DataCache<ProUpgradeProcess>.GetCache(DataCacheKey.ProUpgradeProcessInfo);
             // This pool thread spins with a 1 ms sleep until progress data is cached. It
             // leaves the loop early only if the dialog is disposed.
             while (info == null && !IsDisposed)
             {
-                info = DataCache<ProUpgradeProcess>.GetCache((DataCacheKey)20);
+                info = DataCache<ProUpgradeProcess>.GetCache(DataCacheKey.ProUpgradeProcessInfo);
                 Thread.Sleep(1);
             }
             try
@@ -611,11 +610,11 @@ namespace QualaRix.Default
                 // display fails or an exception occurs.
                 while (info.DownloadPercent <= 100 && !IsDisposed)
                 {
-                    info = DataCache<ProUpgradeProcess>.GetCache((DataCacheKey)20);
-                    upgradeInfo = DataCache<WebUpgradeInfo>.GetCache((DataCacheKey)19);
+                    info = DataCache<ProUpgradeProcess>.GetCache(DataCacheKey.ProUpgradeProcessInfo);
+                    upgradeInfo = DataCache<WebUpgradeInfo>.GetCache(DataCacheKey.UpgradeInfo);
                     if (info == null)
                     {
-                        info = DataCache<ProUpgradeProcess>.GetCache((DataCacheKey)20);
+                        info = DataCache<ProUpgradeProcess>.GetCache(DataCacheKey.ProUpgradeProcessInfo);
                         Thread.Sleep(1);
                     }
 
@@ -913,11 +912,11 @@ namespace QualaRix.Default
                 // markup must put it there.
                 this.dialogContent.Element.Children[0].Children[1].InnerHtml = sendText;
                 feedBack.content = this.textBox1.Text;
-                DataCache<FeedBackContent>.AddCache((DataCacheKey)QualaRix.Model.DataCacheKey.FeedbackInfo, feedBack);
-                FeedBackContent gggg = DataCache<FeedBackContent>.GetCache((DataCacheKey)QualaRix.Model.DataCacheKey.FeedbackInfo);
+                DataCache<FeedBackContent>.AddCache(DataCacheKey.FeedbackInfo, feedBack);
+                FeedBackContent cacheFeedBack = DataCache<FeedBackContent>.GetCache(DataCacheKey.FeedbackInfo);
                 // Confirm stays disabled for empty or placeholder text, or while the contact check
                 // has failed.
-                if (string.IsNullOrEmpty(gggg.content) || gggg.content == "用的不爽或有意见，欢迎来神吐槽!" || !canFeedback)
+                if (string.IsNullOrEmpty(cacheFeedBack.content) || cacheFeedBack.content == "用的不爽或有意见，欢迎来神吐槽!" || !canFeedback)
                 {
                     btnConfirm.Attributes["class"] = "after-btn ib behavior";
                     btnConfirm.IsEnabled = false;
@@ -942,7 +941,7 @@ namespace QualaRix.Default
         {
             // A status line is always appended under the bar. Without a cached connection status
             // it shows a loading message.
-            var status = DataCache<ConnectStatus>.GetCache((DataCacheKey)10);
+            var status = DataCache<ConnectStatus>.GetCache(DataCacheKey.ProgressBarGif);
             if (status == null)
             {
                 text += "<div style=\"margin-left:10px;\">USB接口控件加载中...</div>";
