@@ -49,7 +49,7 @@ namespace QualaRix.Common.ADB
             {
                 isKill = true;
                 int id = ++killId;
-                Thread t = new Thread(() => KillAdbIfCurrent(id, waitmillisecond));
+                Thread t = new Thread(() => KillAdb(id));
                 t.Start();
                 proCommand.WaitForExit(waitmillisecond);
             }
@@ -77,19 +77,10 @@ namespace QualaRix.Common.ADB
             isKill = false;
             return returnValue;
         }
-        private static void KillAdbIfCurrent(int id, int wait)
-        {
-            Thread.Sleep(wait);
-            if (isKill && id == killId)
-            {
-                KillProcess("adb");
-                KillProcess("snadb");
-            }
-        }
-        private static void KillAdb()
+        private static void KillAdb(int id)
         {
             Thread.Sleep(OpenTime);
-            if (isKill)
+            if (isKill && id == killId)
             {
                 KillProcess("adb");
                 KillProcess("snadb");
