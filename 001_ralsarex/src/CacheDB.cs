@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Web;
 using System.Windows.Forms;
 using System.Data.SQLite;
 using System.Data;
@@ -94,7 +95,7 @@ namespace ralsarex
 
                     foreach (DataColumn dc in dt.Columns)
                     {
-                        jsonstr = jsonstr + "\"" + JsonEscape(dc.ColumnName) + "\":\"" + JsonEscape(dr[dc].ToString()) + "\"";
+                        jsonstr = jsonstr + "\"" + HttpUtility.JavaScriptStringEncode(dc.ColumnName) + "\":\"" + HttpUtility.JavaScriptStringEncode(dr[dc].ToString()) + "\"";
                         // A comma goes after every column but the last, matched by column
                         // reference.
                         if (dc != dt.Columns[lieshu - 1])
@@ -121,18 +122,6 @@ namespace ralsarex
 
             }
             return result;
-        }
-
-        private static string JsonEscape(string s)
-        {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            foreach (char c in s)
-            {
-                if (c == '"' || c == '\\') sb.Append('\\').Append(c);
-                else if (c < 0x20) sb.Append("\\u").Append(((int)c).ToString("x4"));
-                else sb.Append(c);
-            }
-            return sb.ToString();
         }
 
       
