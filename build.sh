@@ -32,8 +32,9 @@ run_tests() {
     local xvfb=""
     if [ -z "${DISPLAY:-}" ]; then
         # Xvfb picks a free display itself and writes its number once it is ready (xvfb-run -a
-        # can hand on a display whose server is not up yet).
-        Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>"$work/display" >/dev/null 2>&1 &
+        # can hand on a display whose server is not up yet). -noreset: by default the server resets
+        # when its last client leaves, and a test that opens the display then can find none.
+        Xvfb -displayfd 3 -noreset -screen 0 1280x1024x24 -nolisten tcp 3>"$work/display" >/dev/null 2>&1 &
         xvfb=$!
         for _ in $(seq 100); do [ -s "$work/display" ] && break; sleep 0.1; done
         export DISPLAY=":$(cat "$work/display")"

@@ -102,7 +102,11 @@ namespace QualaRix.Tests
         {
             protected override void Dispose(bool disposing)
             {
-                Controls.Clear();
+                // Only a window that was made holds a page; a finalized one may hold no controls.
+                if (disposing)
+                {
+                    Controls.Clear();
+                }
                 base.Dispose(disposing);
             }
         }
