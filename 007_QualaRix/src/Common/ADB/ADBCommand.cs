@@ -41,11 +41,7 @@ namespace QualaRix.Common.ADB
             pro.CreateNoWindow = true;
             Process proCommand = System.Diagnostics.Process.Start(pro);
 #region MyRegion
-            if (waitmillisecond == 0)
-            {
-                // 读取输出后再等待退出
-            }
-            else
+            if (waitmillisecond != 0)
             {
                 isKill = true;
                 int id = ++killId;
@@ -70,6 +66,7 @@ namespace QualaRix.Common.ADB
             { returnValue = sOut.ReadToEnd(); }
             if (waitmillisecond == 0)
             {
+                // 读取输出后再等待退出
                 sOut.ReadToEnd();
                 proCommand.WaitForExit();
             }
