@@ -25,7 +25,8 @@ namespace QualaRix.Model
             // This new dictionary is used only when key is absent; otherwise it is replaced by the
             // stored one.
             Dictionary<string, T> dic = new Dictionary<string, T>();
-            // Only this method takes lockSaveCache; the get and remove methods do not.
+            // The get and remove methods take lockSaveCache too, so none of them meets a dictionary
+            // halfway through a change.
             lock (lockSaveCache)
             {
                 if (!_cache.ContainsKey(key))
@@ -57,6 +58,7 @@ namespace QualaRix.Model
         public static T GetCollectionCache(DataCacheKey key, string valueKey)
         {
             // A missing outer or inner key gives default(T).
+            lock (lockSaveCache)
             if (_cache.ContainsKey(key))
             {
                 Dictionary<string, T> dic = _cache[key];
@@ -88,6 +90,7 @@ namespace QualaRix.Model
         /// </summary>
         public static void RemoveCollectionCache(DataCacheKey key, string valueKey)
         {
+            lock (lockSaveCache)
             if (_cache.ContainsKey(key))
             {
                 Dictionary<string, T> dic = _cache[key];
@@ -105,6 +108,7 @@ namespace QualaRix.Model
         /// </summary>
         public static void RemoveAll()
         {
+            lock (lockSaveCache)
             _cache.Clear();
         }
     }

@@ -57,6 +57,20 @@ namespace QualaRix.Tests
             threads.ForEach(t => t.Join());
             Assert.Equal(new[] { "便签", "开心消消乐", "微信" }, LocalDbHelper.GetList<AppDetail>().Select(t => t.AppName).OrderBy(n => n));
             LocalDbHelper.DeleteAll<AppDetail>();
+
+            // The service saves the device list whole (SaveList) while the program saves it too.
+            LocalDbHelper.DeleteAll<PNPInfo>();
+            threads = new[] { "18D1", "12D1" }.Select(vid => new Thread(() =>
+            {
+                var devices = new List<PNPInfo> { new PNPInfo { VID = vid } };
+                for (int i = 0; i < 100; i++)
+                {
+                    LocalDbHelper.SaveList(devices.ToList());
+                }
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.Equal(new[] { "12D1", "18D1" }, LocalDbHelper.GetList<PNPInfo>().Select(d => d.VID).OrderBy(v => v));
         }
 
         [Fact]
@@ -66,6 +80,18 @@ namespace QualaRix.Tests
             LocalDbHelper.Save(new PNPInfo { VID = "1", PID = "1" }, imei);
             Assert.Single(LocalDbHelper.GetList<PNPInfo>(imei));
             Assert.Empty(LocalDbHelper.GetList<PNPInfo>(imei + "b"));
+
+            // Two phones' lists saved at the same time each land in their own folder.
+            var threads = new[] { imei + "c", imei + "d" }.Select(phone => new Thread(() =>
+            {
+                for (int i = 0; i < 100; i++)
+                {
+                    LocalDbHelper.Save(new PNPInfo { VID = phone }, phone);
+                }
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.All(new[] { imei + "c", imei + "d" }, phone => Assert.Equal(Enumerable.Repeat(phone, 100), LocalDbHelper.GetList<PNPInfo>(phone).Select(d => d.VID)));
         }
 
         [Fact]
@@ -82,6 +108,21 @@ namespace QualaRix.Tests
             Assert.Equal(7, DataCollectionCache<int>.GetCollectionCache(DataCacheKey.AppProcess, "com.a"));
             DataCollectionCache<int>.RemoveCollectionCache(DataCacheKey.AppProcess, "com.a");
             Assert.Equal(0, DataCollectionCache<int>.GetCollectionCache(DataCacheKey.AppProcess, "com.a"));
+
+            // Upgrade threads add and remove their packages while the page reads the cache.
+            var threads = Enumerable.Range(0, 4).Select(n => new Thread(() =>
+            {
+                for (int i = 0; i < 20000; i++)
+                {
+                    DataCollectionCache<int>.AddCollectionCache(DataCacheKey.AppProcess, i, n + "." + i);
+                    DataCollectionCache<int>.GetCollectionCache(DataCacheKey.AppProcess, n + "." + (i / 2));
+                    DataCollectionCache<int>.RemoveCollectionCache(DataCacheKey.AppProcess, n + "." + (i - 1));
+                }
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.All(Enumerable.Range(0, 4), n => Assert.Equal(19999, DataCollectionCache<int>.GetCollectionCache(DataCacheKey.AppProcess, n + ".19999")));
+            Assert.Equal(4, DataCache<Dictionary<string, int>>.GetCache(DataCacheKey.AppProcess).Count);
         }
 
         [Fact]

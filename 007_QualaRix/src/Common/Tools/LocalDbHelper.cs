@@ -37,9 +37,10 @@ namespace QualaRix.Common.Tools
 
         private static readonly string _xmlDbDirectoryPath = AppConfig.BaseProgramDataDirectory + "QualaRix\\XmlData\\";
         /// <summary>
-        /// One value shared by every caller and overwritten by each ime-based call. The overloads
-        /// without ime never read it.
+        /// Set by each ime-based call, one value per thread, so two threads working on different
+        /// imes each keep their own folder. The overloads without ime never read it.
         /// </summary>
+        [ThreadStatic]
         private static string _xmlDbImeDirectoryPath;
         /// <summary>
         /// Must stay below _xmlDbDirectoryPath, because static initializers run in text order.
@@ -71,10 +72,11 @@ namespace QualaRix.Common.Tools
         {
             string fileName = string.Empty;
             FileStream fs = null;
+            lock (_localSemaphore)
             try
             {
                 fileName = _xmlDbDirectoryPath + FileName<T>();
-                List<T> listlocal = GetList<T>();
+                List<T> listlocal = GetList<T>(true);
                 if (listlocal == null)
                 {
                     listlocal = new List<T>();
@@ -149,10 +151,11 @@ namespace QualaRix.Common.Tools
 
                 string fileName = string.Empty;
                 FileStream fs = null;
+                lock (_localSemaphore)
                 try
                 {
                     fileName = _xmlDbImeDirectoryPath + FileName<T>();
-                    List<T> listlocal = GetList<T>(ime);
+                    List<T> listlocal = GetList<T>(ime, true);
                     // A stored record with the same number is removed and the new object appended,
                     // so saving moves the record to the end.
                     var tmp = listlocal.Where(x => x.SequenceNumber == obj.SequenceNumber).FirstOrDefault();
@@ -207,7 +210,7 @@ namespace QualaRix.Common.Tools
                 try
                 {
                     fileName = _xmlDbDirectoryPath + FileName<T>();
-                    List<T> listlocal = GetList<T>();
+                    List<T> listlocal = GetList<T>(true);
                     var tmp = listlocal.Where(x => x.SequenceNumber == obj.SequenceNumber).FirstOrDefault();
                     if (tmp != null)
                     {
@@ -295,9 +298,9 @@ namespace QualaRix.Common.Tools
             try
             {
                 fileName = _xmlDbDirectoryPath + FileName<T>();
-                List<T> listlocal = GetList<T>();
-                // GetList gives an empty list for a missing or unreadable file, so both cases end
-                // here as -1 and the file is left untouched.
+                List<T> listlocal = GetList<T>(true);
+                // GetList gives an empty list for a missing or malformed file, so both cases end
+                // here as -1 and the file is left untouched; one that cannot be opened gives -2.
                 if (listlocal == null || listlocal.Count == 0)
                 {
                     return -1;
@@ -350,10 +353,11 @@ namespace QualaRix.Common.Tools
                 Directory.CreateDirectory(_xmlDbImeDirectoryPath);
             }
 
+            lock (_localSemaphore)
             try
             {
                 fileName = _xmlDbImeDirectoryPath + FileName<T>();
-                List<T> listLocal = GetList<T>(ime);
+                List<T> listLocal = GetList<T>(ime, true);
                 if (listLocal == null || listLocal.Count == 0)
                 {
                     return -1;
@@ -428,7 +432,8 @@ namespace QualaRix.Common.Tools
         /// <summary>
         /// 从本地获取所有集合
         /// </summary>
-        public static List<T> GetList<T>() where T : IXmlDbObject
+        /// <param name="forWrite">true when the list is read to be written back whole</param>
+        public static List<T> GetList<T>(bool forWrite = false) where T : IXmlDbObject
         {
             string fileName = string.Empty;
             FileStream fs = null;
@@ -445,8 +450,14 @@ namespace QualaRix.Common.Tools
             catch (Exception ex)
             {
                 LoggingHelper.Error("XmlDbUtil，文件名：" + fileName, ex);
+                // A file that is there but cannot be opened (held by another process, no access)
+                // is no empty store: a writer fails instead of rewriting it with its records alone.
+                if (forWrite && (ex is IOException || ex is UnauthorizedAccessException) && File.Exists(fileName))
+                {
+                    throw;
+                }
                 // A missing, empty or malformed file is logged and yields an empty list, never
-                // null. Callers cannot tell these cases from an empty store.
+                // null. Readers cannot tell these cases from an empty store.
                 return new List<T>();
             }
             finally
@@ -461,7 +472,8 @@ namespace QualaRix.Common.Tools
         /// <summary>
         /// 从本地获取所有集合
         /// </summary>
-        public static List<T> GetList<T>(string ime) where T : IXmlDbObject
+        /// <param name="forWrite">true when the list is read to be written back whole</param>
+        public static List<T> GetList<T>(string ime, bool forWrite = false) where T : IXmlDbObject
         {
             _xmlDbImeDirectoryPath = _xmlDbDirectoryPath + ime + "\\";
             if (!Directory.Exists(_xmlDbImeDirectoryPath))
@@ -471,6 +483,7 @@ namespace QualaRix.Common.Tools
             string fileName = string.Empty;
             FileStream fs = null;
 
+            lock (_localSemaphore)
             try
             {
                 fileName = _xmlDbImeDirectoryPath + FileName<T>();
@@ -482,6 +495,10 @@ namespace QualaRix.Common.Tools
             catch (Exception ex)
             {
                 LoggingHelper.Error("XmlDbUtil，文件名：" + fileName, ex);
+                if (forWrite && (ex is IOException || ex is UnauthorizedAccessException) && File.Exists(fileName))
+                {
+                    throw;
+                }
                 return new List<T>();
             }
             finally
