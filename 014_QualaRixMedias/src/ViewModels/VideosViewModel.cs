@@ -530,12 +530,13 @@ namespace QualaRix.Medias.ViewModels
                             {
                                 if (result.Result == StatusCode.OK)
                                 {
-                                    if (result.Data != null)
+                                    // A busy worker is still fetching the thumbnails of a list an
+                                    // earlier load of the same videos has just shown; that list
+                                    // stays, as RunWorkerAsync would throw while the worker is
+                                    // busy.
+                                    if (result.Data != null && !_backgroundWorkerForVideo.IsBusy)
                                     {
                                         VideosList = result.Data;
-                                        // RunWorkerAsync throws if the worker is still busy, which
-                                        // can happen when a second load finishes before the first
-                                        // thumbnail pass ends.
                                         _backgroundWorkerForVideo.RunWorkerAsync();
                                     }
                                     // When Data is null the old list is kept, and the placeholder

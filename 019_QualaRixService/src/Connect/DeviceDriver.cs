@@ -200,7 +200,7 @@ namespace QualaRix.Service.Connect
             string deviceMsg = execOuterProgram(currentDriverPath + "\\" + installCommonProgram, args);
 
             int flag = deviceMsg.ToUpper().IndexOf("SUCCESS");
-            return true;
+            return flag >= 0;
 
         }
 

@@ -188,6 +188,9 @@ namespace QualaRix.Service.Download
             // center.
             Thread thread = new Thread(() => { DownloadFileThread(id, localFileFullPath, downloadUri, DownloadProgressChanged, DownloadCompleted, DownloadSpeedChangedEvent, DownloadSizeChangedEvent, GetAppSizeEvent); });
             downloadThread.Thread = thread;
+            // The list is shared by the callers' threads and the workers, so each use of it locks
+            // it.
+            lock (downloadThreads)
             downloadThreads.Add(downloadThread);
             downloadThread.Thread.Start();
         }
@@ -201,14 +204,17 @@ namespace QualaRix.Service.Download
             // Abort raises ThreadAbortException in the worker. Its catch block closes the file,
             // marks the task Paused and saves it. The partial file stays on disk, and the next
             // StartDownload resumes from its length.
-            DownloadThread downloadThread = downloadThreads.FirstOrDefault(ele => ele.LocalFilePath == localFileFullPath && ele.Id == id);
-            if (downloadThread != null && downloadThread.Thread != null)
+            lock (downloadThreads)
             {
-                Thread currentDownloadThread = downloadThread.Thread;
-                currentDownloadThread.Abort();
+                DownloadThread downloadThread = downloadThreads.FirstOrDefault(ele => ele.LocalFilePath == localFileFullPath && ele.Id == id);
+                if (downloadThread != null && downloadThread.Thread != null)
+                {
+                    Thread currentDownloadThread = downloadThread.Thread;
+                    currentDownloadThread.Abort();
+                }
+                // When nothing matched, this removes nothing.
+                downloadThreads.Remove(downloadThread);
             }
-            // When nothing matched, this removes nothing.
-            downloadThreads.Remove(downloadThread);
         }
 
         /// <summary>
@@ -219,15 +225,18 @@ namespace QualaRix.Service.Download
         {
             // The abort runs the same worker catch, so the task is also marked Paused and saved.
             // The file on disk is left in place.
-            var downloadThread = downloadThreads.FirstOrDefault(ele => ele.LocalFilePath == localFileFullPath && ele.Id == id);
-            if (downloadThread != null)
+            lock (downloadThreads)
             {
-                if (downloadThread.Thread != null)
+                var downloadThread = downloadThreads.FirstOrDefault(ele => ele.LocalFilePath == localFileFullPath && ele.Id == id);
+                if (downloadThread != null)
                 {
-                    Thread currentDownloadThread = downloadThread.Thread;
-                    currentDownloadThread.Abort();
+                    if (downloadThread.Thread != null)
+                    {
+                        Thread currentDownloadThread = downloadThread.Thread;
+                        currentDownloadThread.Abort();
+                    }
+                    downloadThreads.Remove(downloadThread);
                 }
-                downloadThreads.Remove(downloadThread);
             }
         }
 
@@ -276,6 +285,13 @@ namespace QualaRix.Service.Download
                     HttpWebResponse myrp = (HttpWebResponse)Myrq.GetResponse();
                     if (myrp != null)
                     {
+                        // A server that ignores the range sends the whole file (200, not 206): it
+                        // is written over the partial bytes from the start instead of after them.
+                        if (downloadedPosition > 0 && myrp.StatusCode == HttpStatusCode.OK)
+                        {
+                            wFileStream.SetLength(0);
+                            downloadedPosition = 0;
+                        }
                         using (Stream stream = myrp.GetResponseStream())
                         {
                             if (stream != null)
@@ -398,10 +414,13 @@ namespace QualaRix.Service.Download
                                 }
 
                                 // Removal here matches path and URI, not id.
-                                var res = downloadThreads.FirstOrDefault(ele => ele.LocalFilePath == localFileFullPath && ele.DownloadUri == downloadUri);
-                                if (res != null)
+                                lock (downloadThreads)
                                 {
-                                    downloadThreads.Remove(res);
+                                    var res = downloadThreads.FirstOrDefault(ele => ele.LocalFilePath == localFileFullPath && ele.DownloadUri == downloadUri);
+                                    if (res != null)
+                                    {
+                                        downloadThreads.Remove(res);
+                                    }
                                 }
                                 //完成下载
                                 wFileStream.Flush();
@@ -569,10 +588,13 @@ namespace QualaRix.Service.Download
                                     }
                                 }
 
-                                var res = downloadThreads.FirstOrDefault(ele => ele.LocalFilePath == localFileFullPath && ele.DownloadUri == downloadUri);
-                                if (res != null)
+                                lock (downloadThreads)
                                 {
-                                    downloadThreads.Remove(res);
+                                    var res = downloadThreads.FirstOrDefault(ele => ele.LocalFilePath == localFileFullPath && ele.DownloadUri == downloadUri);
+                                    if (res != null)
+                                    {
+                                        downloadThreads.Remove(res);
+                                    }
                                 }
                                 //完成下载
                                 wFileStream.Flush();

@@ -935,47 +935,57 @@ namespace QualaRix.Service.Medias
             {
                 res = "电子书";
             }
-            for (int i = 0; i < filePath.Count; i++)
+            // A name that cannot be a local file name (Path throws) ends the export as failed,
+            // as the list and delete calls do, so the caller closes its progress box.
+            try
             {
-                var progressWindow = ServiceLocator.Current.GetInstance<IProgressService>();
-                progressWindow.Update("正在导出" + res + "，请稍等...", "当前第" + (i + 1) + "个，共" + filePath.Count + "个");
-                int count = 0;
-                // Quotes are removed only to build the local file name. The phone path is passed
-                // to GetFileByte unchanged.
-                string filepath = filePath[i].Replace("\"", "");
-                string savepath = Path.Combine(localPath, Path.GetFileName(filepath));
-                int index = 1;
-                // An existing local file is never overwritten. "a.jpg" becomes "a-副本(1).jpg", then
-                // "a-副本(2).jpg", and so on, until a free name is found.
-                while (File.Exists(savepath))
+                for (int i = 0; i < filePath.Count; i++)
                 {
-                    string newname = string.Concat(Path.GetFileNameWithoutExtension(filepath), "-副本(", index,
-                                                   ")", Path.GetExtension(filepath));
-                    savepath = Path.Combine(localPath, newname);
-                    index++;
-                }
-                ClientResult<string> success = GetFileByte(filePath[i], savepath);
-                if (success.Result == 0)
-                {
-                    var out_m = new ServerResult<bool>();
-                    if (out_m.result == 0)
+                    var progressWindow = ServiceLocator.Current.GetInstance<IProgressService>();
+                    progressWindow.Update("正在导出" + res + "，请稍等...", "当前第" + (i + 1) + "个，共" + filePath.Count + "个");
+                    int count = 0;
+                    // Quotes are removed only to build the local file name. The phone path is passed
+                    // to GetFileByte unchanged.
+                    string filepath = filePath[i].Replace("\"", "");
+                    string savepath = Path.Combine(localPath, Path.GetFileName(filepath));
+                    int index = 1;
+                    // An existing local file is never overwritten. "a.jpg" becomes "a-副本(1).jpg", then
+                    // "a-副本(2).jpg", and so on, until a free name is found.
+                    while (File.Exists(savepath))
                     {
-                        result.Result = 0;
+                        string newname = string.Concat(Path.GetFileNameWithoutExtension(filepath), "-副本(", index,
+                                                       ")", Path.GetExtension(filepath));
+                        savepath = Path.Combine(localPath, newname);
+                        index++;
+                    }
+                    ClientResult<string> success = GetFileByte(filePath[i], savepath);
+                    if (success.Result == 0)
+                    {
+                        var out_m = new ServerResult<bool>();
+                        if (out_m.result == 0)
+                        {
+                            result.Result = 0;
+                        }
+                        else
+                        {
+                            progressWindow.Update("跳过" + (i + 1) + "个，共" + filePath.Count + "个", null);
+                            count++;
+                            if (count == filePath.Count)
+                            {
+                                result.Msg = out_m.msg;
+                            }
+                        }
                     }
                     else
                     {
                         progressWindow.Update("跳过" + (i + 1) + "个，共" + filePath.Count + "个", null);
-                        count++;
-                        if (count == filePath.Count)
-                        {
-                            result.Msg = out_m.msg;
-                        }
                     }
                 }
-                else
-                {
-                    progressWindow.Update("跳过" + (i + 1) + "个，共" + filePath.Count + "个", null);
-                }
+            }
+            catch (Exception e)
+            {
+                result.Result = 1;
+                result.Msg = e.ToString();
             }
             return Task.Factory.StartNew(() => result);
         }

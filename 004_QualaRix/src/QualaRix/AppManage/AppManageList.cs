@@ -1132,9 +1132,11 @@ namespace QualaRix.AppManage
                 }
                 // Each pass starts from the full count and drops one for every app whose icon is
                 // already final or whose row was patched. Invoke runs the delegate synchronously,
-                // so count is updated before the check below.
-                int count = appDetails.Count;
-                foreach (var appdetail in appDetails)
+                // so count is updated before the check below. The pass runs over a copy, as an
+                // ignore or uninstall removes its app from appDetails on the UI thread meanwhile.
+                var apps = appDetails.ToList();
+                int count = apps.Count;
+                foreach (var appdetail in apps)
                 {
                     MethodInvoker UpdateTableMove = null;
                     if (appdetail.IconImageLocation == appdetail.IconDefaultLocation)
@@ -1406,7 +1408,7 @@ namespace QualaRix.AppManage
 
                         // Only a row still showing the placeholder image gets its src replaced. A
                         // row that is found returns true either way, so the caller stops counting
-                        // it.
+                        // it; so does an app without a row, which has nothing to patch.
                         if (Iconsrc.IndexOf("QualaRix.png") != -1)
                         {
                             tableContent.Element.Children[i].Children[0].Find("img").Attributes["src"] = appdetail.IconImageLocation;
@@ -1422,7 +1424,7 @@ namespace QualaRix.AppManage
                     }
                 }
             }
-            return false;
+            return true;
         }
 
         void UpdateTableElementUpgradeProcess(AppDetail appdetail)

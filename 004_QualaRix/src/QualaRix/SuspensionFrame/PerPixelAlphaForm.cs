@@ -104,10 +104,11 @@ namespace QualaRix.SuspensionFrame
         /// </summary>
         private void PerPixelAlphaForm_MouseDown(object sender, MouseEventArgs e)
         {
-            // Any button starts the system move loop; SC_MOVE + HTCAPTION sends 0xF012, the same
-            // move as a title-bar drag.
+            // The left button starts the system move loop; SC_MOVE + HTCAPTION sends 0xF012, the
+            // same move as a title-bar drag. The right button is left to MouseClick's menu, as the
+            // move loop would take its release.
             // Off Windows there is no user32 and no system move loop.
-            if (Win32.OnWindows)
+            if (Win32.OnWindows && e.Button == MouseButtons.Left)
             {
                 ReleaseCapture();
                 SendMessage(this.Handle, WM_SYSCOMMAND, SC_MOVE + HTCAPTION, 0);
