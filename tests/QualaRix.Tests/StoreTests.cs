@@ -58,7 +58,7 @@ namespace QualaRix.Tests
             Assert.Equal(new[] { "便签", "开心消消乐", "微信" }, LocalDbHelper.GetList<AppDetail>().Select(t => t.AppName).OrderBy(n => n));
             LocalDbHelper.DeleteAll<AppDetail>();
 
-            // The service saves the device list whole (SaveList) while the program saves it too.
+            // Two whole-list saves of the devices (SaveList, as the service makes them) at once.
             LocalDbHelper.DeleteAll<PNPInfo>();
             threads = new[] { "18D1", "12D1" }.Select(vid => new Thread(() =>
             {
